@@ -1,0 +1,29 @@
+using System.IO;
+using System.Text;
+using GALDEVIOCommon.Objects;
+using System.Runtime.Serialization.Formatters;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Xml.Serialization;
+using System.Xml.Xsl;
+using GALDEVIOInternal;
+using GALDEVIOCommon.Interop;
+
+namespace Renderers
+{
+    public class RendererUtils
+    {
+        public static ReportOutput DeserializeReportObject(object xmlOutput)
+        {
+            BinaryFormatter binFormat = new BinaryFormatter();
+            return binFormat.Deserialize((MemoryStream)xmlOutput) as ReportOutput;
+        }
+
+        public static byte[] StringToUTF8ByteArray(string pXmlString)
+        {
+            UTF8Encoding encoding = new UTF8Encoding();
+            byte[] byteArray = encoding.GetBytes(pXmlString);
+            return byteArray;
+        }
+
+    }
+}

@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using System.Windows;
 
-using FieldCommon;
 using GALDEVIOCommon.Objects;
 
 namespace GALDEVIOCommon

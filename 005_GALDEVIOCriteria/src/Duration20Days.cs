@@ -160,7 +160,7 @@ namespace GALDEVIOCriteria
         public ScoringStructure GetDefaultScoring()
         {
             ScoringStructure defaultScoring = new ScoringStructure();
-            defaultScoring.GradeType = GradingType.Detailed;
+            defaultScoring.GradeType = GradingType.LowerIsBetter;
             defaultScoring.Left = 5;
             defaultScoring.Middle = 10;
             defaultScoring.Right = 0;
@@ -174,7 +174,7 @@ namespace GALDEVIOCriteria
 
         public ScoreType CriteriaScoreType()
         {
-            return ScoreType.Logic;
+            return ScoreType.Percentage;
         }
         #endregion
     }

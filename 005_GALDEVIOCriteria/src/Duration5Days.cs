@@ -150,7 +150,7 @@ namespace GALDEVIOCriteria
         public ScoringStructure GetDefaultScoring()
         {
             ScoringStructure defaultScoring = new ScoringStructure();
-            defaultScoring.GradeType = GradingType.Detailed;
+            defaultScoring.GradeType = GradingType.LowerIsBetter;
             defaultScoring.Left = 25;
             defaultScoring.Middle = 35; 
             defaultScoring.Right = 0;
@@ -164,7 +164,7 @@ namespace GALDEVIOCriteria
 
         public ScoreType CriteriaScoreType()
         {
-            return ScoreType.Logic;
+            return ScoreType.Percentage;
         }
         #endregion
     }

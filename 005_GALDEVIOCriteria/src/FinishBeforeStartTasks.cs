@@ -67,20 +67,15 @@ namespace GALDEVIOCriteria
                 }
             }
 
-            // A percentage is stored in score, but GetScore does not return it.
             if (totalCount > 0)
                 score = ((float)matchCount / (float)totalCount) * 100;
 
             return retVal;
         }
 
-        /// <summary>
-        /// Returns the raw match count, not the percentage, so one bad task scores 1 whatever the
-        /// plan size.
-        /// </summary>
         public float GetScore()
         {
-            return (float)matchCount;
+            return score;
         }
 
         public int GetMatched()
@@ -131,12 +126,12 @@ namespace GALDEVIOCriteria
         }
 
         /// <summary>
-        /// A TargetRange of 0 to 1 fits the raw count that GetScore returns.
+        /// A target range of 0 to 1 fits the match count that a TaskCount criterion is graded on.
         /// </summary>
         public ScoringStructure GetDefaultScoring()
         {
             ScoringStructure defaultScoring = new ScoringStructure();
-            defaultScoring.GradeType = GradingType.TargetRange;
+            defaultScoring.GradeType = GradingType.Ideal;
             defaultScoring.Left = 0;
             defaultScoring.Middle = 1;
             defaultScoring.Right = 0;
@@ -150,7 +145,7 @@ namespace GALDEVIOCriteria
 
         public ScoreType CriteriaScoreType()
         {
-            return ScoreType.Validation;
+            return ScoreType.TaskCount;
         }
     }
 }

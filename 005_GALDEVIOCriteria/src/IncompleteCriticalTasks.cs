@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GALDEVIOCommon;
-using Microsoft.Office.Interop;
 
 namespace GALDEVIOCriteria
 {
@@ -136,7 +135,7 @@ namespace GALDEVIOCriteria
         public ScoringStructure GetDefaultScoring()
         {
             ScoringStructure defaultScoring = new ScoringStructure();
-            defaultScoring.GradeType = GradingType.Detailed;
+            defaultScoring.GradeType = GradingType.LowerIsBetter;
             defaultScoring.Left = 15;
             defaultScoring.Middle = 25;
             defaultScoring.Right = 0;
@@ -150,7 +149,7 @@ namespace GALDEVIOCriteria
 
         public ScoreType CriteriaScoreType()
         {
-            return ScoreType.Logic;
+            return ScoreType.Percentage;
         }
     }
 }

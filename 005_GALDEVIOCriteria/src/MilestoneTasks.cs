@@ -128,7 +128,7 @@ namespace GALDEVIOCriteria
         public ScoringStructure GetDefaultScoring()
         {
             ScoringStructure defaultScoring = new ScoringStructure();
-            defaultScoring.GradeType = GradingType.Detailed;
+            defaultScoring.GradeType = GradingType.LowerIsBetter;
             defaultScoring.Left = 20;
             defaultScoring.Middle = 30;
             defaultScoring.Right = 0;
@@ -142,7 +142,7 @@ namespace GALDEVIOCriteria
 
         public ScoreType CriteriaScoreType()
         {
-            return ScoreType.Logic;
+            return ScoreType.Percentage;
         }
 
         #endregion

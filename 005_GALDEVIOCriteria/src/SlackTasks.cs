@@ -21,8 +21,8 @@ namespace GALDEVIOCriteria
         public SlackTasks()
         {
             inputs = new List<CriteriaInput>();
-            inputs.Add(new CriteriaInput("Comparison", CriteriaInputType.Operator, CriteriaOperatorType.op_LessThan));
-            inputs.Add(new CriteriaInput("Days", CriteriaInputType.Int, 20));
+            inputs.Add(new CriteriaInput("Comparison", CriteriaInputType.Operator, CriteriaOperatorType.LessThan));
+            inputs.Add(new CriteriaInput("Days", CriteriaInputType.Integer, 20));
             inputs.Add(new CriteriaInput("Actual Finish = NA", CriteriaInputType.Boolean, false));
         }
 
@@ -59,7 +59,7 @@ namespace GALDEVIOCriteria
         {
             bool retVal = true;
             int days = 0;
-            CriteriaOperatorType operatorType = CriteriaOperatorType.op_Equal;
+            CriteriaOperatorType operatorType = CriteriaOperatorType.EqualTo;
 
 
             //This test wants to get the days and operator from inputs so it can do the comparison.
@@ -131,27 +131,27 @@ namespace GALDEVIOCriteria
 
             switch (opType)
             {
-                case CriteriaOperatorType.op_Equal:
+                case CriteriaOperatorType.EqualTo:
                     if (taskSlack == slackValue)
                         retVal = true;
                     break;
-                case CriteriaOperatorType.op_GreaterThan:
+                case CriteriaOperatorType.GreaterThan:
                     if (taskSlack > slackValue)
                         retVal = true;
                     break;
-                case CriteriaOperatorType.op_GreaterThanEqual:
+                case CriteriaOperatorType.GreaterThanOrEqualTo:
                     if (taskSlack >= slackValue)
                         retVal = true;
                     break;
-                case CriteriaOperatorType.op_LessThan:
+                case CriteriaOperatorType.LessThan:
                     if (taskSlack < slackValue)
                         retVal = true;
                     break;
-                case CriteriaOperatorType.op_LessThanEqual:
+                case CriteriaOperatorType.LessThanOrEqualTo:
                     if (taskSlack <= slackValue)
                         retVal = true;
                     break;
-                case CriteriaOperatorType.op_NotEqual:
+                case CriteriaOperatorType.NotEqual:
                     if (taskSlack != slackValue)
                         retVal = true;
                     break;
@@ -223,7 +223,7 @@ namespace GALDEVIOCriteria
         public ScoringStructure GetDefaultScoring()
         {
             ScoringStructure defaultScoring = new ScoringStructure();
-            defaultScoring.GradeType = GradingType.Detailed;
+            defaultScoring.GradeType = GradingType.LowerIsBetter;
             defaultScoring.Left = 10;
             defaultScoring.Middle = 15;
             defaultScoring.Right = 0;
@@ -237,7 +237,7 @@ namespace GALDEVIOCriteria
 
         public ScoreType CriteriaScoreType()
         {
-            return ScoreType.Logic;
+            return ScoreType.Percentage;
         }
     }
 }

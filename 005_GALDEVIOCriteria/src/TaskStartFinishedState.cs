@@ -27,11 +27,11 @@ namespace GALDEVIOCriteria
             inputs.Add(new CriteriaInput("Started", CriteriaInputType.Boolean, false));
             inputs.Add(new CriteriaInput("Finished", CriteriaInputType.Boolean, false));
             inputs.Add(new CriteriaInput("Starts", CriteriaInputType.Boolean, true));
-            inputs.Add(new CriteriaInput("Within", CriteriaInputType.Operator, CriteriaOperatorType.op_GreaterThan));
-            inputs.Add(new CriteriaInput("Days", CriteriaInputType.Int, 0));
+            inputs.Add(new CriteriaInput("Within", CriteriaInputType.Operator, CriteriaOperatorType.GreaterThan));
+            inputs.Add(new CriteriaInput("Days", CriteriaInputType.Integer, 0));
             inputs.Add(new CriteriaInput("Finishes", CriteriaInputType.Boolean, false));
-            inputs.Add(new CriteriaInput("Within", CriteriaInputType.Operator, CriteriaOperatorType.op_GreaterThan));
-            inputs.Add(new CriteriaInput("Days", CriteriaInputType.Int, 0));
+            inputs.Add(new CriteriaInput("Within", CriteriaInputType.Operator, CriteriaOperatorType.GreaterThan));
+            inputs.Add(new CriteriaInput("Days", CriteriaInputType.Integer, 0));
         }
 
         public string CriteriaName()
@@ -164,7 +164,7 @@ namespace GALDEVIOCriteria
         public ScoringStructure GetDefaultScoring()
         {
             ScoringStructure defaultScoring = new ScoringStructure();
-            defaultScoring.GradeType = GradingType.Detailed;
+            defaultScoring.GradeType = GradingType.LowerIsBetter;
             defaultScoring.Left = 25;
             defaultScoring.Middle = 35;
             defaultScoring.Right = 0;
@@ -178,7 +178,7 @@ namespace GALDEVIOCriteria
 
         public ScoreType CriteriaScoreType()
         {
-            return ScoreType.Validation;
+            return ScoreType.TaskCount;
         }
 
         private void ResetLastError()

@@ -293,34 +293,34 @@ namespace GALDEVIOInternal
                 case CriteriaFieldType.Duration10:
                     doubleVal = ParseProjectDouble(task.Duration10);
                     break;
-                case CriteriaFieldType.Duration1Estimated:
+                case CriteriaFieldType.DurationEstimated1:
                     boolVal = ParseProjectBool(task.Duration1Estimated);
                     break;
-                case CriteriaFieldType.Duration2Estimated:
+                case CriteriaFieldType.DurationEstimated2:
                     boolVal = ParseProjectBool(task.Duration2Estimated);
                     break;
-                case CriteriaFieldType.Duration3Estimated:
+                case CriteriaFieldType.DurationEstimated3:
                     boolVal = ParseProjectBool(task.Duration3Estimated);
                     break;
-                case CriteriaFieldType.Duration4Estimated:
+                case CriteriaFieldType.DurationEstimated4:
                     boolVal = ParseProjectBool(task.Duration4Estimated);
                     break;
-                case CriteriaFieldType.Duration5Estimated:
+                case CriteriaFieldType.DurationEstimated5:
                     boolVal = ParseProjectBool(task.Duration5Estimated);
                     break;
-                case CriteriaFieldType.Duration6Estimated:
+                case CriteriaFieldType.DurationEstimated6:
                     boolVal = ParseProjectBool(task.Duration6Estimated);
                     break;
-                case CriteriaFieldType.Duration7Estimated:
+                case CriteriaFieldType.DurationEstimated7:
                     boolVal = ParseProjectBool(task.Duration7Estimated);
                     break;
-                case CriteriaFieldType.Duration8Estimated:
+                case CriteriaFieldType.DurationEstimated8:
                     boolVal = ParseProjectBool(task.Duration8Estimated);
                     break;
-                case CriteriaFieldType.Duration9Estimated:
+                case CriteriaFieldType.DurationEstimated9:
                     boolVal = ParseProjectBool(task.Duration9Estimated);
                     break;
-                case CriteriaFieldType.Duration10Estimated:
+                case CriteriaFieldType.DurationEstimated10:
                     boolVal = ParseProjectBool(task.Duration10Estimated);
                     break;
                 case CriteriaFieldType.DurationVariance:
@@ -713,7 +713,7 @@ namespace GALDEVIOInternal
                 case CriteriaFieldType.Subproject:
                     stringVal = task.Subproject;
                     break;
-                case CriteriaFieldType.SubProjectReadOnly:
+                case CriteriaFieldType.SubprojectReadOnly:
                     boolVal = ParseProjectBool(task.SubProjectReadOnly);
                     break;
                 case CriteriaFieldType.Successors:
@@ -945,14 +945,14 @@ namespace GALDEVIOInternal
         public static List<string> GetUserDefinableFlagFields()
         {
             ProjectCriteriaManager manager = new ProjectCriteriaManager();
-            List<string> fields = manager.GetUserFieldsOfType(CriteriaInputType.Indicator).ConvertAll(p => p.FieldType.ToString()).ToList();
+            List<string> fields = manager.GetUserFieldsOfType(CriteriaInputType.Boolean).ConvertAll(p => p.FieldType.ToString()).ToList();
             return fields;
         }
 
         public static List<string> GetUserDefinableStringFields()
         {
             ProjectCriteriaManager manager = new ProjectCriteriaManager();
-            List<string> fields = manager.GetUserFieldsOfType(CriteriaInputType.Text).ConvertAll(p => p.FieldType.ToString()).ToList();
+            List<string> fields = manager.GetUserFieldsOfType(CriteriaInputType.String).ConvertAll(p => p.FieldType.ToString()).ToList();
             return fields;
         }
 
@@ -963,7 +963,7 @@ namespace GALDEVIOInternal
         {
             ProjectCriteriaManager manager = new ProjectCriteriaManager();
             List<string> numberFields = new List<string>();
-            numberFields.AddRange(manager.GetUserFieldsOfType(CriteriaInputType.Number).ConvertAll(p => p.FieldType.ToString()).ToList());
+            numberFields.AddRange(manager.GetUserFieldsOfType(CriteriaInputType.Double).ConvertAll(p => p.FieldType.ToString()).ToList());
             numberFields.AddRange(manager.GetUserFieldsOfType(CriteriaInputType.CostNumber).ConvertAll(p => p.FieldType.ToString()).ToList());
             return numberFields;
         }

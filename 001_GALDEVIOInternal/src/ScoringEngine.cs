@@ -233,7 +233,7 @@ namespace GALDEVIOInternal
         {
             Score score = new Score();
 
-            if (criteria.ScoringSource == ScoringSource.Custom)
+            if (criteria.ScoringSource == ScoringSource.ProjectFile)
             {
                 // The provider works on the part of each UniqueID after the last '|', so an ID
                 // ending in "|42" becomes "42". The ToDictionary below throws if two tasks share a

@@ -11,13 +11,13 @@ namespace GALDEVIOInternal
             double value;
             switch (crit.ScoreType)
             {
-                case ScoreType.Matched:
+                case ScoreType.TaskCount:
                     value = score.Matched;
                     break;
-                case ScoreType.Raw:
+                case ScoreType.RawValue:
                     value = score.Raw;
                     break;
-                case ScoreType.Percent:
+                case ScoreType.Percentage:
                 default:
                     value = score.Percent;
                     break;
@@ -29,7 +29,7 @@ namespace GALDEVIOInternal
                 return System.Drawing.Color.Gray;
 
             //Now calculate depending on the grading type for the criteria.
-            if (crit.Grading == GradingType.Target)
+            if (crit.Grading == GradingType.Ideal)
             {
                 scoreColor = System.Drawing.Color.Red;
                 double max = crit.LeftValue;
@@ -50,7 +50,7 @@ namespace GALDEVIOInternal
                 if (value < lowerGreenEdge && value >= lowerYellowEdge)
                     scoreColor = System.Drawing.Color.Yellow;
             }
-            else if (crit.Grading == GradingType.Fail)
+            else if (crit.Grading == GradingType.BooleanGrade)
             {
                 if (value != 0) // if anything failed it fails
                     scoreColor = System.Drawing.Color.Red;
@@ -91,13 +91,13 @@ namespace GALDEVIOInternal
 
             switch (crit.ScoreType)
             {
-                case ScoreType.Matched:
+                case ScoreType.TaskCount:
                     value = score.Matched;
                     break;
-                case ScoreType.Raw:
+                case ScoreType.RawValue:
                     value = score.Raw;
                     break;
-                case ScoreType.Percent:
+                case ScoreType.Percentage:
                 default:
                     value = score.Percent;
                     break;

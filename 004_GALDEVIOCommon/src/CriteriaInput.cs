@@ -13,6 +13,7 @@ namespace GALDEVIOCommon {
     /// Marked serializable; InputValue is an object, so its runtime type must serialize too.
     /// </summary>
     [Serializable()]
+    [XmlInclude(typeof(CriteriaOperatorType))]
     public class CriteriaInput {
         private CriteriaInputType inputType;
         private object inputValue;

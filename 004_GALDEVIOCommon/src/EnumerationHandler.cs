@@ -321,7 +321,8 @@ namespace GALDEVIOCommon
         Double,
         String,
         Operator,
-        Field
+        Field,
+        CostNumber
     }
 
     public enum CriteriaOperatorType

@@ -114,11 +114,11 @@ namespace GALDEVIOInternal.Objects
                                             bool countOnly = Convert.ToBoolean(textReader.GetAttribute("CountOnly"));
                                             if (countOnly)
                                             {
-                                                criteria.ScoreType = ScoreType.CountOnly;
+                                                criteria.ScoreType = ScoreType.TaskCount;
                                             }
                                             else
                                             {
-                                                criteria.ScoreType =ScoreType.BasicScoreCard;
+                                                criteria.ScoreType =ScoreType.Percentage;
                                             }
                                         }
 

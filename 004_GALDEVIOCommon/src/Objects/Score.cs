@@ -28,7 +28,7 @@ namespace GALDEVIOCommon.Objects
         {
             if (Total > 0)
             {
-                Percent = Matched / Total * 100.0;
+                Percent = (double)Matched / Total * 100;
             }
         }
     }

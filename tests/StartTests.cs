@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using GALDEVIOInternal;
+using Xunit;
+
+namespace GALDEVIO.Tests
+{
+    /// <summary>
+    /// The start's commands, run in-process as GALDEVIO.exe runs them.
+    /// </summary>
+    public class StartTests
+    {
+        static int Run(out string text, params string[] args)
+        {
+            var output = new StringWriter();
+            int code = Program.Run(args, output);
+            text = output.ToString();
+            return code;
+        }
+
+        [Fact]
+        public void AnalyzePrintsTheScoresOfTheExample()
+        {
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+
+            Run(out string text, "analyze", "examples/analysis.xml", "examples/criteria.spac");
+
+            Assert.Contains("8 tasks extracted from examples/Bridge.mpp", text);
+            Assert.Contains("Actual Finish Before Actual Start | examples/Bridge.mpp: matched 1, total 6, score 1.0", text);
+            Assert.Contains("Incomplete Critical Tasks | examples/Bridge.mpp: matched 4, total 5, score 80.0", text);
+            Assert.Contains("Slack Tasks | examples/Bridge.mpp: matched 1, total 5, score 20.0", text);
+            Assert.Contains("Critical Tasks | examples/Bridge.mpp: matched 6, total 6, score 100.0", text);
+            Assert.Equal(9, text.Split('\n').Count(l => l.Contains(" | examples/Bridge.mpp: matched")));
+        }
+
+        [Fact]
+        public void CriteriaListsTheEightPlugins()
+        {
+            Assert.Equal(0, Run(out string text, "criteria"));
+
+            Assert.Equal(8, text.Split('\n').Count(l => l.Contains(" version ")));
+            Assert.Contains("Slack Tasks {B4D315F2-E6DC-4427-89CA-2CE8AD47C4C2} version 1.0", text);
+            Assert.Contains("input Days (Integer) = 20", text);
+        }
+
+        [Fact]
+        public void LicenseReturnsTheKeyTypedIntoTheForm()
+        {
+            int code = -1;
+            string text = null;
+            var thread = new Thread(() =>
+            {
+                Application.Idle += TypeKey;
+                code = Run(out text, "license");
+                Application.Idle -= TypeKey;
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+
+            Assert.Equal(0, code);
+            Assert.Equal("Key entered: ABC-123", text.Trim());
+        }
+
+        static void TypeKey(object sender, EventArgs e)
+        {
+            EnterLicenseKeyForm form = Application.OpenForms.OfType<EnterLicenseKeyForm>().FirstOrDefault();
+            if (form != null && form.Visible)
+            {
+                form.Controls.Find("textBox1", true)[0].Text = " ABC-123 ";
+                ((Button)form.Controls.Find("btnOK", true)[0]).PerformClick();
+            }
+        }
+
+        [Theory]
+        [InlineData()]
+        [InlineData("analyze", "only-one-file")]
+        [InlineData("unknown")]
+        public void BadArgumentsGiveTheUsage(params string[] args)
+        {
+            Assert.NotEqual(0, Run(out string text, args));
+            Assert.StartsWith("Usage: GALDEVIO", text);
+        }
+    }
+}

@@ -20,7 +20,8 @@ namespace GALDEVIO
         public const string Usage =
             "Usage: GALDEVIO analyze <analysis-sets.xml> <criteria.spac>\n" +
             "       GALDEVIO criteria\n" +
-            "       GALDEVIO license";
+            "       GALDEVIO license\n" +
+            "       GALDEVIO dcma | longestpath | circular | compare";
 
         [STAThread]
         public static int Main(string[] args)
@@ -40,6 +41,21 @@ namespace GALDEVIO
                     return ListCriteria(output);
                 case "license":
                     return License(output);
+                case "dcma":
+                case "longestpath":
+                case "circular":
+                case "compare":
+                    try
+                    {
+                        ShowTool(args[0]);
+                        return 0;
+                    }
+                    catch (Exception)
+                    {
+                        // Mono has no WPF: the tool window's types cannot be loaded.
+                        output.WriteLine("WPF is not available here");
+                        return 1;
+                    }
             }
             output.WriteLine(Usage);
             return 2;
@@ -227,6 +243,34 @@ namespace GALDEVIO
                 output.WriteLine("Key entered: " + form.EnteredKey);
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Opens a schedule tool window (part 002, WPF) on the running Project.
+        /// </summary>
+        private static void ShowTool(string tool)
+        {
+            System.Windows.Application application = new System.Windows.Application();
+            Microsoft.Office.Interop.MSProject.Application app = new pculib.PCUtil().LaunchProject();
+            // The windows write their logs and reports into the application data folder.
+            Directory.CreateDirectory(Globals.AppDataFolder);
+            System.Windows.Window window;
+            switch (tool)
+            {
+                case "dcma":
+                    window = new Tools.DCMA14ptAssessment(app, Globals.AppDataFolder, Globals.ApplicationTitle);
+                    break;
+                case "longestpath":
+                    window = new Tools.LongestPath(app, new Tools.criticalpath.LongestPathSettings { ApplicationFolder = Globals.AppDataFolder, ApplicationTitle = Globals.ApplicationTitle });
+                    break;
+                case "circular":
+                    window = new Tools.CircularDependencyChecker(app, Globals.AppDataFolder, Globals.ApplicationTitle);
+                    break;
+                default:
+                    window = new Tools.ScheduleCompare(app, Globals.AppDataFolder, Globals.ApplicationTitle);
+                    break;
+            }
+            application.Run(window);
         }
     }
 }

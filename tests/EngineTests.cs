@@ -108,7 +108,13 @@ namespace GALDEVIO.Tests
         [InlineData("{8368B679-A677-4251-BE49-49FFA82D3342}", 2, 6, 100.0 / 3)] // predecessors complete, not started
         public void EachPluginScoresByItsRule(string pluginId, int matched, int total, double score)
         {
-            Score result = ScoreOne(new Criteria { CriteriaId = pluginId, Name = pluginId });
+            // A criterion saved with the plug-in's default inputs; the shared plug-in keeps the
+            // inputs of the last criterion scored.
+            var criteria = new Criteria { CriteriaId = pluginId, Name = pluginId };
+            var plugin = (ISPACriteria)Activator.CreateInstance(CriteriaPluginManager.Instance.GetCriteriaById(pluginId).GetType());
+            if (plugin.HasInputs())
+                criteria.CriteriaInputs = plugin.GetInputs();
+            Score result = ScoreOne(criteria);
 
             Assert.Equal(matched, result.Matched);
             Assert.Equal(total, result.Total);

@@ -69,6 +69,32 @@ namespace GALDEVIOInternal
         }
 
 
+        /// The running Excel, or a new one when none runs.
+        public static Microsoft.Office.Interop.Excel.Application GetExcelInstance()
+        {
+            try
+            {
+                return (Microsoft.Office.Interop.Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+            }
+            catch (Exception)
+            {
+                return new Microsoft.Office.Interop.Excel.Application();
+            }
+        }
+
+        /// The running PowerPoint, or a new one when none runs.
+        public static Microsoft.Office.Interop.PowerPoint.Application GetPowerPointInstance()
+        {
+            try
+            {
+                return (Microsoft.Office.Interop.PowerPoint.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("PowerPoint.Application");
+            }
+            catch (Exception)
+            {
+                return new Microsoft.Office.Interop.PowerPoint.Application();
+            }
+        }
+
         public static void ForceExcelToForeground(Microsoft.Office.Interop.Excel._Application app)
         {
             if (app == null)

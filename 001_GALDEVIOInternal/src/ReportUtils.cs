@@ -350,6 +350,22 @@ namespace GALDEVIOInternal
 		}
 
 		/// <summary>
+		/// Returns the running Word application, starting Word when none runs.
+		/// </summary>
+		/// <returns>The Word application.</returns>
+		public Microsoft.Office.Interop.Word.Application StartWord()
+		{
+			try
+			{
+				return (Microsoft.Office.Interop.Word.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Word.Application");
+			}
+			catch (Exception)
+			{
+				return new Microsoft.Office.Interop.Word.Application();
+			}
+		}
+
+		/// <summary>
 		/// Creates a generic table and inserts it into the current position in the
 		/// document. Does no text formatting, the caller is responsible for
 		/// filling out the table.

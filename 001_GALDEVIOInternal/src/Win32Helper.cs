@@ -24,7 +24,7 @@ namespace GALDEVIOInternal
             {
                 return User32SetForegroundWindow(hWnd);
             }
-            catch (DllNotFoundException)
+            catch (TypeLoadException)
             {
                 return false;
             }
@@ -39,7 +39,7 @@ namespace GALDEVIOInternal
             {
                 return User32FindWindow(className, windowName);
             }
-            catch (DllNotFoundException)
+            catch (TypeLoadException)
             {
                 return 0;
             }

@@ -77,7 +77,7 @@ namespace GALDEVIO.Tools
             buttonPrint.IsEnabled = false;
             buttonCopyToClipboard.IsEnabled = false;
             project = ProjectUtils.TryGetActiveProject(app);
-            log = new SPLog(appDataFolder, "dc.log", LogType.LogFileOnly);
+            log = new SPLog(appDataFolder, "dc.log", LogType.Info);
 
             if(Properties.Settings.Default.CircularMRU == null)
             {
@@ -100,7 +100,7 @@ namespace GALDEVIO.Tools
         {
             if (backgroundWorker.IsBusy && !backgroundWorker.CancellationPending)
             {
-                Globals.Log.WriteLogLine(LogType.LogFileOnly, "Cancel clicked during Circular Dependency calculation");
+                Globals.Log.WriteLogLine(LogType.Info, "Cancel clicked during Circular Dependency calculation");
                 backgroundWorker.StopImmediately();
             }
         }
@@ -617,9 +617,9 @@ namespace GALDEVIO.Tools
                 }
                 catch (Exception ex)
                 {
-                    log.WriteLogLine(LogType.ErrorsOnly, "Exception in ViewApply");
-                    log.WriteLogLine(LogType.ErrorsOnly, ex.Message);
-                    log.WriteLogLine(LogType.ErrorsOnly, ex.StackTrace);
+                    log.WriteLogLine(LogType.Error, "Exception in ViewApply");
+                    log.WriteLogLine(LogType.Error, ex.Message);
+                    log.WriteLogLine(LogType.Error, ex.StackTrace);
                 }
             }
             if (!ProjectUtils.FilterExists(project.Application, filterName))
@@ -641,9 +641,9 @@ namespace GALDEVIO.Tools
             }
             catch (Exception ex)
             {
-                log.WriteLogLine(LogType.ErrorsOnly, "Exception in ButtonHelp_Click");
-                log.WriteLogLine(LogType.ErrorsOnly, ex.Message);
-                log.WriteLogLine(LogType.ErrorsOnly, ex.StackTrace);
+                log.WriteLogLine(LogType.Error, "Exception in ButtonHelp_Click");
+                log.WriteLogLine(LogType.Error, ex.Message);
+                log.WriteLogLine(LogType.Error, ex.StackTrace);
             }
         }
 

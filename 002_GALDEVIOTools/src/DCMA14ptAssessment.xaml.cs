@@ -91,7 +91,7 @@ namespace GALDEVIO.Tools {
     /// need to exist before the user can press Analyze.
     /// </summary>
     private void Window_Loaded(object sender, RoutedEventArgs e) {
-      log = new SPLog(appDataFolder, "dcma14pt.log", LogType.Debug);
+      log = new SPLog(appDataFolder, "dcma14pt.log", LogType.Info);
 
       // Only the two-argument constructor reaches here with a null app. After this block app is
       // assumed non-null, because ActiveProject is read unconditionally below.
@@ -256,14 +256,14 @@ namespace GALDEVIO.Tools {
 
     /// <summary>
     /// Turns the checked LOE option into a MappingRelationship. Since the options share one group,
-    /// at most one assignment applies. If none is checked, the result is NoMapping.
+    /// at most one assignment applies. If none is checked, the result is NotMapped.
     /// </summary>
     private MappingRelationship GetRelationshipMapping() {
-      MappingRelationship mapping = MappingRelationship.NoMapping;
-      if (radioButtonLOENotIdentified.IsChecked == true) mapping = MappingRelationship.NoMapping;
-      if (radioButtonLOEFilter.IsChecked == true) mapping = MappingRelationship.Filter;
-      if (radioButtonLOECustomFlag.IsChecked == true) mapping = MappingRelationship.LOEFlag;
-      if (radioButtonLOECustomTextField.IsChecked == true) mapping = MappingRelationship.TextField;
+      MappingRelationship mapping = MappingRelationship.NotMapped;
+      if (radioButtonLOENotIdentified.IsChecked == true) mapping = MappingRelationship.NotMapped;
+      if (radioButtonLOEFilter.IsChecked == true) mapping = MappingRelationship.TaskInFilter;
+      if (radioButtonLOECustomFlag.IsChecked == true) mapping = MappingRelationship.FlagFieldTrue;
+      if (radioButtonLOECustomTextField.IsChecked == true) mapping = MappingRelationship.TextFieldTrue;
       return mapping;
     }
 
@@ -273,7 +273,7 @@ namespace GALDEVIO.Tools {
     /// </summary>
     private void buttonAnalyzeCancel_Click(object sender, RoutedEventArgs e) {
       if (backgroundWorker.IsBusy && !backgroundWorker.CancellationPending) {
-        Globals.Log.WriteLogLine(LogType.Debug, "Cancel clicked during DCMA 14 Pt Analysis");
+        Globals.Log.WriteLogLine(LogType.Info, "Cancel clicked during DCMA 14 Pt Analysis");
         backgroundWorker.StopImmediately();
       }
     }

@@ -85,7 +85,7 @@ namespace GALDEVIO.Tools
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            log = new SPLog(Path.Combine(settings.ApplicationFolder, "cp.log"), LogType.AllInfo);
+            log = new SPLog(settings.ApplicationFolder, "cp.log", LogType.Info);
           
             if (app == null)
             {
@@ -220,7 +220,7 @@ namespace GALDEVIO.Tools
             {
                 if (!backgroundWorkerCriticalPathCalculation.CancellationPending)
                 {
-                    Globals.Log.WriteLogLine(LogType.AllInfo, "Cancel clicked during LongestPath calculation");
+                    Globals.Log.WriteLogLine(LogType.Info, "Cancel clicked during LongestPath calculation");
 
                     // The worker stops at once rather than waiting for DoWork to check for
                     // cancellation.
@@ -267,7 +267,7 @@ namespace GALDEVIO.Tools
 
 
 
-            Globals.Log.WriteLogLine(LogType.AllInfo, "Initializing Worker threads");
+            Globals.Log.WriteLogLine(LogType.Info, "Initializing Worker threads");
 
             settings.LongestPathUseBaseline = checkBoxStep3_1.IsChecked!=null && checkBoxStep3_1.IsChecked.Value;
 

@@ -1,4 +1,3 @@
-using GALDEVIO.Core;
 using GALDEVIOCommon;
 using GALDEVIOInternal;
 

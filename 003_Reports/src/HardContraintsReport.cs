@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GALDEVIOCommon;
-using GALDEVIOCommon.Enums;
 using System.IO;
 using GALDEVIOCommon.Objects;
 using System.Windows;
@@ -155,16 +154,16 @@ namespace Reports
                 {
                     switch (task.ConstraintType)
                     {
-                        case ConstraintType.MustFinishOn:
+                        case ConstraintType.MFO:
                             mFOList.Add(task.UniqueID, task);
                             break;
-                        case ConstraintType.MustStartOn:
+                        case ConstraintType.MSO:
                             mSOList.Add(task.UniqueID, task);
                             break;
-                        case ConstraintType.StartNoLaterThan:
+                        case ConstraintType.SNLT:
                             sNLTList.Add(task.UniqueID, task);
                             break;
-                        case ConstraintType.FinishNoLaterThan:
+                        case ConstraintType.FNLT:
                             fNLTList.Add(task.UniqueID, task);
                             break;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GALDEVIOCommon;
-using GALDEVIOCommon.Enums;
 using System.Windows.Media;
 using Excel=Microsoft.Office.Interop.Excel;
 using GALDEVIOCommon.Objects;

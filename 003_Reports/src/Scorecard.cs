@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GALDEVIOCommon;
-using GALDEVIOCommon.Enums;
 using GALDEVIOCommon.Objects;
 using System.Windows;
 

@@ -85,7 +85,7 @@ namespace Renderers
             scale = crit.ScaleLeft;
             figRange = crit.ScaleRight;
 
-            if (crit.Grading == GradingType.None)
+            if (crit.Grading == GradingType.NoGrade)
                 return;
 
             Pen pen = new Pen(Color.Black, 2);
@@ -96,7 +96,7 @@ namespace Renderers
             float diff = 0;
 
             // Score text
-            if (crit.Grading == GradingType.NumTreatmentSetting)
+            if (crit.Grading == GradingType.BooleanGrade)
             {
                 if (score.Raw == 0)
                     message = "Compliant";
@@ -107,13 +107,13 @@ namespace Renderers
             {
                 switch (scoreType)
                 {
-                    case ScoreType.Average:
+                    case ScoreType.TaskCount:
                         message = string.Format("{0}", (int)score.Matched);
                         scale = 0.0;
                         if (score.Total > 0)
                             figRange = Math.Max(score.Total, crit.MiddleValue);
                         break;
-                    case ScoreType.Raw:
+                    case ScoreType.RawValue:
                         message = string.Format("{0:F2}", score.Raw);
                         break;
                     default:
@@ -146,7 +146,7 @@ namespace Renderers
  
             if (!score.PrerequisitesSatisfied)
                 g.FillRectangle(grey, x + leftMargin, y + topBar, totalFigRange * barWid, barHeight);
-            else if (crit.Grading == GradingType.Range)
+            else if (crit.Grading == GradingType.Ideal)
             {
                 skip1 = 50 + (float)crit.LeftValue * barWid - (float)crit.MiddleValue * barWid;
                 if (skip1 < 50)
@@ -177,7 +177,7 @@ namespace Renderers
                 }
                 
             }
-            else if (crit.Grading == GradingType.NumTreatmentSetting)
+            else if (crit.Grading == GradingType.BooleanGrade)
             {
                 // No bar for compliance grading
             }
@@ -185,7 +185,7 @@ namespace Renderers
             {
                  if (crit.ScoreColorCount == 2)
                  {
-                     if (crit.Grading == GradingType.LeftMiddleRight)
+                     if (crit.Grading == GradingType.LowerIsBetter)
                      {
                         diff = (float)crit.MiddleValue * barWid; 
                         g.FillRectangle(green, x + mi, y + topBar, diff, barHeight);
@@ -204,7 +204,7 @@ namespace Renderers
                  }
                  else
                  {
-                     if (crit.Grading == GradingType.LeftMiddleRight)
+                     if (crit.Grading == GradingType.LowerIsBetter)
                      {
                         diff = (float)crit.LeftValue * barWid;
                         g.FillRectangle(green, x + mi, y + topBar, diff, barHeight);
@@ -233,20 +233,20 @@ namespace Renderers
             // Draw the score marker and the labels for the respective band
             float triWidth = 0;
             float midTW = 0;
-            if (crit.Grading != GradingType.NumTreatmentSetting && crit.Grading != GradingType.None)
+            if (crit.Grading != GradingType.BooleanGrade && crit.Grading != GradingType.NoGrade)
             {
                 float value = 0;
                 switch (scoreType)
                 {
-                    case ScoreType.Average:
+                    case ScoreType.TaskCount:
                         value = score.Matched;
                         break;
-                    case ScoreType.Raw:
+                    case ScoreType.RawValue:
                         value = score.Raw;
                         break;
-                    case ScoreType.Percent:
+                    case ScoreType.Percentage:
                     default:
-                        value = score.Percent;
+                        value = (float)score.Percent;
                         break;
                 }
 
@@ -281,7 +281,7 @@ namespace Renderers
                 float wid2 = g.MeasureString(crit.MiddleValue.ToString(), fontMI).Width;
                 
                 // Calculation of triWidth
-                if (crit.Grading == GradingType.Range)
+                if (crit.Grading == GradingType.Ideal)
                 {
                     triWidth = x + skip1 + diff / 2 - wid1 / 2;   // set text in the middle
                 }
@@ -305,7 +305,7 @@ namespace Renderers
                         midTW = triWidth + wid1;
                     }
                 }
-                else if (crit.Grading == GradingType.Range)
+                else if (crit.Grading == GradingType.Ideal)
                 {
                    if(target - triWidth < wid1 + leftOffset)
                    {
@@ -341,14 +341,14 @@ namespace Renderers
                     if (crit.ScoreColorCount > 2)
                         g.DrawString(crit.LeftValue.ToString(), fontMI, black, triWidth, y);
                     // Don't draw middle scale in case of range's middle scale.
-                    if (crit.Grading != GradingType.Range )
+                    if (crit.Grading != GradingType.Ideal )
                         g.DrawString(crit.MiddleValue.ToString(), fontMI, black, midTW, y);
                 }
 
           }
             #endregion
 
-            if (crit.Grading != GradingType.NumTreatmentSetting)
+            if (crit.Grading != GradingType.BooleanGrade)
             {
                 // Draw the two vertical marks at ends of bar
                 g.DrawLine(pen, x + leftMargin, y + topBar - 2

@@ -383,7 +383,7 @@ namespace Renderers
             string result = "";
 
             // Tri-state grading.  This one is a bit bizarre.
-            if (criteria.Grading == GradingType.ThreeState)
+            if (criteria.Grading == GradingType.BooleanGrade)
             {
                 if (color == greenBackground)
                 {
@@ -398,13 +398,13 @@ namespace Renderers
                     result = "> 1";                    
                 }
             }
-            // Standard grading has high values green: middle to 100% is green, and 0% to left is
-            // red. Split grading is the reverse: 0% to left is green, and middle to 100% is red.
-            if (criteria.Grading == GradingType.Split || criteria.Grading == GradingType.Standard)
+            // HigherIsBetter grading has high values green: middle to 100% is green, and 0% to left is
+            // red. LowerIsBetter grading is the reverse: 0% to left is green, and middle to 100% is red.
+            if (criteria.Grading == GradingType.LowerIsBetter || criteria.Grading == GradingType.HigherIsBetter)
             {
                 if (color == greenBackground)
                 {
-                    if (criteria.Grading == GradingType.Standard)
+                    if (criteria.Grading == GradingType.HigherIsBetter)
                     {
                         result = GetPercentString(criteria.MiddleValue) + " - 100%";
                     }
@@ -427,7 +427,7 @@ namespace Renderers
                 }
                 if (color == redBackground)
                 {
-                    if (criteria.Grading == GradingType.Standard)
+                    if (criteria.Grading == GradingType.HigherIsBetter)
                     {
                         result = "0% - " + GetPercentString(criteria.LeftValue);
                     }
@@ -437,13 +437,13 @@ namespace Renderers
                     }
                 }
             }
-            if (criteria.Grading == GradingType.Sandwich)
+            if (criteria.Grading == GradingType.Ideal)
             {
                 double leftValue = criteria.LeftValue;
                 double centerValue = criteria.MiddleValue;
                 double rightValue = criteria.EndValue;
 
-                // Sandwich bands, with left 50, middle 10 and end 5 as an example: upperSnagg = 40
+                // Ideal bands, with left 50, middle 10 and end 5 as an example: upperSnagg = 40
                 // and upper = 60, so green reads "40%-60%". upperSuper = 65, and red reads
                 // "0%-5%,60%-100%".
                 double upperSnagg = leftValue - centerValue;
@@ -486,7 +486,7 @@ namespace Renderers
                 }
             }
             // Manual entry has no computed ranges, so all three columns read "N/A".
-            if (criteria.Grading == GradingType.ManualEntry)
+            if (criteria.Grading == GradingType.NoGrade)
             {
                 result = "N/A";
             }

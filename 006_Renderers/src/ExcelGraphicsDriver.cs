@@ -219,7 +219,7 @@ namespace Renderers
                     // The template is never written to. A copy is saved under a unique name in the
                     // output folder, the template is closed without saving, and all further edits
                     // go to the reopened copy.
-                    outputFileName = RendererCommon.GenerateUniqueFileName(fileName, outputDirectory);
+                    outputFileName = RendererCommon.GenerateUniqueFileName(fileName, outputDirectory, "");
 
                     // The copy is taken from ActiveWorkbook, which is the template just opened.
                     ExcelUtils.TrySaveCopyAs(app.ActiveWorkbook, outputFileName);
@@ -244,13 +244,13 @@ namespace Renderers
                         var reportType = ReportTypeIds.ReportType[reportOutput.ReportTypeId];
                         switch (reportType)
                         {
-                            case InternalReportType.MatrixReport:
+                            case InternalReportType.Matrix:
                                 hasContent = ProcessMatrixReport(app, outputCriteria, reportOutput, key);
                                 break;
-                            case InternalReportType.SimpleListReport:
+                            case InternalReportType.SimpleList:
                                 hasContent = ProcessSimpleReport(app, outputCriteria, reportOutput, key);
                                 break;
-                            case InternalReportType.ComparisonReport:
+                            case InternalReportType.Comparison:
                             hasContent = ProcessComparisonReport(app, reportOutput);
                             break;
                             default:
@@ -591,7 +591,7 @@ namespace Renderers
                                 if (outputCriteria.ContainsKey(cleanedFirst))
                                 {
                                     var itemCriteria = outputCriteria[cleanedFirst];
-                                    cell.Value2 = RendererCommon.GetFieldText(cleanedField.ToLower(), InternalReportType.SimpleListReport, itemCriteria, key);
+                                    cell.Value2 = RendererCommon.GetFieldText(cleanedField.ToLower(), InternalReportType.SimpleList, itemCriteria, key);
                                 }
                             }
                             else
@@ -656,7 +656,7 @@ namespace Renderers
                                                 foreach (var tag in tags)
                                                 {
                                                     var cell1 = oRange.Cells[1, column] as Range;
-                                                    var text = RendererCommon.GetFieldText(tag, InternalReportType.SimpleListReport, output, key);
+                                                    var text = RendererCommon.GetFieldText(tag, InternalReportType.SimpleList, output, key);
                                                     cell1.Value2 = text;
                                                     // The hyperlink is added only on the "Name" column.
                                                     // The match is case-sensitive, so the template tag

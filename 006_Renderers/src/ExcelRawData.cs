@@ -187,7 +187,7 @@ namespace Renderers
 
                 // Tab-separated with every field quoted, one line per criterion, after one header
                 // line.
-                if (reportType== InternalReportType.AggregateStrength)
+                if (reportType== InternalReportType.SimpleList)
                 {
                     sb.AppendLine("\"Name\"\t\"Tasks\"\t\"Threshold 1\"\t\"Threshold 2\"\t\"Score\"\t\"Grade Type\"");
                     
@@ -205,14 +205,14 @@ namespace Renderers
                         // GetLEDImage in ScoreStrip.
                         switch (crit.ScoreType)
                         {
-                            case ScoreType.None:
+                            case ScoreType.TaskCount:
                                 iScore = score.Matched;
                                 break;
-                            case ScoreType.Percent:
+                            case ScoreType.Percentage:
                             default:
-                                iScore = score.Percent;
+                                iScore = (float)score.Percent;
                                 break;
-                            case ScoreType.Value:
+                            case ScoreType.RawValue:
                                 iScore = score.Raw;
                                 break;
                         }
@@ -233,7 +233,7 @@ namespace Renderers
 
                     writer.Write(sb.ToString());
                 }
-                else if (reportType == InternalReportType.TaskStructure)
+                else if (reportType == InternalReportType.Matrix)
                 {
                     #region TaskStructure output
 

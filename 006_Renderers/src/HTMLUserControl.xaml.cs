@@ -263,7 +263,7 @@ namespace Renderers
 
                 switch (internalReportType)
                 {
-                    case InternalReportType.Simple:
+                    case InternalReportType.SimpleList:
                         GenerateSimpleReport(doc);
                         // Task tables are generated after the report body because each generator
                         // fills sheetInformation while it replaces placeholders.
@@ -777,7 +777,7 @@ namespace Renderers
                                             // KeyNotFoundException, which the catch below records
                                             // in LastError.
                                             ReportOutputItem outputItem = outputItems[criteriaName];
-                                            cell.innerText = RendererCommon.GetFieldText(fieldName.ToLower(), InternalReportType.Simple, outputItem, key);
+                                            cell.innerText = RendererCommon.GetFieldText(fieldName.ToLower(), InternalReportType.SimpleList, outputItem, key);
                                         }
                                         else
                                         {
@@ -874,11 +874,11 @@ namespace Renderers
                                                                 sheetNames.Add(sheetName, reportOutputItem.Criteria.Name);
 
                                                                 td2.innerHTML = @"<a href=""#" + sheetName + @""">" +
-                                                                    RendererCommon.GetFieldText(headers[j], InternalReportType.Simple, reportOutputItem, key) + "</a>";
+                                                                    RendererCommon.GetFieldText(headers[j], InternalReportType.SimpleList, reportOutputItem, key) + "</a>";
                                                             }
                                                             else
                                                             {
-                                                                cell2.innerText = RendererCommon.GetFieldText(headers[j], InternalReportType.Simple, reportOutputItem, key);
+                                                                cell2.innerText = RendererCommon.GetFieldText(headers[j], InternalReportType.SimpleList, reportOutputItem, key);
                                                             }
 
                                                             j++;

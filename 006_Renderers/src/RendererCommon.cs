@@ -87,14 +87,14 @@ namespace Renderers
                     var cellScore = reportOutputItem.Score[key];
                     switch (scoreType)
                     {
-                        case ScoreType.Counts:
+                        case ScoreType.TaskCount:
                             if (reportType != GALDEVIOCommon.Objects.InternalReportType.Matrix)
                                 retVal = cellScore.Matched.ToString("f0");
                             else
                                 retVal = cellScore.Matched.ToString("f0");
                             break;
-                        case ScoreType.Percent:
-                            // Percent score type shows the Raw value, while other non-count types
+                        case ScoreType.RawValue:
+                            // RawValue score type shows the Raw value, while other non-count types
                             // show Percent with one decimal, e.g. 12.345 gives "12.3".
                             retVal = cellScore.Raw.ToString("f0");
                             break;

@@ -6,7 +6,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;
 using System.Xml.Xsl;
 using GALDEVIOInternal;
-using GALDEVIOCommon.Interop;
 
 namespace Renderers
 {

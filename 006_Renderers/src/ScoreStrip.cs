@@ -99,13 +99,13 @@ namespace Renderers
             double value;
             switch (crit.ScoreType)
             {
-                case ScoreType.None:
+                case ScoreType.TaskCount:
                     value = score.Matched;
                     break;
-                case ScoreType.Percent:
+                case ScoreType.Percentage:
                     value = score.Percent;
                     break;
-                case ScoreType.Value:
+                case ScoreType.RawValue:
                     value = score.Raw;
                     break;
                 default:
@@ -116,7 +116,7 @@ namespace Renderers
             // if prerequisites not met, show gray led
             if (!score.PrerequisitesSatisfied)
                 ledImgIndex = LED_GRAY;
-            else if (crit.Grading == GradingType.Window)
+            else if (crit.Grading == GradingType.Ideal)
             {
                 // Red unless the value falls inside the green window or a yellow band beside it.
                 ledImgIndex = LED_RED;
@@ -142,9 +142,9 @@ namespace Renderers
                 if (value < lbeg && value >= lyellowbeg) // yellow left
                     ledImgIndex = LED_YELLOW;
             }
-            else if (crit.Grading == GradingType.MatchesDone)
+            else if (crit.Grading == GradingType.BooleanGrade)
             {
-                // MatchesDone is green only when the value is exactly zero.
+                // BooleanGrade is green only when the value is exactly zero.
                 if (value != 0)
                     ledImgIndex = LED_RED;
                 else
@@ -152,21 +152,21 @@ namespace Renderers
             }
             else
             {
-                // Ascending grading means low is good: at or below LeftValue green, below
+                // LowerIsBetter grading means low is good: at or below LeftValue green, below
                 // MiddleValue yellow, otherwise red. Any other grading flips the ends.
                 if (value <= crit.LeftValue)
-                    ledImgIndex = crit.Grading == GradingType.Ascending ? LED_GREEN : LED_RED;
+                    ledImgIndex = crit.Grading == GradingType.LowerIsBetter ? LED_GREEN : LED_RED;
                 else if (value < crit.MiddleValue)
                     ledImgIndex = LED_YELLOW;
                 else
-                    ledImgIndex = crit.Grading == GradingType.Ascending ? LED_RED : LED_GREEN;
+                    ledImgIndex = crit.Grading == GradingType.LowerIsBetter ? LED_RED : LED_GREEN;
             }
 
             // With only two colours, yellow is pushed to the green or red side according to the
             // grading.
             if (crit.ScoreColorCount == 2 && ledImgIndex == LED_YELLOW)
             {
-                ledImgIndex = crit.Grading == GradingType.Ascending ? LED_GREEN : LED_RED;
+                ledImgIndex = crit.Grading == GradingType.LowerIsBetter ? LED_GREEN : LED_RED;
             }
 
             return imgLEDs.Images[ledImgIndex];
@@ -190,7 +190,7 @@ namespace Renderers
             bool hasMisFilter = true;
             bool hasMesFilter = true;
 
-            if (crit.Grading != GradingType.MatchesDone)
+            if (crit.Grading != GradingType.BooleanGrade)
             {
                 // A Matched of -1 means no first-filter result; a Total of -1 or 0 means the
                 // second filter gave nothing to measure against.
@@ -319,12 +319,12 @@ namespace Renderers
 
             // Count-only criteria keep their gauge when a count exists even if there is no usable
             // total.
-            if (!gauge.Visible && crit.ScoreType == ScoreType.None && score.Matched != -1)
+            if (!gauge.Visible && crit.ScoreType == ScoreType.TaskCount && score.Matched != -1)
                 gauge.Visible = true;
 
             if (!hasMisFilter || !hasMesFilter)
             {
-                if (crit.ScoreType == ScoreType.Percent)
+                if (crit.ScoreType == ScoreType.Percentage)
                 {
                     // Drawn where the gauge would be, to explain why it is hidden.
                     Label lbl = new Label();
@@ -337,7 +337,7 @@ namespace Renderers
                     {
                         if (!string.IsNullOrEmpty(score.ErrorText))
                             lbl.Text = score.ErrorText;
-                        else if (crit.Grading != GradingType.MatchesDone)
+                        else if (crit.Grading != GradingType.BooleanGrade)
                             lbl.Text = "No records match the second filter";
                     }
                     else
@@ -349,7 +349,7 @@ namespace Renderers
                 }
             }
 
-            if (crit.ScoreType == ScoreType.None && score.Matched == -1)
+            if (crit.ScoreType == ScoreType.TaskCount && score.Matched == -1)
             {
                 Label lbl = new Label();
                 lbl.Location = gauge.Location;

@@ -7,7 +7,6 @@ using System.Diagnostics;
 using GALDEVIOInternal;
 using GALDEVIOCommon.Outputs;
 using GALDEVIOCommon.Objects;
-using GALDEVIOCommon.Utilities;
 using System.Windows.Forms;
 using System.Linq;
 
@@ -108,10 +107,10 @@ namespace Renderers
 
             try
             {
-                Globals.Log.WriteLogLine(LogType.normal, "Rendering scorecard output");
+                GALDEVIOInternal.Globals.Log.WriteLogLine(LogType.Info, "Rendering scorecard output");
                 if (reportOutput.OutputItems.Count == 0)
                 {
-                    Globals.Log.WriteLogLine(LogType.normal, "Scorecard - Report Output Items == 0");
+                    GALDEVIOInternal.Globals.Log.WriteLogLine(LogType.Info, "Scorecard - Report Output Items == 0");
                     return true;
                 }
                 // Each key adds a scorecard and an output definition. InputName keeps the full
@@ -120,7 +119,7 @@ namespace Renderers
                 {
                     // ProjectKey could be full path or just "current project" for export
                     // Need to set up output with name of project to make lookups later easier
-                    Globals.Log.WriteLogLine(LogType.normal, "Adding scorecard for Project " + projectKey);
+                    GALDEVIOInternal.Globals.Log.WriteLogLine(LogType.Info, "Adding scorecard for Project " + projectKey);
                     scorecardOutput.AddScorecard(reportOutput, projectKey);
                     // DisplayName drops the folder and extension, so "C:\Plans\Build.mpp" shows as
                     // "Build".

@@ -1,6 +1,3 @@
-using Components;
-using TaskRelationship;
-
 namespace Renderers
 {
     /// <summary>

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 
 using GALDEVIOCommon;
 using GALDEVIOCommon.Objects;
-using GALDEVIOCommon.Collections;
 using Microsoft.Office.Interop.Excel;
 using GALDEVIOInternal;
 using pculib;
@@ -65,17 +64,17 @@ namespace Renderers
 
 		public string Author
 		{
-			get { return GALDEVIOCommon.Globals.Author; }
+			get { return Globals.Author; }
 		}
 
 		public string Company
 		{
-			get { return GALDEVIOCommon.Globals.Author; }
+			get { return Globals.Author; }
 		}
 
 		public string Version
 		{
-			get { return GALDEVIOCommon.Globals.Version; }
+			get { return Globals.Version; }
 		}
 
 		public bool RequiresOutput
@@ -219,8 +218,8 @@ namespace Renderers
 
 			// All three mappings must be chosen before classifying; an undefined one would leave
 			// its field name and value unusable.
-			if (PPkgMappingRelationship == MappingRelationship.NotDefined || LOEMappingRelationship == MappingRelationship.NotDefined || 
-				DiscreteMappingRelationship == MappingRelationship.NotDefined)
+			if (PPkgMappingRelationship == MappingRelationship.NotMapped || LOEMappingRelationship == MappingRelationship.NotMapped || 
+				DiscreteMappingRelationship == MappingRelationship.NotMapped)
 			{
 				lastError = "One or more of task mappings are not defined.  Please click the links above to resolve";
 				return false;
@@ -228,7 +227,7 @@ namespace Renderers
 
 			// MS Project is launched only when some mapping uses saved filters, since only that
 			// path reads filters through app; BuildTaskMappingValues relies on app being set here.
-			if (DiscreteMappingRelationship == MappingRelationship.TaskSets || LOEMappingRelationship == MappingRelationship.TaskSets || PPkgMappingRelationship == MappingRelationship.TaskSets)
+			if (DiscreteMappingRelationship == MappingRelationship.TaskInFilter || LOEMappingRelationship == MappingRelationship.TaskInFilter || PPkgMappingRelationship == MappingRelationship.TaskInFilter)
 			{
 				PCUtil util = new PCUtil();
 				app = util.LaunchProject();
@@ -499,9 +498,9 @@ namespace Renderers
 
 			foreach (IBelrovelTask task in reportOutput.Tasks)
 			{
-				if (LOEMappingRelationship != MappingRelationship.TaskSets)
+				if (LOEMappingRelationship != MappingRelationship.TaskInFilter)
 				{
-					bool flagField = LOEMappingRelationship == MappingRelationship.Flag;
+					bool flagField = LOEMappingRelationship == MappingRelationship.FlagFieldTrue;
 					if (ValueMatches(task, LOEFieldName, flagField, LOETextFieldValue))
 					{
 						loeTasks.Add(task.UniqueID);
@@ -529,9 +528,9 @@ namespace Renderers
 					}
 				}
 
-				if (PPkgMappingRelationship != MappingRelationship.TaskSets)
+				if (PPkgMappingRelationship != MappingRelationship.TaskInFilter)
 				{
-					bool flagField = PPkgMappingRelationship == MappingRelationship.Flag;
+					bool flagField = PPkgMappingRelationship == MappingRelationship.FlagFieldTrue;
 					if (ValueMatches(task, PPkgFieldName, flagField, PPkgFieldValue))
 					{
 						ppkgTasks.Add(task.UniqueID);
@@ -555,9 +554,9 @@ namespace Renderers
 					}
 				}
 
-				if (DiscreteMappingRelationship != MappingRelationship.TaskSets)
+				if (DiscreteMappingRelationship != MappingRelationship.TaskInFilter)
 				{
-					bool flagField = DiscreteMappingRelationship == MappingRelationship.Flag;
+					bool flagField = DiscreteMappingRelationship == MappingRelationship.FlagFieldTrue;
 					if (ValueMatches(task, DiscreteFieldName, flagField, DiscreteFieldValue))
 					{
 						discreteTasks.Add(task.UniqueID);

@@ -91,23 +91,23 @@ namespace Renderers
             // the text-field option.
             textValue = "";
             fieldName = "";
-            relationship = MappingRelationship.none;
+            relationship = MappingRelationship.NotMapped;
             if (radioButtonCustomFilter.IsChecked == true)
             {
                 // This uses the combo box's Text, so an empty selection gives an empty field name
                 // rather than null.
                 fieldName = comboBoxFilterList.Text;
-                relationship = MappingRelationship.taskInFilter;
+                relationship = MappingRelationship.TaskInFilter;
             }
             if (radioButtonCustomFlag.IsChecked == true)
             {
                 fieldName = comboBoxFlagFields.Text;
-                relationship = MappingRelationship.flagFieldTrue;
+                relationship = MappingRelationship.FlagFieldTrue;
             }
             if (radioButtonCustomText.IsChecked == true)
             {
                 fieldName = comboBoxTextFields.Text;
-                relationship = MappingRelationship.textFieldTrue;
+                relationship = MappingRelationship.TextFieldTrue;
                 textValue = textBoxCustomTextValue.Text;
             }
 
@@ -124,16 +124,16 @@ namespace Renderers
         {
             switch (relationship)
             {
-                case MappingRelationship.taskInFilter:
+                case MappingRelationship.TaskInFilter:
                     this.radioButtonCustomFilter.IsChecked = true;
                     break;
-                case MappingRelationship.flagFieldTrue:
+                case MappingRelationship.FlagFieldTrue:
                     this.radioButtonCustomFlag.IsChecked = true;
                     break;
-                case MappingRelationship.none:
+                case MappingRelationship.NotMapped:
                     this.radioButtonNotIdentified.IsChecked = true;
                     break;
-                case MappingRelationship.textFieldTrue:
+                case MappingRelationship.TextFieldTrue:
                     this.radioButtonCustomText.IsChecked = true;
                     break;
             }
@@ -264,13 +264,13 @@ namespace Renderers
         {
             switch (relationship)
             {
-                case MappingRelationship.taskInFilter:
+                case MappingRelationship.TaskInFilter:
                     this.comboBoxFilterList.SelectedItem = filterName;
                     break;
-                case MappingRelationship.flagFieldTrue:
+                case MappingRelationship.FlagFieldTrue:
                     this.comboBoxFlagFields.SelectedItem = filterName;
                     break;
-                case MappingRelationship.textFieldTrue:
+                case MappingRelationship.TextFieldTrue:
                     this.comboBoxTextFields.SelectedItem = filterName;
                     break;
             }

@@ -33,6 +33,7 @@ namespace Microsoft.Office.Interop.Word
         public Application() { Documents = new Documents(this); }
         public Documents Documents { get; }
         public Window ActiveWindow => active?.ActiveWindow ?? throw Com.Error("No document is open.");
+        public Document ActiveDocument => active ?? throw Com.Error("No document is open.");
         public bool Visible { get; set; }
         public WdWindowState WindowState { get; set; } = WdWindowState.wdWindowStateNormal;
 

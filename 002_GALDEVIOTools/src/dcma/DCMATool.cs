@@ -289,14 +289,14 @@ namespace GALDEVIO.Tools.dcma
 
             // The filter is applied once up front and yields a list of unique IDs. IsLOETask then
             // only needs a list lookup for each task.
-            if (this.settings.LOEMappingRelationship == MappingRelationship.UsingFilter)
+            if (this.settings.LOEMappingRelationship == MappingRelationship.TaskInFilter)
             {
                 // when using custom filter, indentify the subset of tasks included prior to
                 // analysis to save time, instead of doing this evaluation for each task.
 
                 BuildFilteredLOETaskList();
 
-            } // LOEMappingRelationship.UsingFilter
+            } // LOEMappingRelationship.TaskInFilter
 
             amountCompleted = 10;
             UpdateProgress(amountCompleted);
@@ -775,7 +775,7 @@ namespace GALDEVIO.Tools.dcma
                 return false;
             }
             bool isLOE = false;
-            if (settings.LOEMappingRelationship == MappingRelationship.UsingFilter)
+            if (settings.LOEMappingRelationship == MappingRelationship.TaskInFilter)
             {
                 if (filteredLOETasks != null && filteredLOETasks.Contains(task.UniqueID))
                 {
@@ -784,9 +784,9 @@ namespace GALDEVIO.Tools.dcma
             }
             else
             {
-                // e.g. settings.LOEMappingRelationship == MappingRelationship.UsingText
-                //  or  settings.LOEMappingRelationship == MappingRelationship.UsingFlagField
-                if (ValueMatches(task, settings.LOEFieldName, settings.LOEMappingRelationship == MappingRelationship.UsingFlagField, settings.LOEFieldValue))
+                // e.g. settings.LOEMappingRelationship == MappingRelationship.TextFieldTrue
+                //  or  settings.LOEMappingRelationship == MappingRelationship.FlagFieldTrue
+                if (ValueMatches(task, settings.LOEFieldName, settings.LOEMappingRelationship == MappingRelationship.FlagFieldTrue, settings.LOEFieldValue))
                 {
                     isLOE = true;
                 }

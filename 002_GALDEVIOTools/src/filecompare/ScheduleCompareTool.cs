@@ -101,7 +101,7 @@ namespace GALDEVIO.Tools.filecompare
             this.p2UniqueFieldType = p2UniqueFieldType;
             this.file2AccessDate = file2AccessDate;
             
-            log = new SPLog(Globals.AppDataFolder, "schedulecompare.log", LogType.Session, true);
+            log = new SPLog(Globals.AppDataFolder, "schedulecompare.log", LogType.Info, true);
             this.backgroundWorker = worker;
         }
 

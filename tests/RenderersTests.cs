@@ -15,18 +15,6 @@ namespace GALDEVIO.Tests
     /// </summary>
     public class RenderersTests
     {
-        [Fact]
-        public void AnalyzeReachesTheExcelRendererOfTheExample()
-        {
-            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-            var output = new StringWriter();
-
-            Program.Run(new[] { "analyze", "examples/analysis.xml", "examples/criteria.spac" }, output);
-
-            Assert.Contains("Report: Simple List", output.ToString());
-            Assert.Contains("Renderer Excel ({50B01824-30A3-453c-8E3B-B6A9690840F9}) cannot be loaded here", output.ToString());
-        }
-
         [Theory]
         [InlineData("Name", InternalReportType.SimpleList, ScoreType.Percentage, "Slack Tasks")]
         [InlineData("name", InternalReportType.Matrix, ScoreType.Percentage, "")]

@@ -26,7 +26,7 @@ namespace GALDEVIO.Tests
         {
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
 
-            Run(out string text, "analyze", "examples/analysis.xml", "examples/criteria.spac");
+            Assert.Equal(0, Run(out string text, "analyze", "examples/analysis.xml", "examples/criteria.spac"));
 
             Assert.Contains("8 tasks extracted from examples/Bridge.mpp", text);
             Assert.Contains("Actual Finish Before Actual Start | examples/Bridge.mpp: matched 1, total 6, score 1.0", text);
@@ -34,6 +34,10 @@ namespace GALDEVIO.Tests
             Assert.Contains("Slack Tasks | examples/Bridge.mpp: matched 1, total 5, score 20.0", text);
             Assert.Contains("Critical Tasks | examples/Bridge.mpp: matched 6, total 6, score 100.0", text);
             Assert.Equal(9, text.Split('\n').Count(l => l.Contains(" | examples/Bridge.mpp: matched")));
+            // The reports: Hard Constraints with its built-in renderer, Simple List to the Excel
+            // renderer, a WPF plug-in that Mono cannot load.
+            Assert.Contains("Report: Hard Constraints Report\nOutput: Bridge -> internal", text.Replace("\r", ""));
+            Assert.Contains("Report: Simple List\nRenderer Excel ({50B01824-30A3-453c-8E3B-B6A9690840F9}) cannot be loaded here", text.Replace("\r", ""));
         }
 
         [Fact]

@@ -26,7 +26,6 @@ namespace Microsoft.Office.Interop.Excel
         bool Visible { get; set; }
         XlWindowState WindowState { get; set; }
         int Hwnd { get; }
-        void Quit();
     }
 
     /// <summary>Each instance is a separate Excel session with its own workbooks and clipboard.</summary>
@@ -40,13 +39,6 @@ namespace Microsoft.Office.Interop.Excel
         public bool Visible { get; set; }
         public XlWindowState WindowState { get; set; } = XlWindowState.xlNormal;
         public int Hwnd => 0;
-
-        /// <summary>Closes every workbook without saving.</summary>
-        public void Quit()
-        {
-            foreach (var book in Workbooks.books.ToList()) book.Close(false, null, null);
-            Visible = false;
-        }
     }
 
     public class ApplicationClass : Application { }

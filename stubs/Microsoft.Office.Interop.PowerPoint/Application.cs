@@ -8,13 +8,11 @@ namespace Microsoft.Office.Interop.PowerPoint
 {
     public enum PpSaveAsFileType { ppSaveAsPresentation = 1 }
     public enum PpSlideLayout { ppLayoutBlank = 12 }
-    public enum PpWindowState { ppWindowNormal = 1, ppWindowMinimized = 2, ppWindowMaximized = 3 }
 
     public interface _Application
     {
         Presentations Presentations { get; }
         MsoTriState Visible { get; set; }
-        PpWindowState WindowState { get; set; }
         string Version { get; }
         void Quit();
     }
@@ -24,7 +22,6 @@ namespace Microsoft.Office.Interop.PowerPoint
         public Application() { Presentations = new Presentations(this); }
         public Presentations Presentations { get; }
         public MsoTriState Visible { get; set; } = MsoTriState.msoFalse;
-        public PpWindowState WindowState { get; set; } = PpWindowState.ppWindowNormal;
         public string Version => "16.0";
         public void Quit() { Presentations.open.Clear(); }
     }
@@ -40,13 +37,6 @@ namespace Microsoft.Office.Interop.PowerPoint
         {
             var p = new Presentation(app);
             PlainForm.Read(p, FileName);
-            open.Add(p);
-            return p;
-        }
-
-        public Presentation Add(MsoTriState WithWindow = MsoTriState.msoTrue)
-        {
-            var p = new Presentation(app);
             open.Add(p);
             return p;
         }
@@ -75,7 +65,6 @@ namespace Microsoft.Office.Interop.PowerPoint
         internal readonly List<Slide> list = new List<Slide>();
         internal Slides(Presentation presentation) { this.presentation = presentation; }
         public int Count => list.Count;
-        public Slide this[object Index] => list[(int)Index - 1];
 
         public Slide Add(int Index, PpSlideLayout Layout)
         {

@@ -15,17 +15,6 @@ namespace Microsoft.Office.Interop.PowerPoint
         internal Shapes(Slide slide) { this.slide = slide; }
         public int Count => list.Count;
 
-        // 1-based position or shape name
-        public Shape this[object Index]
-        {
-            get
-            {
-                if (Index is string name)
-                    return list.Find(s => s.Name == name) ?? throw new ArgumentException("No shape named " + name);
-                return list[Convert.ToInt32(Index) - 1];
-            }
-        }
-
         public Shape AddTable(int NumRows, int NumColumns, float Left = -1, float Top = -1, float Width = -1, float Height = -1)
         {
             if (Width < 0) Width = DefaultWidth;

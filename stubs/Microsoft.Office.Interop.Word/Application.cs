@@ -23,7 +23,6 @@ namespace Microsoft.Office.Interop.Word
         Window ActiveWindow { get; }
         bool Visible { get; set; }
         WdWindowState WindowState { get; set; }
-        void Quit();
     }
 
     /// <summary>Each instance is a separate Word session with its own documents.</summary>
@@ -36,13 +35,6 @@ namespace Microsoft.Office.Interop.Word
         public Document ActiveDocument => active ?? throw Com.Error("No document is open.");
         public bool Visible { get; set; }
         public WdWindowState WindowState { get; set; } = WdWindowState.wdWindowStateNormal;
-
-        /// <summary>Closes every document without saving.</summary>
-        public void Quit()
-        {
-            foreach (var doc in Documents.docs.ToList()) doc.Close(false);
-            Visible = false;
-        }
     }
 
     public class Documents
@@ -59,13 +51,6 @@ namespace Microsoft.Office.Interop.Word
             string path = Path.GetFullPath(fileName.ToString());
             if (!File.Exists(path)) throw Com.Error("The file '" + fileName + "' could not be found.");
             return Start(PlainForm.Read(new Document(app, path), path));
-        }
-
-        /// <summary>A new document, empty or with the content of the plain-form file Template names.</summary>
-        public Document Add(object Template = null)
-        {
-            var doc = new Document(app, null);
-            return Start(Com.Given(Template) ? PlainForm.Read(doc, Path.GetFullPath(Template.ToString())) : doc);
         }
 
         Document Start(Document doc)
@@ -142,16 +127,6 @@ namespace Microsoft.Office.Interop.Word
         {
             path = Path.GetFullPath(FileName.ToString());
             PlainForm.Write(this, path);
-        }
-
-        /// <summary>SaveChanges true saves to the file the document came from; false or missing discards.</summary>
-        public void Close(object SaveChanges = null)
-        {
-            if (!app.Documents.docs.Contains(this)) throw Com.Error("The document is already closed.");
-            if (Com.Given(SaveChanges) && Convert.ToBoolean(SaveChanges))
-                PlainForm.Write(this, path ?? throw Com.Error("A new document needs SaveAs before it can be saved."));
-            app.Documents.docs.Remove(this);
-            if (app.active == this) app.active = app.Documents.docs.LastOrDefault();
         }
 
         internal void Reset()

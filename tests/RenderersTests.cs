@@ -72,6 +72,22 @@ namespace GALDEVIO.Tests
         static Color Named(string name) =>
             name == "green" ? Green : name == "yellow" ? Yellow : name == "red" ? Red : name == "gray" ? Gray : Color.White;
 
+        /// <summary>A strip whose LED images (blank placeholders) are replaced by flat colours, so the chosen one shows.</summary>
+        static ScoreStrip Strip(Criteria criteria, Score score)
+        {
+            var strip = new ScoreStrip(criteria, score, true);
+            var leds = (System.Windows.Forms.ImageList)typeof(ScoreStrip).GetField("imgLEDs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(strip);
+            leds.Images.Clear();
+            foreach (Color colour in new[] { Green, Yellow, Red, Gray })
+            {
+                var led = new Bitmap(16, 16);
+                using (Graphics g = Graphics.FromImage(led))
+                    g.Clear(colour);
+                leds.Images.Add(led);
+            }
+            return strip;
+        }
+
         /// <summary>Ideal criteria are centred on 10 with a half-width of 2 and yellow bands of 3; the others have thresholds 25 and 75.</summary>
         static Criteria Crit(GradingType grading, ScoreType scoreType, int colours) => grading == GradingType.Ideal
             ? new Criteria { Name = "C", Grading = grading, ScoreType = scoreType, ScoreColorCount = colours, LeftValue = 10, MiddleValue = 2, EndValue = 3 }
@@ -97,7 +113,7 @@ namespace GALDEVIO.Tests
         public void StripLightFollowsTheGrading(GradingType grading, ScoreType scoreType, int colours, float matched, double percent, float raw, bool met, string led)
         {
             var score = new Score { Matched = matched, Total = 100, Percent = percent, Raw = raw, PrerequisitesSatisfied = met };
-            using (var strip = new ScoreStrip(Crit(grading, scoreType, colours), score, true))
+            using (var strip = Strip(Crit(grading, scoreType, colours), score))
             using (var image = (Bitmap)strip.GetLEDImage())
                 Assert.Equal(Named(led).ToArgb(), image.GetPixel(8, 8).ToArgb());
         }
@@ -126,7 +142,7 @@ namespace GALDEVIO.Tests
         public void StripRendersItsLightAndGaugeAsABitmap()
         {
             var score = new Score { Matched = 4, Total = 5, Percent = 80 };
-            using (var strip = new ScoreStrip(Crit(GradingType.LowerIsBetter, ScoreType.Percentage, 3), score, true))
+            using (var strip = Strip(Crit(GradingType.LowerIsBetter, ScoreType.Percentage, 3), score))
             using (Bitmap bmp = strip.RenderAsBitmap(700, 0, 0))
             {
                 Assert.Equal(new Size(700, strip.Height), bmp.Size);

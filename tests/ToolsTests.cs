@@ -64,10 +64,14 @@ namespace GALDEVIO.Tests
             // one task has no baseline finish
             Assert.Single(tool.Messages);
 
-            // CPLI: the temporary task lasts one day from the status date; the smallest critical
-            // float is -240 minutes. The task is gone afterwards.
-            Assert.Equal(new[] { 480, -240 }, new[] { tool.CpliLength, tool.CpliFloat });
-            Assert.Equal(0.5f, tool.CpliScore, 3);
+            // CPLI: the temporary task starts at the status date (Wed 2026-04-01 17:00); the latest
+            // critical early finish is Finish (2026-04-24 08:00), 16 working days later, so the task
+            // lasts 16 days = 7680 minutes. Its total slack at one day long is the 59 working days up to
+            // the project's finish (Docs, 60 days from 2026-04-02), so it starts at 60 days and is
+            // shortened a day at a time. The smallest critical float is -240 minutes:
+            // CPLI = (7680 - 240) / 7680 = 0.96875. The task is gone afterwards.
+            Assert.Equal(new[] { 7680, -240 }, new[] { tool.CpliLength, tool.CpliFloat });
+            Assert.Equal(0.96875f, tool.CpliScore, 4);
             Assert.Equal(11, tool.LatestFinishTask.UniqueID);
             Project project = new pculib.PCUtil().LaunchProject().ActiveProject;
             Assert.Equal(11, project.Tasks.Count);

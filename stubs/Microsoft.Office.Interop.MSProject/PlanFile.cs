@@ -178,5 +178,16 @@ namespace Microsoft.Office.Interop.MSProject
                 do d = d.AddDays(1); while (d.DayOfWeek == DayOfWeek.Saturday || d.DayOfWeek == DayOfWeek.Sunday);
             return d.AddMinutes(Math.Max(minutes, 0) % perDay);
         }
+
+        /// <summary>The whole working days (of HoursPerDay hours, counted as AddWorkdays counts them) from one time to
+        /// another, in minutes; negative when it lies before. A rest shorter than a day (such as a night) is not counted.</summary>
+        internal static int WorkMinutes(DateTime from, DateTime to, double hoursPerDay)
+        {
+            if (to < from) return -WorkMinutes(to, from, hoursPerDay);
+            int day = (int)Math.Round(Math.Max(hoursPerDay, 0.01) * 60), minutes = 0;
+            for (DateTime next; (next = AddWorkdays(from, day, hoursPerDay)) <= to; from = next)
+                minutes += day;
+            return minutes;
+        }
     }
 }

@@ -55,13 +55,16 @@ namespace Microsoft.Office.Interop.MSProject
             }
         }
 
-        /// <summary>A task added or changed at run time starts on its constraint date and lasts Duration working minutes.</summary>
+        /// <summary>A task added or changed at run time starts on its constraint date and lasts Duration working minutes;
+        /// as an unlinked task it may finish as late as the project's finish, and its total slack is the working time up to that.</summary>
         internal void Reschedule()
         {
             object start = F.TryGetValue("ConstraintDate", out object cd) && cd is DateTime ? cd : Start;
             object finish = start is DateTime s ? PlanFile.AddWorkdays(s, Duration, Owner.HoursPerDay) : start;
             F["Start"] = F["EarlyStart"] = F["LateStart"] = start;
-            F["Finish"] = F["EarlyFinish"] = F["LateFinish"] = finish;
+            F["Finish"] = F["EarlyFinish"] = finish;
+            F["LateFinish"] = finish is DateTime ? Owner.Finish : finish;
+            F["TotalSlack"] = finish is DateTime f ? PlanFile.WorkMinutes(f, (DateTime)Owner.Finish, Owner.HoursPerDay) : 0;
         }
 
         public void Delete() => Owner.Remove(this);

@@ -27,18 +27,20 @@ namespace GALDEVIO.Tests
             public bool Result;
         }
 
-        public static Extraction Extract(ProjectFileSet fileSet)
+        public static Extraction Extract(params ProjectFileSet[] fileSets)
         {
             var extraction = new Extraction();
             var set = new ProjectSetItem { Name = "set" };
-            set.ProjectFiles.Add(fileSet);
+            set.ProjectFiles.AddRange(fileSets);
             extraction.Result = extraction.Abstracter.ExtractTasks(extraction.Tasks, extraction.TasksByFile, extraction.Info, new List<ProjectSetItem> { set });
             return extraction;
         }
 
-        public static Score ScoreOne(Criteria criteria)
+        public static Score ScoreOne(Criteria criteria) => ScoreAll(criteria, Plan).Scores[Plan][criteria.FilterId];
+
+        public static ScoringEngine ScoreAll(Criteria criteria, params string[] plans)
         {
-            Extraction extraction = Extract(new ProjectFileSet { FileName = Plan });
+            Extraction extraction = Extract(plans.Select(p => new ProjectFileSet { FileName = p }).ToArray());
             var report = new ReportItem();
             report.ReportItems.Add(new ReportItemInformation(criteria.FilterId));
             var reportSet = new ReportSetItem();
@@ -52,7 +54,7 @@ namespace GALDEVIO.Tests
                 CriteriaList = new List<Criteria> { criteria },
                 ProjectInfo = extraction.Info
             }), engine.LastError);
-            return engine.Scores[Plan][criteria.FilterId];
+            return engine;
         }
 
         [Fact]
@@ -135,6 +137,22 @@ namespace GALDEVIO.Tests
             Assert.Equal(4, incomplete.Matched);
             Assert.Equal(5, incomplete.Total);
             Assert.Equal(80, incomplete.Percent);
+        }
+
+        [Fact]
+        public void FilterCriterionScoresEachPlanOnItsOwn()
+        {
+            string kit = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "Kit.mpp");
+            var criteria = new Criteria { Name = "Critical", ScoringSource = ScoringSource.ProjectFile, FilterName = "Critical Tasks" };
+
+            ScoringEngine engine = ScoreAll(criteria, Plan, kit);
+
+            Score plan = engine.Scores[Plan][criteria.FilterId], kitScore = engine.Scores[kit][criteria.FilterId];
+            Assert.Equal(new[] { 4f, 7f, 1f, 3f }, new[] { plan.Matched, plan.Total, kitScore.Matched, kitScore.Total });
+            Assert.Equal(new[] { 2, 3, 4, 7 }.Select(i => Plan + "|" + i), plan.MatchedIds);
+            Assert.Equal(new[] { "Spec", "Build", "Test", "Done" }, plan.MatchedTasks.Select(t => t.TaskName));
+            Assert.Equal(new[] { kit + "|2" }, kitScore.MatchedIds);
+            Assert.Equal(criteria.FilterId, kitScore.CriteriaId);
         }
 
         [Fact]

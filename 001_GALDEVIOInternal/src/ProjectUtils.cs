@@ -1000,8 +1000,7 @@ namespace GALDEVIOInternal
 
         /// <summary>
         /// Builds a single-file project set that stands for the currently active plan, using the
-        /// plan's Name as the file name. Returns null when the application is not running or has no
-        /// active project.
+        /// plan's Name as the file name. Returns null when the application has no active project.
         /// </summary>
         public static ProjectSetItem CreateProjectSetItemFromActiveProject()
         {
@@ -1009,10 +1008,8 @@ namespace GALDEVIOInternal
             ProjectSetItem projectSetItem = null;
             try
             {
-                // GetActiveObject only attaches to an instance that is already running; when none
-                // is running it throws, and the result stays null rather than starting the
-                // application.
-                app = (_MSProject)Marshal.GetActiveObject("MSProject.Application");
+                // The running Project that the rest of the program works with (started when none runs).
+                app = new pculib.PCUtil().LaunchProject();
             }
             catch (Exception)
             {
@@ -1044,8 +1041,7 @@ namespace GALDEVIOInternal
         }
 
         /// <summary>
-        /// Collects the UniqueID of each task in the current selection. Returns an empty list when
-        /// the application is not running.
+        /// Collects the UniqueID of each task in the current selection of the running Project.
         /// </summary>
         public static List<int> GetCurrentlyFilteredIDs()
         {
@@ -1053,7 +1049,7 @@ namespace GALDEVIOInternal
             List<int> checkedOutFileNames = new List<int>();
             try
             {
-                app = (_MSProject)Marshal.GetActiveObject("MSProject.Application");
+                app = new pculib.PCUtil().LaunchProject();
             }
             catch (Exception)
             {
@@ -1081,7 +1077,7 @@ namespace GALDEVIOInternal
             bool isOpen = false;
             try
             {
-                app = (_MSProject)Marshal.GetActiveObject("MSProject.Application");
+                app = new pculib.PCUtil().LaunchProject();
             }
             catch (Exception)
             {

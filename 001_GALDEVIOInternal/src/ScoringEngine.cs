@@ -203,6 +203,8 @@ namespace GALDEVIOInternal
                         ScoresByProject.Add(project, scoreList);
                     }
 
+                    // The filter-based path counts on the active plan, so this plan is made active first.
+                    projectTaskProvider.SetActiveProject(project);
                     var tempscore = ScoreCriteria(criteria, projectTasks, projInfo);
 
                     scoreList.Add(tempscore);
@@ -273,6 +275,7 @@ namespace GALDEVIOInternal
                     score.Total = projectTaskProvider.CountByFilter(criteria.AllFilterName, stringTaskIDs);
                 }
 
+                score.CriteriaId = criteria.FilterId;
                 score.computePercent();
             }
             else
@@ -323,8 +326,7 @@ namespace GALDEVIOInternal
                         score.Matched = (float)(criteriaPlugin.GetMatched());
                         score.Total = (criteriaPlugin.GetTotal());
 
-                        // Percent and Raw both take the plug-in's score value. CriteriaId is set
-                        // only on this path.
+                        // Percent and Raw both take the plug-in's score value.
                         score.Percent = (double)(criteriaPlugin.GetScore());
 
                         score.Raw = criteriaPlugin.GetScore();

@@ -432,8 +432,8 @@ namespace GALDEVIO.Tools
 
             //Since we are using a separate thread there is no guarentee that the
             //MsProject application used in the main thread is the active application
-            //in this thread; so, we will get a handle to it.
-            app = Marshal.GetActiveObject("MSProject.Application") as MSProject.Application;
+            //in this thread; so, we will get a handle to the running one.
+            app = new pculib.PCUtil().LaunchProject();
             
             cp = new CriticalPath(app.ActiveProject, lpSettings.ApplicationFolder, backgroundWorkerCriticalPathCalculation);
 

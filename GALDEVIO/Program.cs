@@ -68,12 +68,17 @@ namespace GALDEVIO
         public static int Analyze(string analysisFile, string criteriaFile, TextWriter output)
         {
             AnalysisSetItems analysis;
+            if (!File.Exists(analysisFile))
+            {
+                output.WriteLine("Cannot read the analysis file " + analysisFile);
+                return 1;
+            }
             using (StreamReader reader = new StreamReader(analysisFile))
             {
                 analysis = (AnalysisSetItems)new XmlSerializer(typeof(AnalysisSetItems)).Deserialize(reader);
             }
             List<Criteria> criteriaList = new List<Criteria>();
-            if (!new CriteriaFileManager().Open(ref criteriaList, criteriaFile))
+            if (!File.Exists(criteriaFile) || !new CriteriaFileManager().Open(ref criteriaList, criteriaFile))
             {
                 output.WriteLine("Cannot open the criteria file " + criteriaFile);
                 return 1;
@@ -167,7 +172,8 @@ namespace GALDEVIO
                 {
                     if (engine.Scores.ContainsKey(project) && engine.Scores[project].ContainsKey(item.CriteriaId))
                         outputItem.Score[project] = engine.Scores[project][item.CriteriaId];
-                    outputItem.FullScoresByProject[project] = engine.ScoresByProject[project];
+                    if (engine.ScoresByProject.ContainsKey(project))
+                        outputItem.FullScoresByProject[project] = engine.ScoresByProject[project];
                 }
                 reportOutput.OutputItems.Add(outputItem);
             }
@@ -194,9 +200,7 @@ namespace GALDEVIO
                     output.WriteLine("Renderer " + target.TargetName + " (" + target.RendererId + ") cannot be loaded here");
                     continue;
                 }
-                Dictionary<string, string> settings = target.RendererSettings != null && target.RendererSettings.Count > 0
-                    ? new Dictionary<string, string>(target.RendererSettings) : renderer.GetDefaultSettings(report.ReportId);
-                if (renderer.Initialize(settings) && renderer.RenderOutput(reportOutput, new FinalReportOutputInformation()))
+                if (renderer.Initialize(SettingsFor(target, renderer, report.ReportId)) && renderer.RenderOutput(reportOutput, new FinalReportOutputInformation()))
                 {
                     PrintOutputs(renderer.FinalOutputs, output);
                 }
@@ -207,6 +211,17 @@ namespace GALDEVIO
                 }
             }
             return rendered;
+        }
+
+        /// <summary>
+        /// A target's saved renderer settings, or else the renderer's defaults for the report where it
+        /// has them, or else an empty set; never null.
+        /// </summary>
+        private static Dictionary<string, string> SettingsFor(TargetOutputItem target, IOutputRenderer renderer, string reportId)
+        {
+            if (target.RendererSettings != null && target.RendererSettings.Count > 0)
+                return new Dictionary<string, string>(target.RendererSettings);
+            return (renderer.HasDefaultSettings ? renderer.GetDefaultSettings(reportId) : null) ?? new Dictionary<string, string>();
         }
 
         private static void PrintOutputs(List<OutputDefinition> outputs, TextWriter output)

@@ -40,6 +40,17 @@ namespace GALDEVIO.Tests
             Assert.Contains("Report: Simple List\nRenderer Excel ({50B01824-30A3-453c-8E3B-B6A9690840F9}) cannot be loaded here", text.Replace("\r", ""));
         }
 
+        [Theory]
+        [InlineData("missing.xml", "examples/criteria.spac", "Cannot read the analysis file missing.xml")]
+        [InlineData("examples/analysis.xml", "missing.spac", "Cannot open the criteria file missing.spac")]
+        public void AnalyzeNamesTheFileItCannotRead(string analysisFile, string criteriaFile, string message)
+        {
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+
+            Assert.Equal(1, Run(out string text, "analyze", analysisFile, criteriaFile));
+            Assert.Equal(message, text.Trim());
+        }
+
         [Fact]
         public void CriteriaListsTheEightPlugins()
         {

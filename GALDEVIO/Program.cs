@@ -1,6 +1,8 @@
 /*
- * The start: runs an analysis over analysis sets and a criteria file, lists the criteria
- * plug-ins, and shows the licence-key form.
+ * The start: runs an analysis over analysis sets and a criteria file and shows its output displays,
+ * sets a target output's renderer settings, lists the criteria plug-ins, shows the licence-key form
+ * and opens the schedule tools. Its WPF windows (the main window first, owning the others) are
+ * created in methods of their own, so that the rest runs where WPF cannot be loaded.
  */
 using System;
 using System.Collections.Generic;
@@ -19,9 +21,10 @@ namespace GALDEVIO
     {
         public const string Usage =
             "Usage: GALDEVIO analyze <analysis-sets.xml> <criteria.spac>\n" +
+            "       GALDEVIO output <analysis-sets.xml> <target-name>\n" +
             "       GALDEVIO criteria\n" +
             "       GALDEVIO license\n" +
-            "       GALDEVIO dcma | longestpath | circular | compare";
+            "       GALDEVIO dcma | longestpath | circular | compare [plan]";
 
         [STAThread]
         public static int Main(string[] args)
@@ -37,6 +40,10 @@ namespace GALDEVIO
                     if (args.Length == 3)
                         return Analyze(args[1], args[2], output);
                     break;
+                case "output":
+                    if (args.Length == 3)
+                        return Output(args[1], args[2], output);
+                    break;
                 case "criteria":
                     return ListCriteria(output);
                 case "license":
@@ -45,17 +52,9 @@ namespace GALDEVIO
                 case "longestpath":
                 case "circular":
                 case "compare":
-                    try
-                    {
-                        ShowTool(args[0]);
-                        return 0;
-                    }
-                    catch (Exception)
-                    {
-                        // Mono has no WPF: the tool window's types cannot be loaded.
-                        output.WriteLine("WPF is not available here");
-                        return 1;
-                    }
+                    if (args.Length <= 2)
+                        return Tool(args[0], args.Length == 2 ? args[1] : null, output);
+                    break;
             }
             output.WriteLine(Usage);
             return 2;
@@ -67,16 +66,9 @@ namespace GALDEVIO
         /// </summary>
         public static int Analyze(string analysisFile, string criteriaFile, TextWriter output)
         {
-            AnalysisSetItems analysis;
-            if (!File.Exists(analysisFile))
-            {
-                output.WriteLine("Cannot read the analysis file " + analysisFile);
+            AnalysisSetItems analysis = ReadAnalysis(analysisFile, output);
+            if (analysis == null)
                 return 1;
-            }
-            using (StreamReader reader = new StreamReader(analysisFile))
-            {
-                analysis = (AnalysisSetItems)new XmlSerializer(typeof(AnalysisSetItems)).Deserialize(reader);
-            }
             List<Criteria> criteriaList = new List<Criteria>();
             if (!File.Exists(criteriaFile) || !new CriteriaFileManager().Open(ref criteriaList, criteriaFile))
             {
@@ -85,6 +77,7 @@ namespace GALDEVIO
             }
 
             int result = 0;
+            List<KeyValuePair<IOutputRenderer, OutputDefinition>> displays = new List<KeyValuePair<IOutputRenderer, OutputDefinition>>();
             foreach (AnalysisSetItem analysisSet in analysis.AnalysisSets)
             {
                 output.WriteLine("Analysis set: " + analysisSet.AnalysisSetName);
@@ -128,15 +121,34 @@ namespace GALDEVIO
 
                 foreach (ReportItem report in analysisSet.ReportItems.SelectMany(r => r.ReportItems))
                 {
-                    if (!RunReport(report, criteriaList, tasks, tasksByFile, engine, output))
+                    if (!RunReport(report, criteriaList, tasks, tasksByFile, engine, displays, output))
                         result = 1;
                 }
             }
+            if (displays.Count > 0)
+                ShowOutputDisplays(displays);
             return result;
         }
 
+        /// <summary>
+        /// The analysis sets saved in the file, or null (with a line saying so) where it is not there.
+        /// </summary>
+        private static AnalysisSetItems ReadAnalysis(string analysisFile, TextWriter output)
+        {
+            if (!File.Exists(analysisFile))
+            {
+                output.WriteLine("Cannot read the analysis file " + analysisFile);
+                return null;
+            }
+            using (StreamReader reader = new StreamReader(analysisFile))
+            {
+                return (AnalysisSetItems)new XmlSerializer(typeof(AnalysisSetItems)).Deserialize(reader);
+            }
+        }
+
         private static bool RunReport(ReportItem report, List<Criteria> criteriaList, List<IBelrovelTask> tasks,
-            Dictionary<string, List<IBelrovelTask>> tasksByFile, ScoringEngine engine, TextWriter output)
+            Dictionary<string, List<IBelrovelTask>> tasksByFile, ScoringEngine engine,
+            List<KeyValuePair<IOutputRenderer, OutputDefinition>> displays, TextWriter output)
         {
             report.ReportInterface = new PluginLoader().GetPluginList<ISPAReport>(typeof(ISPAReport)).FirstOrDefault(r => r.Id == report.ReportId);
             if (report.ReportInterface == null)
@@ -203,6 +215,7 @@ namespace GALDEVIO
                 if (renderer.Initialize(SettingsFor(target, renderer, report.ReportId)) && renderer.RenderOutput(reportOutput, new FinalReportOutputInformation()))
                 {
                     PrintOutputs(renderer.FinalOutputs, output);
+                    displays.AddRange(renderer.FinalOutputs.Where(d => d.HasOutputDisplay).Select(d => new KeyValuePair<IOutputRenderer, OutputDefinition>(renderer, d)));
                 }
                 else
                 {
@@ -222,6 +235,60 @@ namespace GALDEVIO
             if (target.RendererSettings != null && target.RendererSettings.Count > 0)
                 return new Dictionary<string, string>(target.RendererSettings);
             return (renderer.HasDefaultSettings ? renderer.GetDefaultSettings(reportId) : null) ?? new Dictionary<string, string>();
+        }
+
+        /// <summary>
+        /// Shows the settings window of the renderer of each target output of that name in the
+        /// file's reports, starting from the settings it is rendered with, and saves what the
+        /// windows return in the file.
+        /// </summary>
+        public static int Output(string analysisFile, string targetName, TextWriter output)
+        {
+            AnalysisSetItems analysis = ReadAnalysis(analysisFile, output);
+            if (analysis == null)
+                return 1;
+            var targets = analysis.AnalysisSets.SelectMany(a => a.ReportItems).SelectMany(r => r.ReportItems)
+                .SelectMany(r => r.TargetOutputs.Where(t => t.TargetName == targetName).Select(t => new { Report = r, Target = t })).ToList();
+            if (targets.Count == 0)
+            {
+                output.WriteLine("No report has a target output named " + targetName);
+                return 1;
+            }
+
+            int result = 0;
+            bool shown = false;
+            foreach (var item in targets)
+            {
+                IOutputRenderer renderer = OutputRendererPluginManager.Instance.GetOutputRenderer(item.Target.RendererId);
+                if (renderer == null)
+                {
+                    output.WriteLine("Renderer " + targetName + " (" + item.Target.RendererId + ") cannot be loaded here");
+                    result = 1;
+                }
+                else if (!renderer.HasCustomSettings)
+                {
+                    output.WriteLine("Renderer " + renderer.RendererName + " has no settings window");
+                }
+                else
+                {
+                    Dictionary<string, string> settings = SettingsFor(item.Target, renderer, item.Report.ReportId);
+                    shown = true;
+                    if (ShowSettingsWindow(renderer, ref settings))
+                    {
+                        item.Target.RendererSettings = new SerializableDictionary<string, string>(settings);
+                        output.WriteLine("Settings of " + targetName + " kept for " + item.Report.ReportName);
+                    }
+                }
+            }
+            if (shown)
+            {
+                CloseMainWindow();
+                using (StreamWriter writer = new StreamWriter(analysisFile))
+                {
+                    new XmlSerializer(typeof(AnalysisSetItems)).Serialize(writer, analysis);
+                }
+            }
+            return result;
         }
 
         private static void PrintOutputs(List<OutputDefinition> outputs, TextWriter output)
@@ -261,12 +328,87 @@ namespace GALDEVIO
         }
 
         /// <summary>
-        /// Opens a schedule tool window (part 002, WPF) on the running Project.
+        /// Opens a schedule tool window (part 002, WPF) on the running Project, after opening the
+        /// plan given in it.
         /// </summary>
-        private static void ShowTool(string tool)
+        public static int Tool(string tool, string plan, TextWriter output)
         {
-            System.Windows.Application application = new System.Windows.Application();
             Microsoft.Office.Interop.MSProject.Application app = new pculib.PCUtil().LaunchProject();
+            string error = plan == null ? "" : ProjectUtils.TryOpenFile(app, plan, false);
+            if (error != "")
+            {
+                output.WriteLine("Error: " + error);
+                return 1;
+            }
+            // Mono has no WPF: the windows' types cannot be loaded.
+            if (Type.GetType("System.Windows.Window, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") == null)
+            {
+                output.WriteLine("WPF is not available here");
+                return 1;
+            }
+            try
+            {
+                ShowTool(tool, app);
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                output.WriteLine(ex.Message);
+                return 1;
+            }
+        }
+
+        /// <summary>
+        /// The start's main window, titled with the application's title: the WPF Application's
+        /// first window, shown before the others, which take it as their owner.
+        /// </summary>
+        private static void ShowMainWindow()
+        {
+            System.Windows.Application application = System.Windows.Application.Current ?? new System.Windows.Application();
+            if (application.MainWindow == null)
+            {
+                application.MainWindow = new System.Windows.Window { Title = Globals.ApplicationTitle, Width = 480, Height = 160 };
+                application.MainWindow.Show();
+            }
+        }
+
+        /// <summary>
+        /// A renderer's settings window (modal), over the main window.
+        /// </summary>
+        private static bool ShowSettingsWindow(IOutputRenderer renderer, ref Dictionary<string, string> settings)
+        {
+            ShowMainWindow();
+            return renderer.ShowCustomSettingsForm(ref settings);
+        }
+
+        private static void CloseMainWindow()
+        {
+            System.Windows.Application.Current.MainWindow.Close();
+        }
+
+        /// <summary>
+        /// Shows each output display in a window owned by the main window, one after another (a
+        /// renderer's outputs may share one display control); the program ends when they are closed.
+        /// </summary>
+        private static void ShowOutputDisplays(List<KeyValuePair<IOutputRenderer, OutputDefinition>> displays)
+        {
+            ShowMainWindow();
+            foreach (KeyValuePair<IOutputRenderer, OutputDefinition> display in displays)
+            {
+                System.Windows.Window window = new System.Windows.Window { Owner = System.Windows.Application.Current.MainWindow, Title = display.Value.DisplayName, Width = 900, Height = 650 };
+                window.Content = display.Key.DoOutputDisplay(display.Value);
+                window.ShowDialog();
+                window.Content = null;
+            }
+            CloseMainWindow();
+        }
+
+        /// <summary>
+        /// The tool window, owned by the main window; closing it ends the program.
+        /// </summary>
+        private static void ShowTool(string tool, Microsoft.Office.Interop.MSProject.Application app)
+        {
+            ShowMainWindow();
             // The windows write their logs and reports into the application data folder.
             Directory.CreateDirectory(Globals.AppDataFolder);
             System.Windows.Window window;
@@ -285,7 +427,9 @@ namespace GALDEVIO
                     window = new Tools.ScheduleCompare(app, Globals.AppDataFolder, Globals.ApplicationTitle);
                     break;
             }
-            application.Run(window);
+            window.Closed += (sender, e) => CloseMainWindow();
+            window.Show();
+            System.Windows.Application.Current.Run();
         }
     }
 }

@@ -52,6 +52,30 @@ namespace GALDEVIO.Tests
         }
 
         [Fact]
+        public void ToolWithAPlanThatCannotBeOpenedOpensNoWindow()
+        {
+            Assert.Equal(1, Run(out string text, "dcma", "missing.mpp"));
+            Assert.StartsWith("Error: The file \"missing.mpp\" was not found.", text);
+        }
+
+        [Fact]
+        public void OutputNeedsATargetOfThatName()
+        {
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+
+            Assert.Equal(1, Run(out string text, "output", "examples/analysis.xml", "Word"));
+            Assert.Equal("No report has a target output named Word", text.Trim());
+        }
+
+        [Fact]
+        public void ToolHelpPagesLieWhereTheToolsLook()
+        {
+            foreach (string page in new[] { @"help\tools\dcma14ptassessment\default.htm", @"help\tools\longestpath\default.htm",
+                @"help\tools\dependency\default.htm", @"help\tools\scheduleCompare\default.htm" })
+                Assert.True(File.Exists(Win32Helper.GetLocalPath(page).Replace('\\', Path.DirectorySeparatorChar)), page);
+        }
+
+        [Fact]
         public void CriteriaListsTheEightPlugins()
         {
             Assert.Equal(0, Run(out string text, "criteria"));

@@ -381,6 +381,9 @@ namespace GALDEVIO
             return renderer.ShowCustomSettingsForm(ref settings);
         }
 
+        /// <summary>
+        /// Closes the main window, the last one open, at the end of a command that shows no tool.
+        /// </summary>
         private static void CloseMainWindow()
         {
             System.Windows.Application.Current.MainWindow.Close();
@@ -427,7 +430,8 @@ namespace GALDEVIO
                     window = new Tools.ScheduleCompare(app, Globals.AppDataFolder, Globals.ApplicationTitle);
                     break;
             }
-            window.Closed += (sender, e) => CloseMainWindow();
+            // Also reached when the main window is closed first, as it closes the windows it owns.
+            window.Closed += (sender, e) => System.Windows.Application.Current.Shutdown();
             window.Show();
             System.Windows.Application.Current.Run();
         }

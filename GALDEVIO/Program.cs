@@ -212,6 +212,8 @@ namespace GALDEVIO
                     output.WriteLine("Renderer " + target.TargetName + " (" + target.RendererId + ") cannot be loaded here");
                     continue;
                 }
+                if (requestingRenderers.Add(renderer))
+                    renderer.OutputRequest += (sender, e) => ShowRequestedTasks(e, output);
                 if (renderer.Initialize(SettingsFor(target, renderer, report.ReportId)) && renderer.RenderOutput(reportOutput, new FinalReportOutputInformation()))
                 {
                     PrintOutputs(renderer.FinalOutputs, output);
@@ -224,6 +226,26 @@ namespace GALDEVIO
                 }
             }
             return rendered;
+        }
+
+        /// <summary>
+        /// The renderers whose output requests the start handles (each instance once, as the plug-in
+        /// manager hands out one instance for every target that names it).
+        /// </summary>
+        private static readonly HashSet<IOutputRenderer> requestingRenderers = new HashSet<IOutputRenderer>();
+
+        /// <summary>
+        /// A renderer's output request (the Scorecard's "(N tasks)" link): makes the plan of the
+        /// score's matched tasks ("plan|UniqueID") the active one and shows those tasks in the
+        /// running Project.
+        /// </summary>
+        public static void ShowRequestedTasks(RendererEventArgs e, TextWriter output)
+        {
+            ITaskProvider provider = TaskProviderPluginManager.Instance.GetTaskProviderList()[0];
+            string first = e.Score.MatchedIds.FirstOrDefault();
+            if ((first == null || provider.SetActiveProject(first.Substring(0, first.LastIndexOf('|')))) && provider.PerformFilterOnTasks(e.Score.MatchedIds))
+                return;
+            output.WriteLine("Cannot show the tasks of " + e.Criteria.Name + ": " + provider.LastError);
         }
 
         /// <summary>

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using GALDEVIOCommon;
+using GALDEVIOCommon.Objects;
 using GALDEVIOInternal;
 using Xunit;
 
@@ -73,6 +76,28 @@ namespace GALDEVIO.Tests
             foreach (string page in new[] { @"help\tools\dcma14ptassessment\default.htm", @"help\tools\longestpath\default.htm",
                 @"help\tools\dependency\default.htm", @"help\tools\scheduleCompare\default.htm" })
                 Assert.True(File.Exists(Win32Helper.GetLocalPath(page).Replace('\\', Path.DirectorySeparatorChar)), page);
+        }
+
+        [Fact]
+        public void ScorecardLinkShowsTheScoresTasksInTheirPlan()
+        {
+            string kit = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "Kit.mpp");
+            var criteria = new Criteria { Name = "Critical", ScoringSource = ScoringSource.ProjectFile, FilterName = "Critical Tasks" };
+            var score = EngineTests.ScoreAll(criteria, EngineTests.Plan, kit).Scores[EngineTests.Plan][criteria.FilterId];
+            var output = new StringWriter();
+
+            Program.ShowRequestedTasks(new RendererEventArgs { Score = score, Criteria = criteria }, output);
+
+            var app = new pculib.PCUtil().LaunchProject();
+            Assert.Equal(EngineTests.Plan, app.ActiveProject.FullName);
+            app.SelectAll();
+            Assert.Equal(new[] { 2, 3, 4, 7 }, ProjectUtils.GetCurrentlyFilteredIDs());
+            Assert.Equal("", output.ToString());
+
+            // A plan that is not open: the provider's error is printed.
+            score.MatchedIds = new List<string> { "Closed.mpp|2" };
+            Program.ShowRequestedTasks(new RendererEventArgs { Score = score, Criteria = criteria }, output);
+            Assert.Equal("Cannot show the tasks of Critical: There is no window named \"Closed.mpp\".", output.ToString().Trim());
         }
 
         [Fact]

@@ -69,30 +69,29 @@ namespace GALDEVIOInternal
         }
 
 
-        /// The running Excel, or a new one when none runs.
-        public static Microsoft.Office.Interop.Excel.Application GetExcelInstance()
+        /// The running Office application registered under progId, or the one start gives when none runs.
+        public static T RunningOrNew<T>(string progId, Func<T> start)
         {
             try
             {
-                return (Microsoft.Office.Interop.Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                return (T)System.Runtime.InteropServices.Marshal.GetActiveObject(progId);
             }
             catch (Exception)
             {
-                return new Microsoft.Office.Interop.Excel.Application();
+                return start();
             }
+        }
+
+        /// The running Excel, or a new one when none runs.
+        public static Microsoft.Office.Interop.Excel.Application GetExcelInstance()
+        {
+            return RunningOrNew("Excel.Application", () => new Microsoft.Office.Interop.Excel.Application());
         }
 
         /// The running PowerPoint, or a new one when none runs.
         public static Microsoft.Office.Interop.PowerPoint.Application GetPowerPointInstance()
         {
-            try
-            {
-                return (Microsoft.Office.Interop.PowerPoint.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("PowerPoint.Application");
-            }
-            catch (Exception)
-            {
-                return new Microsoft.Office.Interop.PowerPoint.Application();
-            }
+            return RunningOrNew("PowerPoint.Application", () => new Microsoft.Office.Interop.PowerPoint.Application());
         }
 
         public static void ForceExcelToForeground(Microsoft.Office.Interop.Excel._Application app)

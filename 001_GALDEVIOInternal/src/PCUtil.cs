@@ -14,14 +14,7 @@ namespace pculib
         /// </summary>
         public Application LaunchProject()
         {
-            try
-            {
-                return (Application)Marshal.GetActiveObject("MSProject.Application");
-            }
-            catch (Exception)
-            {
-                return new Application();
-            }
+            return GALDEVIOInternal.OfficeUtils.RunningOrNew("MSProject.Application", () => new Application());
         }
     }
 

@@ -355,14 +355,7 @@ namespace GALDEVIOInternal
 		/// <returns>The Word application.</returns>
 		public Microsoft.Office.Interop.Word.Application StartWord()
 		{
-			try
-			{
-				return (Microsoft.Office.Interop.Word.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Word.Application");
-			}
-			catch (Exception)
-			{
-				return new Microsoft.Office.Interop.Word.Application();
-			}
+			return OfficeUtils.RunningOrNew("Word.Application", () => new Microsoft.Office.Interop.Word.Application());
 		}
 
 		/// <summary>

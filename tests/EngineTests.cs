@@ -168,5 +168,44 @@ namespace GALDEVIO.Tests
             Assert.Equal(1, score.Matched);
             Assert.Equal(new[] { Plan + "|6" }, score.MatchedIds);
         }
+
+        [Fact]
+        public void CriteriaMatchOnlyTasksOfTheirTotal()
+        {
+            // Dig is finished and has no successor; Pour is unfinished, has no successor and is
+            // given a fractional slack.
+            string plan = Path.Combine(Path.GetTempPath(), "Finished.mpp");
+            File.WriteAllText(plan, "ID\tName\tDuration\tActualStart\tActualFinish\tPercentComplete\n" +
+                "1\tDig\t2d\t2026-03-02 08:00\t2026-03-03 17:00\t100\n2\tPour\t3d\tNA\tNA\t0\n");
+            Extraction extraction = Extract(new ProjectFileSet { FileName = plan });
+            var pour = (BelrovelTaskBase)extraction.Tasks.First(t => t.ID == "2");
+            pour.TotalSlack = 480.5;
+
+            foreach (ISPACriteria criterion in new ISPACriteria[] { new GALDEVIOCriteria.MissingSuccessors(), new GALDEVIOCriteria.SlackTasks() })
+            {
+                Assert.True(criterion.PerformCalculation(extraction.Tasks, extraction.Info.Values.First()));
+                Assert.Equal(new[] { pour.UniqueID }, criterion.GetMarkedTasks());
+                Assert.Equal(100, criterion.GetScore());
+            }
+
+            var state = new GALDEVIOCriteria.TaskStartFinishedState();
+            state.GetInputs()[0].InputValue = true;
+            state.PerformCalculation(extraction.Tasks);
+            Assert.Equal(50, state.GetScore());
+        }
+
+        [Fact]
+        public void SuccessorInANamedPlanKeepsItsLinkTypeAndLag()
+        {
+            List<IBelrovelTask> tasks = Extract(new ProjectFileSet { FileName = Plan }).Tasks;
+            var spec = (BelrovelTaskBase)tasks.First(t => t.ID == "2");
+            IBelrovelTask build = tasks.First(t => t.ID == "3");
+            spec.Successors = @"C:\plans\Engine.mpp\3FS+2 days";
+
+            var helper = new TaskDependencyHelper(tasks, 480);
+
+            Assert.Equal(new[] { build.UniqueID }, helper.Successors[spec.UniqueID]);
+            Assert.Equal(TaskRelationship.FinishToStart, helper.getTaskRelationship(spec.UniqueID, build.UniqueID));
+        }
     }
 }

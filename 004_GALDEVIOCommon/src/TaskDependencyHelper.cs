@@ -161,7 +161,7 @@ namespace GALDEVIOCommon
                                 {
                                     // Only this branch drops the file extension, turning
                                     // "Proj.mpp\12" into "Proj\12".
-                                    succTag = ConvertSuccessor(dep);
+                                    succTag = ConvertSuccessor(succTag);
                                 }
                             }
                             // Successors not found in the lookup, such as subproject or external
@@ -212,7 +212,7 @@ namespace GALDEVIOCommon
             String[] files = tag.Split(fileIdentifiers);
             int lastIndex = files.Length;
             String firstFile = files[lastIndex - 2];
-            String firstFileName = firstFile.Substring(0, firstFile.Length - 4);
+            String firstFileName = firstFile.EndsWith(".mpp", StringComparison.OrdinalIgnoreCase) ? firstFile.Substring(0, firstFile.Length - 4) : firstFile;
             return firstFileName + "\\" + files[lastIndex - 1];      
         }
 

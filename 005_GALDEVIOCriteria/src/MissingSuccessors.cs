@@ -59,9 +59,9 @@ namespace GALDEVIOCriteria
             {
                 if (task != null)
                 {
-                    // Matches are not limited to incomplete tasks, while the total is, so finished
-                    // tasks missing a successor still add to the score.
-                    if (utils.IsMissingSuccessors(task))
+                    // Matches come from the same unfinished tasks as the total.
+                    if (utils.IsMissingSuccessors(task) &&
+                        task.ActualFinish == System.DateTime.MinValue)
                     {
                         ++matchCount;
                         markedTasks.Add(task.UniqueID);

@@ -123,8 +123,7 @@ namespace GALDEVIOCriteria
                 return retVal;
             }
 
-            // Parsing the double's text as Int32 throws on fractional or out-of-range slack.
-            double taskSlack = Convert.ToInt32(taskSlackVB.ToString(), 10);
+            double taskSlack = taskSlackVB;
             // Slack is compared in minutes. Example: 20 days × 8 hours × 60 = 9600, given a
             // DayDuration of 8.
             double slackValue = days * durationDay * 60;  //this is in minutes

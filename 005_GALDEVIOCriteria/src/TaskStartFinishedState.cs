@@ -66,7 +66,7 @@ namespace GALDEVIOCriteria
 
         /// <summary>
         /// Reset is not called, so the counts and marked tasks keep adding up across calls unless
-        /// the caller resets first. The score field stays 0.
+        /// the caller resets first.
         /// </summary>
         public bool PerformCalculation(List<IBelrovelTask> tasks)
         {
@@ -109,7 +109,9 @@ namespace GALDEVIOCriteria
                     ++totalCount;
                 }
             }
-    
+
+            if (totalCount > 0)
+                score = ((float)matchCount / (float)totalCount) * 100;
             return true;
         }
 

@@ -93,7 +93,7 @@ namespace Reports
 
                 foreach (string key in inputNames)
                 {
-                    if (!Generate(tasks[key], tasks[key][0].StatusDate, shortname))
+                    if (!Generate(tasks[key], tasks[key].Count > 0 ? tasks[key][0].StatusDate : DateTime.MinValue, inputNames.Count > 1 ? key : shortname))
                     {
                         return false;
                     }
@@ -134,13 +134,13 @@ namespace Reports
                     app = reportUtils.StartWord(); 
                 }
 
-                app.Visible = true;
-
                 if (app == null)
                 {
                     lastError = "Error launching Microsoft Word";
                     return false;
                 }
+
+                app.Visible = true;
 
                 string template = System.IO.Path.Combine(GALDEVIOInternal.Win32Helper.GetGALDEVIOTemplateLocation(), "Hard Constraints Report.dot");
                 object outputFilename = template;

@@ -22,9 +22,9 @@ namespace GALDEVIO.Tests
         static readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "galdevio-tools-tests")).FullName;
 
         static DCMATool Dcma(string plan, MappingRelationship loe = MappingRelationship.NotMapped, string field = null, string value = null,
-            DetailPlanningPeriod period = DetailPlanningPeriod.NoPlanningPeriod, DateTime end = default(DateTime))
+            DetailPlanningPeriod period = DetailPlanningPeriod.NoPlanningPeriod, DateTime end = default(DateTime), Project open = null)
         {
-            return new DCMATool(null, new DCMASettings
+            return new DCMATool(open, new DCMASettings
             {
                 ApplicationFolder = Folder, ProjectFileName = Plan(plan), LOEMappingRelationship = loe, LOEFieldName = field,
                 LOEFilterName = field, LOEFieldValue = value, PlanningPeriod = period, DetailPeriodEndDate = end
@@ -79,12 +79,20 @@ namespace GALDEVIO.Tests
         }
 
         [Theory]
-        [InlineData(MappingRelationship.FlagFieldTrue, "Flag1", null)]
-        [InlineData(MappingRelationship.TextFieldTrue, "Text1", "LOE")]
-        [InlineData(MappingRelationship.TaskInFilter, "Tools LOE", null)]
-        public void DcmaLeavesOutLoeTasks(MappingRelationship loe, string field, string value)
+        [InlineData(MappingRelationship.FlagFieldTrue, "Flag1", null, false)]
+        [InlineData(MappingRelationship.TextFieldTrue, "Text1", "LOE", false)]
+        [InlineData(MappingRelationship.TaskInFilter, "Tools LOE", null, false)]
+        [InlineData(MappingRelationship.TaskInFilter, "Tools LOE", null, true)]
+        public void DcmaLeavesOutLoeTasks(MappingRelationship loe, string field, string value, bool givenOpenPlan)
         {
-            DCMATool tool = Dcma("dcma.mpp", loe, field, value);
+            Project open = null;
+            if (givenOpenPlan)
+            {
+                Application app = new pculib.PCUtil().LaunchProject();
+                Assert.Equal("", ProjectUtils.TryOpenFile(app, Plan("dcma.mpp"), false));
+                open = app.ActiveProject;
+            }
+            DCMATool tool = Dcma("dcma.mpp", loe, field, value, open: open);
 
             Assert.True(tool.calculate());
             Assert.Equal(7, tool.numTotalTasks());
@@ -174,6 +182,15 @@ namespace GALDEVIO.Tests
             Assert.Equal(new[] { "3", "6" }, predecessors["7"].OrderBy(p => p));
             Assert.Equal(new[] { "FS", "SS", "FF", "FS" }, new[] { utils.linkType("2", "3"), utils.linkType("4", "5"), utils.linkType("5", "6"), utils.linkType("3", "7") });
             Assert.Equal(new[] { 0, 480, 2400, -240 }, new[] { utils.linkLag("2", "3"), utils.linkLag("4", "5"), utils.linkLag("5", "6"), utils.linkLag("3", "7") });
+
+            // a lag in percent of the predecessor's duration has no space before its unit
+            string plan = Path.Combine(Folder, "percent.mpp");
+            File.WriteAllText(plan, "ID\tName\tDuration\tPredecessors\n1\tA\t2d\n2\tB\t2d\t1FS+50%\n");
+            Assert.Equal("", ProjectUtils.TryOpenFile(new pculib.PCUtil().LaunchProject(), plan, false));
+            utils = new ToolUtils(false, Folder);
+            utils.buildData();
+            Assert.Equal(new[] { "2" }, utils.buildSuccessors()["1"]);
+            Assert.Equal("FS", utils.linkType("1", "2"));
         }
     }
 }

@@ -198,7 +198,7 @@ namespace GALDEVIO.Tools
                                 }
                                 else if (tag.Contains("\\"))
                                 {
-                                    pred = convertSuccessor(tag);
+                                    pred = convertSuccessor(pred);
                                 }
 
                                 // if the tag is indeed in the lookup table
@@ -291,7 +291,8 @@ namespace GALDEVIO.Tools
         }
         /// <summary>
         /// Converts the lag to minutes using 60 per hour, 480 per day and 2400 per week, e.g. "+3
-        /// hrs" gives 180. An unknown unit or an unparsable number gives 0.
+        /// hrs" gives 180 and "+1.5 days" 720. An unknown unit, a lag with no space before its unit
+        /// (such as "+50%") or an unparsable number gives 0.
         /// </summary>
         private static int getLinkLag(string tag)
         {
@@ -318,8 +319,11 @@ namespace GALDEVIO.Tools
             }
 
             tag = tag.Substring(start);
-            // Assumes a space between the number and the unit; without one, Substring throws.
             int space = tag.IndexOf(' ');
+            if (space < 0)
+            {
+                return 0;
+            }
             string num = tag.Substring(0, space);
             string unit = tag.Substring(space + 1);
 
@@ -344,15 +348,15 @@ namespace GALDEVIO.Tools
                     break;
             }
 
-            int result = 0;
+            double result = 0;
             try
             {
-                result = int.Parse(num);
+                result = double.Parse(num);
             }
             catch (Exception)
             {
             }
-            return result * mult;
+            return (int)Math.Round(result * mult);
         }
         /// <summary>
         /// Keeps the file name less its last four characters (an extension such as ".mpp") and the

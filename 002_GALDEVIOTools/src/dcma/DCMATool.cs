@@ -96,8 +96,8 @@ namespace GALDEVIO.Tools.dcma
             this.appDataFolder = settings.ApplicationFolder;
 
             // With no project passed in, a new Project instance is launched and the configured
-            // file is opened. app stays null when a project is supplied, and
-            // BuildFilteredLOETaskList relies on app, so the UsingFilter mode needs this path.
+            // file is opened. A supplied project brings its own application, which
+            // BuildFilteredLOETaskList uses for the UsingFilter mode.
             if (project == null)
             {
                 PCUtil pcu = new PCUtil();
@@ -109,13 +109,16 @@ namespace GALDEVIO.Tools.dcma
                 this.app.SelectAll();
                 ProjectUtils.TryShowAllTasks(this.app);
             }
+            else
+            {
+                this.app = project.Application;
+            }
 
         }
 
         /// <summary>
         /// This resets all counters and lists, then walks every task once, then derives the scores,
-        /// then measures CPLI. It returns false only on cancel or a missing status date. totalLeads
-        /// and totalLags are not reset, so they accumulate across repeated calls.
+        /// then measures CPLI. It returns false only on cancel or a missing status date.
         /// </summary>
         public bool calculate()
         {
@@ -128,6 +131,8 @@ namespace GALDEVIO.Tools.dcma
             this.msotasks = 0;
             this.snlttasks = 0;
             this.fnlttasks = 0;
+            this.totalLeads = 0;
+            this.totalLags = 0;
             DateTime latestEFinish = DateTime.MinValue;
             double smallestSlack = double.MaxValue;
             
@@ -464,6 +469,7 @@ namespace GALDEVIO.Tools.dcma
                     if (task.UniqueIDPredecessors.Length > 0)
                     {
                         string[] links = task.UniqueIDPredecessors.Split(',');
+                        bool haveNonFSLink = false;
 
                         foreach (string link in links)
                         {
@@ -510,10 +516,10 @@ namespace GALDEVIO.Tools.dcma
                                 default:
                                     break;
                             }
+                            haveNonFSLink = haveNonFSLink || linkType != "FS";
                         }
-                        // Only the last link parsed sets linkType, so a task is listed here when
-                        // its final predecessor is not FS, even if earlier ones are.
-                        if (isTotalTask == true && isIncompleteTask == true && linkType != "FS")
+                        // A task is listed here when any of its predecessors is not FS.
+                        if (isTotalTask == true && isIncompleteTask == true && haveNonFSLink)
                         {
                             relTypeTasks.Add(task.UniqueID, task);
                         }
@@ -651,7 +657,7 @@ namespace GALDEVIO.Tools.dcma
             totalLinks = fslinks + fflinks + sslinks + sflinks;
 
             // When there are no incomplete links, totalLinks is 0, which makes these ratios NaN.
-            // The public getters turn NaN into 0. HighDurationScore does not guard against NaN.
+            // The public getters turn NaN into 0.
             fsScore = (float)(fslinks) / totalLinks * 100;
             ffssScore = (float)(fflinks + sslinks) / totalLinks * 100;
             sfScore = (float)(sflinks) / totalLinks * 100;
@@ -939,6 +945,10 @@ namespace GALDEVIO.Tools.dcma
         {
             get
             {
+                if (this.missingLogicScore.IsANumber() == false)
+                {
+                    return 0;
+                }
                 return this.missingLogicScore; 
             }
         }
@@ -970,6 +980,10 @@ namespace GALDEVIO.Tools.dcma
         {
             get
             {
+                if (this.haveLagScore.IsANumber() == false)
+                {
+                    return 0;
+                }
                 return this.haveLagScore;
             }
         }
@@ -978,6 +992,10 @@ namespace GALDEVIO.Tools.dcma
         {
             get
             {
+                if (this.haveLeadScore.IsANumber() == false)
+                {
+                    return 0;
+                }
                 return this.haveLeadScore;
             }
         }
@@ -1131,6 +1149,10 @@ namespace GALDEVIO.Tools.dcma
         {
             get
             {
+                if (this.highDurationScore.IsANumber() == false)
+                {
+                    return 0;
+                }
                 return this.highDurationScore;
             }
         }

@@ -116,6 +116,8 @@ namespace GALDEVIO.Tools
             project = ProjectUtils.TryGetActiveProject(app);
             textBoxProgress.Text = "";
             totalNodes = 0;
+            _thePaths.Clear();
+            processed = null;
             animatedProgressBar1.Value = 0;
             
             this.buttonBeginCheck.Click -= new RoutedEventHandler(this.buttonBeginCheck_Click);
@@ -165,10 +167,17 @@ namespace GALDEVIO.Tools
 
         private void backgroundWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            if (!(e.Cancelled))
+            if (e.Error != null)
+            {
+                buttonCopyToClipboard.IsEnabled = false;
+                buttonPrint.IsEnabled = false;
+                textBoxProgress.AppendText(e.Error.Message + System.Environment.NewLine);
+            }
+            else if (!(e.Cancelled))
             {
                 String resultsURI = buildReport();
-                WebBrowserResults.Source = new Uri(resultsURI);
+                if (resultsURI.Length > 0)
+                    WebBrowserResults.Source = new Uri(resultsURI);
                 buttonPrint.IsEnabled = true;
                 buttonCopyToClipboard.IsEnabled = true;
                 LabelNodesText.Content = totalNodes.ToString(CultureInfo.CurrentCulture);
@@ -234,7 +243,7 @@ namespace GALDEVIO.Tools
                 trimmed = false;
                 foreach (string uid in successors.Keys)
                 {
-                    if (!(predecessors.ContainsKey(uid)))
+                    if (!(predecessors.ContainsKey(uid)) || predecessors[uid].Count == 0)
                     {
                         trimmed = true;
                         tp.Add(uid);

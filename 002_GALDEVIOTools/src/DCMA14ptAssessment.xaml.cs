@@ -35,8 +35,9 @@ namespace GALDEVIO.Tools {
     /// </summary>
     private SPLog log;
     /// <summary>
-    /// Replaced on every run inside the worker, then read on the UI thread by DisplayResults and
-    /// WebBrowserResults_Navigating. Both rely on the last completed run having set it.
+    /// Replaced inside the worker once a run's calculation has ended, then read on the UI thread by
+    /// DisplayResults and WebBrowserResults_Navigating. Both rely on the last completed run having
+    /// set it.
     /// </summary>
     private DCMATool dcmaTool;
     /// <summary>
@@ -294,9 +295,11 @@ namespace GALDEVIO.Tools {
     /// </summary>
     private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
       // e.Result is read only here, because a BackgroundWorker throws when Result is read after a
-      // cancelled run. Convert.ToBoolean turns the boxed return value of calculate into the
-      // haveData flag.
-      if (!e.Cancelled) {
+      // cancelled or failed run. Convert.ToBoolean turns the boxed return value of calculate into
+      // the haveData flag.
+      if (e.Error != null) {
+        MessageBox.Show("The DCMA 14 Point Assessment could not be completed. " + e.Error.Message);
+      } else if (!e.Cancelled) {
         bool haveData = Convert.ToBoolean(e.Result);
         DisplayResults(haveData);
       }
@@ -316,8 +319,11 @@ namespace GALDEVIO.Tools {
     /// </summary>
     private void backgroundWorker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e) {
       DCMASettings dcmaSettings = e.Argument as DCMASettings;
-      dcmaTool = new DCMATool(null, dcmaSettings, log, backgroundWorker);
-      e.Result = dcmaTool.calculate();
+      // The field takes the new tool only once it is filled, so the shown report's links keep
+      // reading the previous run meanwhile.
+      DCMATool tool = new DCMATool(null, dcmaSettings, log, backgroundWorker);
+      e.Result = tool.calculate();
+      dcmaTool = tool;
     }
 
     /// <summary>
@@ -900,15 +906,15 @@ namespace GALDEVIO.Tools {
       // The report always goes to the same file in the app data folder, so each run overwrites the
       // previous one.
       string outputFile = appDataFolder + "\\DCMA14ptAssessment.html";
-      // WriteLine(object) writes the builder's text. A failed write shows a message and returns
-      // before navigation, so Print and Copy stay disabled for that run.
-      using (StreamWriter outfile = new System.IO.StreamWriter(outputFile)) {
-        try {
+      // WriteLine(object) writes the builder's text. A failed open or write shows a message and
+      // returns before navigation, so Print and Copy stay disabled for that run.
+      try {
+        using (StreamWriter outfile = new System.IO.StreamWriter(outputFile)) {
           outfile.WriteLine(sb);
-        } catch (Exception) {
-          MessageBox.Show("Could not write to the DCMA 14 Point Assessment results file.");
-          return;
         }
+      } catch (Exception) {
+        MessageBox.Show("Could not write to the DCMA 14 Point Assessment results file.");
+        return;
       }
 
       // Loading the file, rather than a string, gives the page a .html URI.

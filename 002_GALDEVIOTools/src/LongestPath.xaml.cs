@@ -269,6 +269,16 @@ namespace GALDEVIO.Tools
 
             Globals.Log.WriteLogLine(LogType.Info, "Initializing Worker threads");
 
+            // From the toolbar the selected task is chosen before the settings below are taken
+            // from the controls, so the worker traces to that task.
+            if (fromProjectToolbar)
+            {
+                if (haveActiveTask)
+                {
+                    radioButtonListStep2.SelectedIndex = 2;
+                }
+            }
+
             settings.LongestPathUseBaseline = checkBoxStep3_1.IsChecked!=null && checkBoxStep3_1.IsChecked.Value;
 
             settings.LongestPathShowOnePath = checkBoxStep3_2.IsChecked != null && checkBoxStep3_2.IsChecked.Value;
@@ -284,16 +294,6 @@ namespace GALDEVIO.Tools
             settings.LongestPathUseSelectedTask = (radioButtonListStep2.SelectedIndex == 2);
 
 
-
-            // This runs after the settings above have been saved, so switching to the
-            // selected-task choice here does not reach the settings the worker reads.
-            if (fromProjectToolbar)
-            {
-                if (haveActiveTask)
-                {
-                    radioButtonListStep2.SelectedIndex = 2;
-                }
-            }
 
             //Show some progress
             animatedProgressBar1.Value = 5;
@@ -350,8 +350,9 @@ namespace GALDEVIO.Tools
 
         void backgroundWorkerCriticalPathCalculation_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Results are shown only when the run was neither cancelled nor had a cancel pending.
-            if (!e.Cancelled && !backgroundWorkerCriticalPathCalculation.CancellationPending)
+            // Results are shown only when the run did not fail and was neither cancelled nor had a
+            // cancel pending.
+            if (e.Error == null && !e.Cancelled && !backgroundWorkerCriticalPathCalculation.CancellationPending)
             {
                 animatedProgressBar1.Value = 100;
 
@@ -377,9 +378,10 @@ namespace GALDEVIO.Tools
                     // the last run that was shown.
                     this.paths = cp.CriticalPaths;
                     string reportFile = buildReport(settings.LongestPathShowOnePath);
-                    // If writeFile failed it returned an empty string, and that is what gets
-                    // passed to the Uri here.
-                    WebBrowserResults.Source = new Uri(reportFile);
+                    // If writeFile failed it showed why and returned an empty string, so the
+                    // browser keeps its page.
+                    if (reportFile.Length > 0)
+                        WebBrowserResults.Source = new Uri(reportFile);
 
                     //Make the print and copy to clipboard buttons active.
                     buttonPrint.IsEnabled = true;
@@ -411,7 +413,7 @@ namespace GALDEVIO.Tools
             }
             else
             {
-                textBoxProgress.AppendText("Cancelled\r\n");
+                textBoxProgress.AppendText((e.Error != null ? e.Error.Message : "Cancelled") + "\r\n");
                 textBoxProgress.ScrollToEnd();
 
                 animatedProgressBar1.Value = 0;

@@ -177,9 +177,12 @@ namespace GALDEVIO.Tools
         private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // A cancelled run leaves the tool's results incomplete, so no report is built. The
-            // progress bar is only disabled.
+            // progress bar is only disabled. A failed run builds no report either; its error is
+            // shown.
             if (e.Cancelled == true)
                 this.animatedProgressBar1.IsEnabled = false;
+            else if (e.Error != null)
+                MessageBox.Show("The schedules could not be compared. " + e.Error.Message);
             else
                 DisplayResults();
 
@@ -256,10 +259,12 @@ namespace GALDEVIO.Tools
             file2Access = fileInfo2.LastWriteTime.Date;
      
             // Only the second file's date is passed on. The report notes that the last-modified
-            // date stands in when a schedule has no status date.
-            tool = new ScheduleCompareTool(file1Path, file2Path, file2Access,
+            // date stands in when a schedule has no status date. The field takes the new tool only
+            // once it is filled, so the shown report's links keep reading the previous run.
+            ScheduleCompareTool compareTool = new ScheduleCompareTool(file1Path, file2Path, file2Access,
                 scSettings.UniqueFieldType1, scSettings.UniqueFieldType2, backgroundWorker);            
-            tool.Calculate();
+            compareTool.Calculate();
+            tool = compareTool;
         }
 
         private void DisplayResults()
@@ -389,10 +394,10 @@ namespace GALDEVIO.Tools
             // report summary
             builder.AppendLine("<a name=\"summary\"></a>");
             builder.AppendLine("<h2>Summary</h2>");
-            // When the second schedule has no status date, today's date is shown here as the
-            // cutoff.
+            // When the second schedule has no status date, its last-modified date is shown here as
+            // the cutoff, as the comparison used it.
             builder.AppendLine("<p><i>Note: The Status Date of the second schedule is used in comparisons. For example, \"Scheduled to Start\" includes tasks scheduled to start by " +
-                (tool.P2StatusDate != DateTime.MinValue ? tool.P2StatusDate.ToShortDateString() : DateTime.Now.ToShortDateString()) + ".</i></p>");
+                (tool.P2StatusDate != DateTime.MinValue ? tool.P2StatusDate.ToShortDateString() : file2Access.ToShortDateString()) + ".</i></p>");
             builder.AppendLine("<p><table width=\"95%\" border=\"1\" cellspacing=\"0\" cellpadding=\"4\">");
             builder.AppendLine("<tr>");
             builder.AppendLine("<td><strong>Comparison</strong></td>");
@@ -830,17 +835,17 @@ namespace GALDEVIO.Tools
             string path = folder + "\\schedulecompare.html";
             // The page is rewritten in the app data folder on each run, replacing the previous
             // report.
-            using (StreamWriter writer = new StreamWriter(path))
+            try
             {
-                try
+                using (StreamWriter writer = new StreamWriter(path))
                 {
                     writer.WriteLine(builder);
                 }
-                catch (Exception)// needed to avoid a crash if the file is in use
-                {
-                    MessageBox.Show("Could not write to the Schedule Compare results file.");
-                    return;
-                }
+            }
+            catch (Exception)// needed to avoid a crash if the file is in use
+            {
+                MessageBox.Show("Could not write to the Schedule Compare results file.");
+                return;
             }
             // navigate the browser to that file                
             WebBrowserResults.Source = new Uri(path);

@@ -128,6 +128,7 @@ namespace GALDEVIO.Tools.Controls
 				}
 				comboBoxFileList.SelectedItem = fileDialog.FileName;
 			}
+			fileDialog.Dispose();
 		}
 
 		private void UserControl_Loaded(object sender, RoutedEventArgs e)

@@ -359,8 +359,8 @@ namespace GALDEVIO.Tools
             return (int)Math.Round(result * mult);
         }
         /// <summary>
-        /// Keeps the file name less its last four characters (an extension such as ".mpp") and the
-        /// ID: "C:\\x\\sub.mpp\\5" becomes "sub\\5".
+        /// Keeps the file name less its ".mpp" extension, if it has one, and the ID:
+        /// "C:\\x\\sub.mpp\\5" becomes "sub\\5".
         /// </summary>
         private static string convertSuccessor(string tag)
         {
@@ -370,7 +370,7 @@ namespace GALDEVIO.Tools
             string[] parts = tag.Split(divider);
             int n = parts.Length;
             string last = parts[n - 2];
-            string name = last.Substring(0, last.Length - 4);
+            string name = last.EndsWith(".mpp", StringComparison.OrdinalIgnoreCase) ? last.Substring(0, last.Length - 4) : last;
             return name + '\\' + parts[n - 1];
         }
 

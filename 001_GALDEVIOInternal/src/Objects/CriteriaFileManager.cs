@@ -70,7 +70,7 @@ namespace GALDEVIOInternal.Objects
                     updateExisting = true;
                 }
                 // In this path entries are appended to the list passed in, so it must not be null;
-                // a null list throws on the first Add and the exception is swallowed.
+                // a null list throws on the first Add and the open fails.
                 if (updateExisting)
                 {
                     // either old spac or broken pcra
@@ -190,6 +190,7 @@ namespace GALDEVIOInternal.Objects
             }            
             catch (Exception)
             {
+                return false;
             }
             
          
@@ -197,8 +198,8 @@ namespace GALDEVIOInternal.Objects
             isDirty = false;
 
             isReadOnly = false;
-            // Read-only is taken from the file attribute; a missing file makes this throw here,
-            // outside the catch above.
+            // Read-only is taken from the file attribute; a missing file has already failed the
+            // read above.
             FileInfo fi = new FileInfo(criteriaFilename);
             if ((fi.Attributes & FileAttributes.ReadOnly) > 0)
             {

@@ -60,8 +60,8 @@ namespace GALDEVIOInternal
 
 
         /// <summary>
-        /// One list per project, in scoring order. Unlike Scores it is not cleared by PerformScore,
-        /// so a second run on the same engine appends to the lists left by the first.
+        /// One list per project, in scoring order. Like Scores, PerformScore replaces it with a
+        /// fresh dictionary on every call.
         /// </summary>
         private Dictionary<string, List<Score>> scoresByProject;
 
@@ -126,6 +126,7 @@ namespace GALDEVIOInternal
             criteriaDictionary = new Dictionary<string, Criteria>();
             Dictionary<string, Criteria> allCriteria = new Dictionary<string, Criteria>();
             Scores = new Dictionary<string, Dictionary<string, Score>>();
+            scoresByProject = new Dictionary<string, List<Score>>();
             // Get all of the unique criteria that we support
 
             // get all criteria that could be supported.

@@ -456,11 +456,9 @@ namespace GALDEVIOInternal
                     }
                     break;
                 case CriteriaFieldType.HyperlinkAddress:
-                    // HyperlinkAddress reads the same Hyperlink property as the case above, so
-                    // both field types give the same text.
-                    if (task.Hyperlink != null)
+                    if (task.HyperlinkAddress != null)
                     {
-                        stringVal = task.Hyperlink.ToString();
+                        stringVal = task.HyperlinkAddress.ToString();
                     }
                     break;
                 case CriteriaFieldType.HyperlinkHREF:
@@ -906,7 +904,8 @@ namespace GALDEVIOInternal
 
         /// <summary>
         /// Lists the task filter names of the active project, after first opening fileName when one
-        /// is given. The list is empty when no application or no active project is available.
+        /// is given. The list is empty when no application or no active project is available, or
+        /// when fileName cannot be opened.
         /// </summary>
         public List<string> GetFilterList(string fileName)
         {
@@ -923,13 +922,16 @@ namespace GALDEVIOInternal
             {
                 if (!string.IsNullOrEmpty(fileName))
                 {
-                    // Any failure to open the file is ignored here, so the list may come from
-                    // whichever project was already active.
-                    TryOpenFile(app, fileName, false);
+                    // A file that fails to open gives the empty list, not the filters of whichever
+                    // project was already active.
+                    if (!string.IsNullOrEmpty(TryOpenFile(app, fileName, false)))
+                    {
+                        return filters;
+                    }
                 }
 
-                // The list is always taken from the active project, whether or not a file name was
-                // given.
+                // The list is taken from the active project, which is the opened file when a file
+                // name was given.
                 if (app.ActiveProject != null && app.ActiveProject.TaskFilterList != null)
                 {
                     foreach (string filter in app.ActiveProject.TaskFilterList)

@@ -83,7 +83,8 @@ namespace Microsoft.Office.Interop.MSProject
         public object ConstraintType { get => Get("ConstraintType") ?? 0; set { F["ConstraintType"] = PlanFile.Parse('C', value, 0); Reschedule(); } }
         public object ConstraintDate { get => D(); set { F["ConstraintDate"] = PlanFile.Parse('D', value, 0); Reschedule(); } }
         public string Name => S(); public string Notes => S(); public string Contact => S(); public string Hyperlink => S();
-        public string HyperlinkHREF => S(); public string HyperlinkSubAddress => S(); public string OutlineNumber => S();
+        public string HyperlinkAddress => S(); public string HyperlinkHREF => S(); public string HyperlinkSubAddress => S();
+        public string OutlineNumber => S();
         public string Project => S(); public string ResourceGroup => S(); public string ResourceInitials => S();
         public string ResourceNames => S(); public string Subproject => S(); public string WBS => S();
         public string Text1 => S(); public string Text2 => S(); public string Text3 => S(); public string Text4 => S();

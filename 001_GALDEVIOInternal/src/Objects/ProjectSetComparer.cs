@@ -17,8 +17,7 @@ namespace GALDEVIOInternal.Objects
 
 		public int GetHashCode(ProjectSetItem item)
 		{
-			return item.Id.GetHashCode() ^ item.Name.GetHashCode()
-				^ item.Singleton.GetHashCode() ^ item.SetType.GetHashCode();
+			return item.Id.GetHashCode();
 		}
 
 		#endregion

@@ -48,7 +48,7 @@ namespace GALDEVIOInternal.Objects
 
         public int GetHashCode(SetBase item)
         {
-            return item.Id.GetHashCode() ^ item.Name.GetHashCode() ^ item.Singleton.GetHashCode() ^ item.SetType.GetHashCode();
+            return item.Id.GetHashCode();
         }
     }
 }

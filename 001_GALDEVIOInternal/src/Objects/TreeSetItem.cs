@@ -50,6 +50,7 @@ namespace GALDEVIOInternal.Objects
         public TreeSetItem(SetBase setItem, TreeSetItem parentItem)
         {
             this.setItem = setItem;
+            this.Parent = parentItem;
         }
 
     }

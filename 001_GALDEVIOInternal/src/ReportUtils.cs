@@ -70,8 +70,8 @@ namespace GALDEVIOInternal
 			// describe only that call.
 			ResetError();
 
-			// 31 maximum characters. Also illegal are: \, /, ?, *, 
-			string newWorksheetName = worksheetName.Replace("\\", "").Replace("/", "").Replace("?", "").Replace("*", "");
+			// 31 maximum characters. Also illegal are: \, /, ?, *, :, [, ]
+			string newWorksheetName = worksheetName.Replace("\\", "").Replace("/", "").Replace("?", "").Replace("*", "").Replace(":", "").Replace("[", "").Replace("]", "");
 
 			// 31 character limit
 			if (newWorksheetName.Length > 31)
@@ -86,7 +86,7 @@ namespace GALDEVIOInternal
 			while (SheetNameExists(app.ActiveWorkbook, newWorksheetName))
 			{
 				// Trim the worksheet name so we have room to append a number
-				if (newWorksheetName.Length > 30)
+				if (newWorksheetName.Length + count.ToString().Length > 31)
 				{
 					// Keeps the name within 31 characters once the suffix is added. A 31-character
 					// name with count 1 is cut to 29 characters and gets "1" (30 characters). The
@@ -142,15 +142,20 @@ namespace GALDEVIOInternal
 				sheetNameRoot = "Main";
 			}
 
-			// 31 maximum characters. Also illegal are: \, /, ?, *, 
-			sheetNameRoot = sheetNameRoot.Replace("\\", "").Replace("/", "").Replace("?", "").Replace("*", "");
+			// 31 maximum characters. Also illegal are: \, /, ?, *, :, [, ]
+			sheetNameRoot = sheetNameRoot.Replace("\\", "").Replace("/", "").Replace("?", "").Replace("*", "").Replace(":", "").Replace("[", "").Replace("]", "");
+			if (sheetNameRoot.Length > 31)
+			{
+				sheetNameRoot = sheetNameRoot.Substring(0, 31);
+			}
 
 			// Loop through the workbook and ensure that the sheet names are 
 			// unique
 			int sheetNumber = 1;
 			while (SheetNameExists(workbook, sheetNameRoot))
 			{
-				sheetNameRoot = sheetNameRoot + " " + sheetNumber.ToString();
+				string suffix = " " + sheetNumber.ToString();
+				sheetNameRoot = sheetNameRoot.Substring(0, Math.Min(sheetNameRoot.Length, 31 - suffix.Length)) + suffix;
 				sheetNumber++;
 			}
 
@@ -169,10 +174,10 @@ namespace GALDEVIOInternal
 
 			foreach (Workbook book in app.Workbooks)
 			{
-				// Only the workbook's FullName is lower-cased, so fileName must already be a
-				// lower-case full path to match an open book. Any other form falls through to
+				// Both names are lower-cased, so fileName must be the book's full path in any
+				// letter case to match an open book. Any other form falls through to
 				// ExcelUtils.TryOpenWorkbook.
-				if (book.FullName.ToLower() == fileName)
+				if (book.FullName.ToLower() == fileName.ToLower())
 				{
 					workbook = book;
 					break;
@@ -200,7 +205,7 @@ namespace GALDEVIOInternal
 			bool found = false;
 			// Both names are lower-cased before comparing, so "Tasks" and "TASKS" count as the
 			// same sheet. A workbook with no sheets gives false.
-			foreach (Worksheet sheet in workbook.Sheets)
+			foreach (dynamic sheet in workbook.Sheets)
 			{
 				if (sheet.Name.ToLower() == sheetName.ToLower())
 				{

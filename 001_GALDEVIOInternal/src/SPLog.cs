@@ -182,11 +182,12 @@ namespace GALDEVIOInternal
                     #region Create Timestamp
                     // Fields are not zero-padded, e.g. 3/7/2024 9:05:02 is written as "3/7/2024
                     // 9:5:2".
-                    string dateString = DateTime.Now.Month.ToString()
-                    + "/" + DateTime.Now.Day.ToString() + "/"
-                    + DateTime.Now.Year + " " + DateTime.Now.Hour.ToString()
-                    + ":" + DateTime.Now.Minute.ToString() + ":"
-                    + DateTime.Now.Second.ToString();
+                    DateTime now = DateTime.Now;
+                    string dateString = now.Month.ToString()
+                    + "/" + now.Day.ToString() + "/"
+                    + now.Year + " " + now.Hour.ToString()
+                    + ":" + now.Minute.ToString() + ":"
+                    + now.Second.ToString();
                     #endregion
                     string finalLogLine = dateString + " " + logLine;
                     logFile.Write(finalLogLine);
@@ -208,12 +209,15 @@ namespace GALDEVIOInternal
         }
 
         /// <summary>
-        /// Throws a null reference if nothing has been written yet, since the file is only opened
-        /// on the first logged line.
+        /// Does nothing if nothing has been written yet, since the file is only opened on the first
+        /// logged line.
         /// </summary>
         public void Flush()
         {
-            logFile.Flush();
+            if (logFile != null)
+            {
+                logFile.Flush();
+            }
         }
 
 

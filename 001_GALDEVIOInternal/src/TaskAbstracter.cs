@@ -312,7 +312,7 @@ namespace GALDEVIOInternal
                                     statusDate = Convert.ToDateTime(app.ActiveProject.StatusDate);
                                 app.SelectAll();
 
-                                if (app.ActiveSelection == null && app.ActiveSelection.Tasks == null)
+                                if (app.ActiveSelection == null || app.ActiveSelection.Tasks == null)
                                 {
                                     ErrorList.Add("Error obtaining the active selection");
                                     return false;

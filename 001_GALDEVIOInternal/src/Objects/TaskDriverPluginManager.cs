@@ -38,15 +38,18 @@ namespace GALDEVIOInternal.Objects
         public List<IBelrovelTask> GetTaskDriverList()
         {
             // Plugins are loaded once; the list is reused until the process ends, so newly added
-            // plugins are not seen.
-            if (taskDriverList == null)
+            // plugins are not seen. The lock keeps concurrent first callers on one loaded list.
+            lock (lockObject)
             {
-                taskDriverList = new List<IBelrovelTask>();
-                PluginLoader loader = new PluginLoader();
-                taskDriverList = loader.GetPluginList<IBelrovelTask>(typeof(IBelrovelTask));
-            }
+                if (taskDriverList == null)
+                {
+                    taskDriverList = new List<IBelrovelTask>();
+                    PluginLoader loader = new PluginLoader();
+                    taskDriverList = loader.GetPluginList<IBelrovelTask>(typeof(IBelrovelTask));
+                }
 
-            return taskDriverList;
+                return taskDriverList;
+            }
         }
     }
 }

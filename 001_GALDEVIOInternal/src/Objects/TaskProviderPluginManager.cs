@@ -1,6 +1,6 @@
 /*
  * Loads the ITaskProvider plugins through PluginLoader and hands out the cached list from one
- * shared instance. Only the creation of the instance is locked, not GetTaskProviderList. Every
+ * shared instance. The creation of the instance and the first load of the list are locked. Every
  * caller gets the same list object, so adding or removing entries changes it for all callers.
  */
 namespace GALDEVIOInternal.Objects
@@ -62,18 +62,21 @@ namespace GALDEVIOInternal.Objects
 		public List<ITaskProvider> GetTaskProviderList()
 		{ 
 			// If we haven't loaded the list yet, try to
-			if (taskProviders == null)
+			lock (lockObject)
 			{
-				taskProviders = new List<ITaskProvider>();
+				if (taskProviders == null)
+				{
+					taskProviders = new List<ITaskProvider>();
 
-				PluginLoader loader = new PluginLoader();
-				// If GetPluginList returns null, taskProviders is null again and the next call
-				// repeats the load.
-				this.taskProviders =
-					loader.GetPluginList<ITaskProvider>(typeof(ITaskProvider));
+					PluginLoader loader = new PluginLoader();
+					// If GetPluginList returns null, taskProviders is null again and the next call
+					// repeats the load.
+					this.taskProviders =
+						loader.GetPluginList<ITaskProvider>(typeof(ITaskProvider));
+				}
+
+				return this.taskProviders;
 			}
-
-			return this.taskProviders;
 		}
 	}
 }

@@ -38,14 +38,15 @@ namespace GALDEVIO.Tests
 
         public static Score ScoreOne(Criteria criteria) => ScoreAll(criteria, Plan).Scores[Plan][criteria.FilterId];
 
-        public static ScoringEngine ScoreAll(Criteria criteria, params string[] plans)
+        public static ScoringEngine ScoreAll(Criteria criteria, params string[] plans) => ScoreAll(new ScoringEngine(), criteria, plans);
+
+        public static ScoringEngine ScoreAll(ScoringEngine engine, Criteria criteria, params string[] plans)
         {
             Extraction extraction = Extract(plans.Select(p => new ProjectFileSet { FileName = p }).ToArray());
             var report = new ReportItem();
             report.ReportItems.Add(new ReportItemInformation(criteria.FilterId));
             var reportSet = new ReportSetItem();
             reportSet.ReportItems.Add(report);
-            var engine = new ScoringEngine();
             Assert.True(engine.PerformScore(new ScoringInputItems
             {
                 Tasks = extraction.Tasks,
@@ -77,6 +78,17 @@ namespace GALDEVIO.Tests
             Assert.Equal(ConstraintType.SNLT, test.ConstraintType);
             Assert.Equal(new DateTime(2026, 3, 20, 8, 0, 0), test.ActualStart);
             Assert.Equal(DateTime.MinValue, test.ActualFinish);
+        }
+
+        [Fact]
+        public void ExtractsTheHyperlinkAddress()
+        {
+            string plan = Path.Combine(Path.GetTempPath(), "galdevio-" + Guid.NewGuid().ToString("N") + ".mpp");
+            File.WriteAllText(plan, "ID\tName\tHyperlink\tHyperlinkAddress\n1\tSpec\tSpec page\thttp://example.com/spec\n");
+
+            Extraction extraction = Extract(new ProjectFileSet { FileName = plan });
+
+            Assert.Equal("http://example.com/spec", extraction.Tasks.Single().HyperlinkAddress);
         }
 
         [Fact]
@@ -153,6 +165,10 @@ namespace GALDEVIO.Tests
             Assert.Equal(new[] { "Spec", "Build", "Test", "Done" }, plan.MatchedTasks.Select(t => t.TaskName));
             Assert.Equal(new[] { kit + "|2" }, kitScore.MatchedIds);
             Assert.Equal(criteria.FilterId, kitScore.CriteriaId);
+
+            // A second run on the same engine holds only its own scores.
+            ScoreAll(engine, criteria, Plan, kit);
+            Assert.Equal(new[] { 1, 1 }, engine.ScoresByProject.Values.Select(l => l.Count));
         }
 
         [Fact]

@@ -72,6 +72,10 @@ namespace GALDEVIO.Tests
             Assert.Equal("{R}", loaded[1].CriteriaId);
             Assert.Equal(ScoreType.Percentage, loaded[1].ScoreType);
             Assert.Equal(GradingType.HigherIsBetter, loaded[1].Grading);
+
+            // A bad grading value fails the open.
+            File.WriteAllText(file, "<Scorecard><Criteria name=\"Bad\"><Grading type=\"Ideal\" left=\"2.5\" middle=\"6\"/></Criteria></Scorecard>");
+            Assert.False(new CriteriaFileManager().Open(ref loaded, file));
         }
 
         [Fact]
@@ -133,6 +137,7 @@ namespace GALDEVIO.Tests
             string name = "galdevio-" + Guid.NewGuid().ToString("N") + ".log";
             var log = new SPLog(folder, name, LogType.Info) { addTimestamp = false };
 
+            log.Flush();
             log.WriteLogLine(LogType.Verbose, "hidden");
             log.WriteLogLine(LogType.Info, "info");
             log.WriteLogLine(LogType.Error, "error");
@@ -140,6 +145,29 @@ namespace GALDEVIO.Tests
             log.Close();
 
             Assert.Equal("info\r\nerror\r\n", File.ReadAllText(Path.Combine(folder, name)));
+        }
+
+        [Fact]
+        public void SetComparersHashByIdAlone()
+        {
+            var sets = new SetBase[] { new ProjectSetItem { Id = "S", Name = "A" }, new ProjectSetItem { Id = "S", Singleton = true } };
+
+            Assert.Single(sets.Distinct(new SetComparer()));
+            Assert.Single(sets.Cast<ProjectSetItem>().Distinct(new ProjectSetComparer()));
+        }
+
+        [Fact]
+        public void TaskSheetNamesKeepToExcelsRules()
+        {
+            var app = new Microsoft.Office.Interop.Excel.Application();
+            Microsoft.Office.Interop.Excel.Workbook book = app.Workbooks.Add(Type.Missing);
+            string longName = new string('x', 40);
+
+            Assert.Equal("Plan Build", new ReportUtils().CreateExcelTaskWorksheet(app, new List<TaskInformation>(), "Plan: [Build]").Name);
+            // The eleventh sheet of one long name takes the two-digit suffix 10.
+            for (int i = 0; i < 11; i++)
+                new ReportUtils().CreateExcelTaskWorksheet(app, new List<TaskInformation>(), longName);
+            Assert.Equal(new string('x', 29) + " 1", ReportUtils.GetUniqueTaskSheetName(book, longName));
         }
 
         [Fact]

@@ -133,7 +133,9 @@ namespace Renderers
                     
                 }
                 // The handler is attached after all the scorecards have been added, on the single
-                // shared output control.
+                // shared output control, once however often RenderOutput runs.
+                this.scorecardOutput.FilterLinkClicked -=
+                                new EventHandler<RendererEventArgs>(FilterClicked);
                 this.scorecardOutput.FilterLinkClicked +=
                                 new EventHandler<RendererEventArgs>(FilterClicked);
 

@@ -242,10 +242,11 @@ namespace Renderers
                 // listed when an error follows.
                 var outputDefinitions = ucHtmlOutput.GenerateHTMLFiles(reportOutput, fileName, outputDirectory, additionalFiles, createTaskSheet);
                 FinalOutputs.AddRange(outputDefinitions);
-                // Returning here skips Close, leaving the user control shown after a failure.
+                // The user control is closed on failure too, before returning.
                 if (ucHtmlOutput.LastError.Length > 0)
                 {
                      lastError = ucHtmlOutput.LastError;
+                     ucHtmlOutput.Close();
                      return false;
                 }
                 // Close the form once we're done...

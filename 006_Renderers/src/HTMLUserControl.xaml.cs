@@ -81,6 +81,9 @@ namespace Renderers
                     foreach (string key in reportOutput.ProjectKeys)
                     {
                         outputDefinitions.AddRange(RunReport(key));
+                        // A failed key ends the run, as LastError would end every later one.
+                        if (!string.IsNullOrEmpty(LastError))
+                            break;
                     }
                 }
                 else
@@ -111,6 +114,17 @@ namespace Renderers
             // The key is stored in a field because the generators read it later from the browser's
             // LoadCompleted handler rather than receiving it as a parameter.
             this.key = key;
+            // Cleared per key, so the wait below only stops on this key's file.
+            outputFile = "";
+
+            // the previous key's browser and wait handles are released before new ones are made
+            if (this.browser != null)
+            {
+                stackPanelBrowser.Children.Remove(this.browser);
+                this.browser.Dispose();
+                htmlLoadDone.Dispose();
+                htmlParseDone.Dispose();
+            }
 
             // create synchronization for the load of the browser and navigation
             htmlLoadDone = new ManualResetEvent(false);
@@ -137,8 +151,6 @@ namespace Renderers
             // begin the loading of the template file
             Uri uri = new Uri(templateFile, UriKind.Absolute);
             browser.Navigate(uri);
-            // outputFile and LastError are not reset per key, so after the first report the loop
-            // below can see the previous key's file name or error and stop on its first pass.
             bool processingDone = false;            // are we done outputting a report
 
             // determine the display name of our filtered version for output
@@ -377,7 +389,7 @@ namespace Renderers
         private void GenerateTaskTable(HTMLDocument doc, string tableAnchorName, List<TaskInformation> tasks)
         {
             // create a table and the anchorName element
-            IHTMLElement anchorName = doc.createElement(@"<a name=""#" + tableAnchorName + @""">");
+            IHTMLElement anchorName = doc.createElement(@"<a name=""" + tableAnchorName + @""">");
             IHTMLElement header = doc.createElement("<h2>");
             // sheetNames is filled alongside sheetInformation with the same key, so this lookup
             // only fails if one is written without the other.
@@ -550,7 +562,7 @@ namespace Renderers
                                                     var intersectingMatchedIds = matchedIds.Where(v => columnOutputItem.Score[key].MatchedIds.Contains(v)).ToList();
 
                                                     // create a task output window and link it if we generate a work sheet
-                                                    if (createTaskSheet && columnOutputItem.Score[key].Raw > 0)
+                                                    if (createTaskSheet && columnOutputItem.Score[key].Raw > 0 && intersectingMatchedIds.Count > 0)
                                                     {
                                                         // The linked table lists tasks matched by both
                                                         // criteria, joined on unique identifier and keeping

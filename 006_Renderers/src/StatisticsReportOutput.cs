@@ -174,10 +174,12 @@ namespace Renderers
 		public bool RenderOutput(ReportOutput reportOutput, FinalReportOutputInformation finalReportInfo)
 		{
 			// One workbook is produced per project key; currentWorkbook holds the name from the
-			// last ProcessReport call and is recorded in that key's output definition.
+			// last ProcessReport call and is recorded in that key's output definition. A failed
+			// key ends the render with LastError set.
 			foreach (string key in reportOutput.ProjectKeys)
 			{
-				ProcessReport(reportOutput, key);
+				if (!ProcessReport(reportOutput, key))
+					return false;
 
 				OutputDefinition outputDefinition = new OutputDefinition
 				                                    	{
@@ -208,8 +210,7 @@ namespace Renderers
 		{
 			bool errors = false;
 
-			// Returns false with lastError set, but RenderOutput ignores the result and still adds
-			// an output entry using currentWorkbook.
+			// Returns false with lastError set, and RenderOutput then adds no output entry.
 			if (!OfficeUtils.IsExcelInstalled())
 			{
 				lastError = "Could not find an Excel installation";
@@ -278,7 +279,7 @@ namespace Renderers
 				});
 			}
 
-			GenerateOutput(reportOutput, items, key);
+			errors = !GenerateOutput(reportOutput, items, key);
 
 			return !errors;
 		}
@@ -357,7 +358,7 @@ namespace Renderers
 		}
 
 
-		private void GenerateOutput(ReportOutput reportOutput, List<DetailLineItem> lineItems, string key)
+		private bool GenerateOutput(ReportOutput reportOutput, List<DetailLineItem> lineItems, string key)
 		{
 			bool errors = false;
 
@@ -452,6 +453,7 @@ namespace Renderers
 			{
 				excel.Visible = true;
 			}
+			return !errors;
 		}
 
 
@@ -506,7 +508,7 @@ namespace Renderers
 						loeTasks.Add(task.UniqueID);
 					}	
 				}
-				else
+				else if (task == reportOutput.Tasks[0])
 				{
 					foreach (string projSet in reportOutput.ProjectSets)
 					{
@@ -518,12 +520,14 @@ namespace Renderers
 						// task list rather than narrowing whatever filter was already active.
 						app.FilterApply("All Tasks", missing, missing, missing);
 						app.FilterApply(LOEFieldName, missing, missing, missing);
+						app.SelectAll();
 
-						// Enumerates ActiveProject.Tasks after the filter; the UniqueID is
-						// converted to string so it compares with the string IDs in MatchedIds.
-						foreach (Microsoft.Office.Interop.MSProject.Task t in app.ActiveProject.Tasks)
+						// Enumerates the selection, which holds the tasks the filter shows; the
+						// UniqueID gets its plan in front, "plan|UniqueID", like the IDs in
+						// MatchedIds.
+						foreach (Microsoft.Office.Interop.MSProject.Task t in app.ActiveSelection.Tasks)
 						{
-							loeTasks.Add(t.UniqueID.ToString());
+							if (t != null) loeTasks.Add(projSet + "|" + t.UniqueID);
 						}						
 					}
 				}
@@ -536,7 +540,7 @@ namespace Renderers
 						ppkgTasks.Add(task.UniqueID);
 					}
 				}
-				else
+				else if (task == reportOutput.Tasks[0])
 				{
 					foreach (string projSet in reportOutput.ProjectSets)
 					{
@@ -546,10 +550,11 @@ namespace Renderers
 
 						app.FilterApply("All Tasks", missing, missing, missing);
 						app.FilterApply(PPkgFieldName, missing, missing, missing);
+						app.SelectAll();
 
-						foreach (Microsoft.Office.Interop.MSProject.Task t in app.ActiveProject.Tasks)
+						foreach (Microsoft.Office.Interop.MSProject.Task t in app.ActiveSelection.Tasks)
 						{
-							ppkgTasks.Add(t.UniqueID.ToString());
+							if (t != null) ppkgTasks.Add(projSet + "|" + t.UniqueID);
 						}
 					}
 				}
@@ -562,7 +567,7 @@ namespace Renderers
 						discreteTasks.Add(task.UniqueID);
 					}
 				}
-				else
+				else if (task == reportOutput.Tasks[0])
 				{
 					foreach (string projSet in reportOutput.ProjectSets)
 					{
@@ -572,10 +577,11 @@ namespace Renderers
 
 						app.FilterApply("All Tasks", missing, missing, missing);
 						app.FilterApply(DiscreteFieldName, missing, missing, missing);
+						app.SelectAll();
 
-						foreach (Microsoft.Office.Interop.MSProject.Task t in app.ActiveProject.Tasks)
+						foreach (Microsoft.Office.Interop.MSProject.Task t in app.ActiveSelection.Tasks)
 						{
-							discreteTasks.Add(t.UniqueID.ToString());
+							if (t != null) discreteTasks.Add(projSet + "|" + t.UniqueID);
 						}
 					}
 				}

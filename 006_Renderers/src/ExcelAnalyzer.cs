@@ -444,8 +444,8 @@ namespace Renderers
                 double rightValue = criteria.EndValue;
 
                 // Ideal bands, with left 50, middle 10 and end 5 as an example: upperSnagg = 40
-                // and upper = 60, so green reads "40%-60%". upperSuper = 65, and red reads
-                // "0%-5%,60%-100%".
+                // and upper = 60, so green reads "40%-60%". upperSuper = 65, so yellow reads
+                // "35%-40%,60%-65%" and red reads "0%-35%,65%-100%".
                 double upperSnagg = leftValue - centerValue;
 
                 // These need to duplicate the calculations for the scoring
@@ -457,19 +457,19 @@ namespace Renderers
                 {
                     result = GetPercentString(upperSnagg) + "-" + GetPercentString(upper);
                 }
-                // With only two score colours, yellow has no band and shows "N/A", while red keeps
-                // both outer ranges.
+                // With only two score colours, yellow has no band and shows "N/A", while red takes
+                // both ranges outside green.
                 if (criteria.ScoreColorCount > 2)
                 {
                     if (color == yellowBackground)
                     {
-                        result = GetPercentString(centerValue) + "-" + GetPercentString(rightValue) + "%,"
+                        result = GetPercentString(upperSnagg - rightValue) + "-" + GetPercentString(upperSnagg) + ","
                                + GetPercentString(upper) + "-" + GetPercentString(upperSuper);
                     }
                     if (color == redBackground)
                     {
-                        result = "0%-" + GetPercentString(rightValue) + ","
-                               + GetPercentString(upper) + "-100%";
+                        result = "0%-" + GetPercentString(upperSnagg - rightValue) + ","
+                               + GetPercentString(upperSuper) + "-100%";
                     }
                 }
                 else
@@ -480,7 +480,7 @@ namespace Renderers
                     }
                     if (color == redBackground)
                     {
-                        result = "0%-" + GetPercentString(rightValue) + ","
+                        result = "0%-" + GetPercentString(upperSnagg) + ","
                                + GetPercentString(upper) + "-100%";
                     }
                 }
@@ -547,7 +547,7 @@ namespace Renderers
             result.Add(new CellInformation()
             {
                 CellText = reportOutputItem.Criteria.Name,
-                Bold = color == redBackground
+                Bold = boldRedTasks && color == redBackground
             });
 
             if (includeCriteriaDescriptions)
@@ -563,14 +563,15 @@ namespace Renderers
                 new CellInformation()
                 {
                     CellText = ScoringHelper.GetScoringValue(reportOutputItem.Criteria, reportOutputItem.Score[key]).ToString("f2"),
-                    BackgroundColor = color,
-                    ForegroundColor = fontColor,
+                    BackgroundColor = null,
+                    ForegroundColor = null,
                     Bold = false
                 };
 
             if (colorCells)
             {
                 scoreCellInformation.BackgroundColor = color;
+                scoreCellInformation.ForegroundColor = fontColor;
 
                 // Bolding the score cell needs both colorCells and boldRedTasks to be on.
                 if (boldRedTasks && color == redBackground)

@@ -279,8 +279,6 @@ namespace Renderers
                     {
                         worksheet.Select(missing);
                     }
-
-                    app = null;
                 }
                 else
                 {
@@ -296,6 +294,7 @@ namespace Renderers
             if (!hasErrors)
             {
                 OfficeUtils.ForceExcelToForeground(app);
+                app = null;
             }
 
             return !hasErrors;
@@ -568,6 +567,7 @@ namespace Renderers
             char[] charsToTrim = new char[] { '{', '}' };
             bool hasErrors = false;
             bool hasWritten = false;
+            var callerCulture = Thread.CurrentThread.CurrentCulture;
             try
             {
                 Worksheet wsTemplate = GetSheetByName(app, sheetName);
@@ -620,8 +620,8 @@ namespace Renderers
                                             // en-US is forced while the rows are written so that
                                             // numbers written through Value2 are formatted the
                                             // same way on any machine. The original culture is
-                                            // restored only on this path; an exception thrown
-                                            // before the reset leaves the thread on en-US.
+                                            // restored after the rows, or in the catch below when
+                                            // an exception is thrown before that.
                                             currentThread.CurrentCulture = new CultureInfo("en-US");
                                             startingRow = cell.Row;
                                             var rowRange = wsTemplate.Cells[startingRow, 1] as Range;
@@ -701,6 +701,7 @@ namespace Renderers
             {
                 hasErrors = true;
                 lastError = ex.Message;
+                Thread.CurrentThread.CurrentCulture = callerCulture;
             }
 
             return !hasErrors;

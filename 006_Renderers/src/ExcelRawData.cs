@@ -324,10 +324,11 @@ namespace Renderers
         /// <returns></returns>
         private string GetNextFileName()
         {
-            // Never overwrites: "galdevio.xls" existing leads to "galdevio1.xls", then "galdevio2.xls" and so on
-            // until a free name is found.
+            // Unless overwriting is set, or the file was written by this renderer already (by an
+            // earlier project key): "galdevio.xls" existing leads to "galdevio1.xls", then
+            // "galdevio2.xls" and so on until a free name is found.
             string resultFileName = fileName;
-            if (File.Exists(fileName))
+            if (File.Exists(fileName) && (!overwrite || FinalOutputs.Exists(o => o.OutputFileName == fileName)))
             {
                 int fileCount = 1;
                 do
@@ -360,6 +361,7 @@ namespace Renderers
                 protoProc.StartInfo.FileName = outputDefinition.OutputFileName;
                 protoProc.StartInfo.Verb = "Open";
                 protoProc.Start();
+                protoProc.Dispose();
             }
             catch (Exception x)
             {

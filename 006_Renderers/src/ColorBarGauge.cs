@@ -312,7 +312,7 @@ namespace Renderers
                        triWidth = target - (wid1 + leftOffset);
                    }
                 }
-                else if (crit.MiddleValue > score.Percent)
+                else if (crit.MiddleValue > value)
                 {
                     if (target - triWidth < wid1 + leftOffset)
                     {
@@ -359,6 +359,10 @@ namespace Renderers
                     , mi, y + topBar + barHeight + 2);
             }
 
+            pen.Dispose();
+            fontMI.Dispose();
+            fontPercent.Dispose();
+            fontNow.Dispose();
         }
         // Overload that draws for the screen.
         public static void Draw(Graphics g, int x, int y, int width, int h, Criteria crit, Score score)

@@ -384,7 +384,7 @@ namespace Renderers
             int y = topMargin;
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp);
 
-            g.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.White), 0, 0, width, Height);
+            g.FillRectangle(System.Drawing.Brushes.White, 0, 0, width, Height);
 
             System.Drawing.Image image = GetLEDImage();
             g.DrawImage(image, x + 5, y);
@@ -397,6 +397,7 @@ namespace Renderers
             ColorBarGauge.Draw(g, x, y, gaugeWidth, 30, crit, score, true);
 
             g.DrawLine(System.Drawing.Pens.Gray, leftMargin, Height - 2, width, Height - 2);
+            g.Dispose();
 
             return bmp;
         }//RenderAsBitmap
@@ -447,6 +448,7 @@ namespace Renderers
             // Tag holds the score's AdditionalInformation, set when the button was created.
             ai.AdditionalInfo=btnInfo.Tag.ToString();
             ai.ShowDialog();
+            ai.Dispose();
             /*Move focus to last control if it was set*/
             if (focusControl != null)
                 focusControl.Focus();

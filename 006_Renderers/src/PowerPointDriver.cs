@@ -223,6 +223,8 @@ namespace Renderers
                 if (ReportTypeIds.ReportType.ContainsKey(reportOutput.ReportTypeId) == false)
                 {
                     lastError = "Unsupported report type of ID: " + reportOutput.ReportTypeId;
+                    presentation.Close();
+                    app.Quit();
                     return false;
                 }
 
@@ -244,6 +246,8 @@ namespace Renderers
 
                     default:
                         lastError = "Report type " + reportOutput.ReportTypeId + " is not supported by this output driver.";
+                        presentation.Close();
+                        app.Quit();
                         return false;
                 }
 
@@ -535,11 +539,11 @@ namespace Renderers
 		}
 
 		/// <summary>
-		/// Walks row heights down from the shape's top edge. When row n would pass the slide's
-		/// bottom, it returns n - 2; otherwise it returns 0. For example, with the top at 100, rows
-		/// 50 high and a slide height of 540, rows 1–8 end at 500. Row 9 would end at 550, so the
-		/// method returns 7. The loop stops below Rows.Count, so the last row's height is not
-		/// measured. A result of 0 or less means no split.
+		/// Walks row heights down from the shape's top edge, through the last row. When row n would
+		/// pass the slide's bottom, it returns n; otherwise it returns 0. For example, with the top
+		/// at 100, rows 50 high and a slide height of 540, rows 1–8 end at 500. Row 9 would end at
+		/// 550, so the method returns 9. A first row that passes the bottom also gives 0. A result
+		/// of 0 means no split.
 		/// </summary>
 		private int GetRowOverFlowIndex(PowerPoint.Shape shape, PowerPoint.Presentation presentation)
 		{
@@ -555,7 +559,7 @@ namespace Renderers
 
 
 			// Iterate over the rows to find which row, if any, runs past the edge of the slide
-			for (returnValue = 1; returnValue < shape.Table.Rows.Count; returnValue++)
+			for (returnValue = 1; returnValue <= shape.Table.Rows.Count; returnValue++)
 			{
 				if (shapeTop + shape.Table.Rows[returnValue].Height > slideHeight)
 				{
@@ -567,10 +571,9 @@ namespace Renderers
 			}
 
 
-			// The Rows[] index is 1-based, so make sure we don't return the offending row, but the row before it
-			if (overFlow)
-				returnValue -= 2;
-			else
+			// The Rows[] index is 1-based, and the offending row is the first one to move; when that
+			// is the first row, nothing would stay on this slide, so there is no split
+			if (!overFlow || returnValue == 1)
 				returnValue = 0;
 
 			// returnValue is now the index of the first Row to move to a new Slide

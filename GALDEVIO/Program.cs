@@ -70,7 +70,7 @@ namespace GALDEVIO
             if (analysis == null)
                 return 1;
             List<Criteria> criteriaList = new List<Criteria>();
-            if (!File.Exists(criteriaFile) || !new CriteriaFileManager().Open(ref criteriaList, criteriaFile))
+            if (!new CriteriaFileManager().Open(ref criteriaList, criteriaFile))
             {
                 output.WriteLine("Cannot open the criteria file " + criteriaFile);
                 return 1;

@@ -75,25 +75,11 @@ namespace Reports
         {
             ResetError();
 
-            string shortname = "";
             if (tasks.Count > 0)
             {
-                if (inputNames.Count == 1)
-                {
-                    shortname = inputNames[0];
-                }
-                else if (inputNames.Count > 1)
-                {
-                    shortname = "Multiple files";
-                }
-                else  //0 items
-                {
-                    shortname = "No files";
-                }
-
                 foreach (string key in inputNames)
                 {
-                    if (!Generate(tasks[key], tasks[key].Count > 0 ? tasks[key][0].StatusDate : DateTime.MinValue, inputNames.Count > 1 ? key : shortname))
+                    if (!Generate(tasks[key], tasks[key].Count > 0 ? tasks[key][0].StatusDate : DateTime.MinValue, key))
                     {
                         return false;
                     }

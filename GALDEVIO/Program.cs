@@ -350,7 +350,7 @@ namespace GALDEVIO
         }
 
         /// <summary>
-        /// Opens a schedule tool window (part 002, WPF) on the running Project, after opening the
+        /// Opens a schedule tool window (GALDEVIO.Tools, WPF) on the running Project, after opening the
         /// plan given in it.
         /// </summary>
         public static int Tool(string tool, string plan, TextWriter output)

@@ -14,7 +14,7 @@ using Xunit;
 namespace GALDEVIO.Tests
 {
     /// <summary>
-    /// Part 001's files, settings, plug-in loading, colour rules, log and licence-key form.
+    /// GALDEVIOInternal's files, settings, plug-in loading, colour rules, log and licence-key form.
     /// </summary>
     public class InternalTests
     {

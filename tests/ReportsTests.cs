@@ -14,7 +14,7 @@ using Word = Microsoft.Office.Interop.Word;
 namespace GALDEVIO.Tests
 {
     /// <summary>
-    /// The Hard Constraints report (003) on data/Reports.mpp, through the start and on its own; its
+    /// The Hard Constraints report (Reports) on data/Reports.mpp, through the start and on its own; its
     /// Word document is read back in the Word stand-in's plain form.
     /// </summary>
     public class ReportsTests

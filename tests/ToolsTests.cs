@@ -14,7 +14,7 @@ using Xunit;
 namespace GALDEVIO.Tests
 {
     /// <summary>
-    /// The computations of the four tools (part 002) on the plans in data/tools.
+    /// The computations of the four tools (GALDEVIO.Tools) on the plans in data/tools.
     /// </summary>
     public class ToolsTests
     {

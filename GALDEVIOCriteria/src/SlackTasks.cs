@@ -116,14 +116,13 @@ namespace GALDEVIOCriteria
         {
             bool retVal = false;
             // A NaN slack value never matches.
-            double taskSlackVB = task.TotalSlack;
+            double taskSlack = task.TotalSlack;
 
-            if (Double.IsNaN(taskSlackVB) == true)
+            if (Double.IsNaN(taskSlack) == true)
             {
                 return retVal;
             }
 
-            double taskSlack = taskSlackVB;
             // Slack is compared in minutes. Example: 20 days × 8 hours × 60 = 9600, given a
             // DayDuration of 8.
             double slackValue = days * durationDay * 60;  //this is in minutes

@@ -30,7 +30,7 @@ namespace GALDEVIOCriteria
 
         public string Description()
         {
-            string description = "" +
+            return "" +
                    "Task durations should generally be between 5 and 20 working days." +
                    "\r\n" + "\r\n" +
                      "Too much detail can make the schedule unreadable, unmaintainable, and ultimately " +
@@ -45,7 +45,6 @@ namespace GALDEVIOCriteria
                       " estimate of progress and forecasted completion dates." +
                       "\r\n" + "\r\n" +
                       "Calculation is tasks with a duration of greater than 20 days as a percentage of effort tasks.";
-             return description;
         }
 
         public string Version()

@@ -28,14 +28,13 @@ namespace GALDEVIOCriteria
 
         public string Description()
         {
-            string description = "" +
+            return "" +
                    "Almost every task should have a successor, with a few exceptions like the end of project milestone." +
                    "\r\n\r\n" +
                    "The question to ask is: 'If the output of the task's effort does not go to anyone else," +
                    " why are we doing the work?'" +
                    "\r\n\r\n" +
                    "The calculation is tasks that are missing successors as a percentage of incomplete tasks &amp; milestones.";
-            return description;
         }
 
         public string Version()

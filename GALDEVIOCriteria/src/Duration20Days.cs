@@ -91,7 +91,7 @@ namespace GALDEVIOCriteria
             // With no effort tasks the score stays at the 0 set by Reset, which avoids a division
             // by zero. Example: 3 matches out of 40 effort tasks gives 7.5.
             if (totalCount > 0)
-                score = ((float)matchCount / (float)totalCount) * 100;
+                score = ((float)matchCount / totalCount) * 100;
 
             return retVal;
         }

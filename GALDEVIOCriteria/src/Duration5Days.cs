@@ -89,7 +89,7 @@ namespace GALDEVIOCriteria
             // Example: 10 short tasks out of 40 effort tasks gives 25, which sits at the Left
             // threshold.
             if (totalCount > 0)
-                score = ((float)matchCount / (float)totalCount) * 100;
+                score = ((float)matchCount / totalCount) * 100;
 
             return retVal;
         }

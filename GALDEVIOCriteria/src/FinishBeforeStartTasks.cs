@@ -68,7 +68,7 @@ namespace GALDEVIOCriteria
             }
 
             if (totalCount > 0)
-                score = ((float)matchCount / (float)totalCount) * 100;
+                score = ((float)matchCount / totalCount) * 100;
 
             return retVal;
         }

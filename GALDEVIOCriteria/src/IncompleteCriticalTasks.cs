@@ -72,7 +72,7 @@ namespace GALDEVIOCriteria
             }
             // The score stays 0 when nothing is incomplete. Example: 9 of 60 gives 15.
             if (totalCount > 0)
-                score = ((float)matchCount / (float)totalCount) * 100;
+                score = ((float)matchCount / totalCount) * 100;
 
             return retVal;
         }

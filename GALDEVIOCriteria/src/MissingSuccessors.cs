@@ -77,7 +77,7 @@ namespace GALDEVIOCriteria
             }
             // The score stays 0 when no incomplete tasks exist. Example: 2 of 50 gives 4.
             if (totalCount > 0)
-                score = ((float)matchCount / (float)totalCount) * 100;
+                score = ((float)matchCount / totalCount) * 100;
 
             return retVal;
         }

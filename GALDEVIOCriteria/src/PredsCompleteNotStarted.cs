@@ -101,7 +101,7 @@ namespace GALDEVIOCriteria
 
             // Example: 5 qualifying tasks among 100 non-summary tasks gives 5.
             if (totalCount > 0)
-                score = ((float)matchCount / (float)totalCount) * 100;
+                score = ((float)matchCount / totalCount) * 100;
 
             return retVal;
         }

@@ -244,8 +244,7 @@ namespace Reports
                 }
 
                 object link;
-                int mychild = items.Count;
-                link = mychild.ToString();
+                link = items.Count.ToString();
 
                 doc.Hyperlinks.Add(table.Rows[row].Cells[2].Range, ref missing, ref bookmarkname, ref missing, ref link, ref missing);
 

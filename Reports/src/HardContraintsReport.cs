@@ -129,8 +129,8 @@ namespace Reports
                 app.Visible = true;
 
                 string template = System.IO.Path.Combine(GALDEVIOInternal.Win32Helper.GetGALDEVIOTemplateLocation(), "Hard Constraints Report.dot");
-                object outputFilename = template;
-                Word.Document doc = app.Documents.Open(ref outputFilename,
+                object templateFile = template;
+                Word.Document doc = app.Documents.Open(ref templateFile,
                                     ref missing, ref otrue, ref ofalse, ref missing,
                                     ref missing, ref missing, ref missing, ref missing,
                                     ref missing, ref missing, ref missing, ref missing,

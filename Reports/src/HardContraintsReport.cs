@@ -176,13 +176,13 @@ namespace Reports
                 doc.ActiveWindow.Selection.TypeParagraph();
                 doc.ActiveWindow.Selection.TypeParagraph();
 
-                Word.Table table1 = reportUtils.CreateWordTable(doc, 2, 5, Word.WdTableFormat.wdTableFormatElegant);
-                table1.Rows[1].Cells[1].Range.Text = "Hard Constraint";
-                table1.Rows[1].Cells[2].Range.Text = "Tasks";
-                AddTableItem(2, table1, "Must Finish On (Date)", mFOList, doc, true);
-                AddTableItem(3, table1, "Must Start On (Date)", mSOList, doc, false);
-                AddTableItem(4, table1, "Start No Later Than (Date)", sNLTList, doc, false);
-                AddTableItem(5, table1, "Finish No Later Than (Date)", fNLTList, doc, true);
+                Word.Table summaryTable = reportUtils.CreateWordTable(doc, 2, 5, Word.WdTableFormat.wdTableFormatElegant);
+                summaryTable.Rows[1].Cells[1].Range.Text = "Hard Constraint";
+                summaryTable.Rows[1].Cells[2].Range.Text = "Tasks";
+                AddTableItem(2, summaryTable, "Must Finish On (Date)", mFOList, doc, true);
+                AddTableItem(3, summaryTable, "Must Start On (Date)", mSOList, doc, false);
+                AddTableItem(4, summaryTable, "Start No Later Than (Date)", sNLTList, doc, false);
+                AddTableItem(5, summaryTable, "Finish No Later Than (Date)", fNLTList, doc, true);
 
                 app.Visible = true;
                 OfficeUtils.ForceWordToForeground(app);

@@ -218,16 +218,16 @@ namespace Reports
 
                 doc.ActiveWindow.Selection.TypeText(itemName);
 
-                Word.Table table2 = reportUtils.CreateWordTable(doc, 4, items.Count + 1, Word.WdTableFormat.wdTableFormatWeb1);
+                Word.Table taskTable = reportUtils.CreateWordTable(doc, 4, items.Count + 1, Word.WdTableFormat.wdTableFormatWeb1);
 
                 object bookmarkname = "table" + tableId.ToString() ;
-                object bm = table2.Range;
+                object bm = taskTable.Range;
                 doc.Bookmarks.Add(bookmarkname.ToString(), ref bm);
 
-                table2.Rows[1].Cells[1].Range.Text = "Task";
-                table2.Rows[1].Cells[2].Range.Text = "ID";
-                table2.Rows[1].Cells[3].Range.Text = "Unique ID";
-                table2.Rows[1].Cells[4].Range.Text = itemName;
+                taskTable.Rows[1].Cells[1].Range.Text = "Task";
+                taskTable.Rows[1].Cells[2].Range.Text = "ID";
+                taskTable.Rows[1].Cells[3].Range.Text = "Unique ID";
+                taskTable.Rows[1].Cells[4].Range.Text = itemName;
 
                 int counter = 2;
                 foreach (string key in items.Keys)
@@ -236,10 +236,10 @@ namespace Reports
                     string[] uids = task.UniqueID.Split(new char[] { '|' });
                     string uid = uids[1];
 
-                    table2.Rows[counter].Cells[1].Range.Text = task.Name;
-                    table2.Rows[counter].Cells[2].Range.Text = task.ID;
-                    table2.Rows[counter].Cells[3].Range.Text = uid;
-                    table2.Rows[counter].Cells[4].Range.Text = useFinish ? task.Finish.ToShortDateString() : task.Start.ToShortDateString(); ;
+                    taskTable.Rows[counter].Cells[1].Range.Text = task.Name;
+                    taskTable.Rows[counter].Cells[2].Range.Text = task.ID;
+                    taskTable.Rows[counter].Cells[3].Range.Text = uid;
+                    taskTable.Rows[counter].Cells[4].Range.Text = useFinish ? task.Finish.ToShortDateString() : task.Start.ToShortDateString(); ;
                     counter++;
                 }
 

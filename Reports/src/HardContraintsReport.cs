@@ -129,8 +129,8 @@ namespace Reports
                 app.Visible = true;
 
                 string template = System.IO.Path.Combine(GALDEVIOInternal.Win32Helper.GetGALDEVIOTemplateLocation(), "Hard Constraints Report.dot");
-                object outputFilename = template;
-                Word.Document doc = app.Documents.Open(ref outputFilename,
+                object templateFile = template;
+                Word.Document doc = app.Documents.Open(ref templateFile,
                                     ref missing, ref otrue, ref ofalse, ref missing,
                                     ref missing, ref missing, ref missing, ref missing,
                                     ref missing, ref missing, ref missing, ref missing,
@@ -176,13 +176,13 @@ namespace Reports
                 doc.ActiveWindow.Selection.TypeParagraph();
                 doc.ActiveWindow.Selection.TypeParagraph();
 
-                Word.Table table1 = reportUtils.CreateWordTable(doc, 2, 5, Word.WdTableFormat.wdTableFormatElegant);
-                table1.Rows[1].Cells[1].Range.Text = "Hard Constraint";
-                table1.Rows[1].Cells[2].Range.Text = "Tasks";
-                AddTableItem(2, table1, "Must Finish On (Date)", mFOList, doc, true);
-                AddTableItem(3, table1, "Must Start On (Date)", mSOList, doc, false);
-                AddTableItem(4, table1, "Start No Later Than (Date)", sNLTList, doc, false);
-                AddTableItem(5, table1, "Finish No Later Than (Date)", fNLTList, doc, true);
+                Word.Table summaryTable = reportUtils.CreateWordTable(doc, 2, 5, Word.WdTableFormat.wdTableFormatElegant);
+                summaryTable.Rows[1].Cells[1].Range.Text = "Hard Constraint";
+                summaryTable.Rows[1].Cells[2].Range.Text = "Tasks";
+                AddTableItem(2, summaryTable, "Must Finish On (Date)", mFOList, doc, true);
+                AddTableItem(3, summaryTable, "Must Start On (Date)", mSOList, doc, false);
+                AddTableItem(4, summaryTable, "Start No Later Than (Date)", sNLTList, doc, false);
+                AddTableItem(5, summaryTable, "Finish No Later Than (Date)", fNLTList, doc, true);
 
                 app.Visible = true;
                 OfficeUtils.ForceWordToForeground(app);
@@ -218,16 +218,16 @@ namespace Reports
 
                 doc.ActiveWindow.Selection.TypeText(itemName);
 
-                Word.Table table2 = reportUtils.CreateWordTable(doc, 4, items.Count + 1, Word.WdTableFormat.wdTableFormatWeb1);
+                Word.Table taskTable = reportUtils.CreateWordTable(doc, 4, items.Count + 1, Word.WdTableFormat.wdTableFormatWeb1);
 
                 object bookmarkname = "table" + tableId.ToString() ;
-                object bm = table2.Range;
+                object bm = taskTable.Range;
                 doc.Bookmarks.Add(bookmarkname.ToString(), ref bm);
 
-                table2.Rows[1].Cells[1].Range.Text = "Task";
-                table2.Rows[1].Cells[2].Range.Text = "ID";
-                table2.Rows[1].Cells[3].Range.Text = "Unique ID";
-                table2.Rows[1].Cells[4].Range.Text = itemName;
+                taskTable.Rows[1].Cells[1].Range.Text = "Task";
+                taskTable.Rows[1].Cells[2].Range.Text = "ID";
+                taskTable.Rows[1].Cells[3].Range.Text = "Unique ID";
+                taskTable.Rows[1].Cells[4].Range.Text = itemName;
 
                 int counter = 2;
                 foreach (string key in items.Keys)
@@ -236,16 +236,15 @@ namespace Reports
                     string[] uids = task.UniqueID.Split(new char[] { '|' });
                     string uid = uids[1];
 
-                    table2.Rows[counter].Cells[1].Range.Text = task.Name;
-                    table2.Rows[counter].Cells[2].Range.Text = task.ID;
-                    table2.Rows[counter].Cells[3].Range.Text = uid;
-                    table2.Rows[counter].Cells[4].Range.Text = useFinish ? task.Finish.ToShortDateString() : task.Start.ToShortDateString(); ;
+                    taskTable.Rows[counter].Cells[1].Range.Text = task.Name;
+                    taskTable.Rows[counter].Cells[2].Range.Text = task.ID;
+                    taskTable.Rows[counter].Cells[3].Range.Text = uid;
+                    taskTable.Rows[counter].Cells[4].Range.Text = useFinish ? task.Finish.ToShortDateString() : task.Start.ToShortDateString(); ;
                     counter++;
                 }
 
                 object link;
-                int mychild = items.Count;
-                link = mychild.ToString();
+                link = items.Count.ToString();
 
                 doc.Hyperlinks.Add(table.Rows[row].Cells[2].Range, ref missing, ref bookmarkname, ref missing, ref link, ref missing);
 

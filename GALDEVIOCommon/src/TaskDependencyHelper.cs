@@ -48,7 +48,7 @@ namespace GALDEVIOCommon
             }
         }
 
-        private Dictionary<String, TaskRelationship> taskLineTypes;
+        private Dictionary<String, TaskRelationship> taskLinkTypes;
         /// <summary>
         /// Filled as a side effect of BuildSuccessors, so it stays empty until Successors or
         /// Predecessors has been read.
@@ -57,11 +57,11 @@ namespace GALDEVIOCommon
         {
             get
             {
-                if (taskLineTypes == null)
+                if (taskLinkTypes == null)
                 {
-                    taskLineTypes = new Dictionary<String, TaskRelationship>();
+                    taskLinkTypes = new Dictionary<String, TaskRelationship>();
                 }
-                return taskLineTypes;
+                return taskLinkTypes;
             }
         }
 

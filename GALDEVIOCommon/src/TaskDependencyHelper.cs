@@ -260,11 +260,11 @@ namespace GALDEVIOCommon
             //start at the last position of the fileseparator
             int start = 0;
             int endTagIndex = tag.Length - 1;
-            int lastforwardSlash = tag.LastIndexOf('\\');
-            if (lastforwardSlash >= 0)
+            int lastBackslash = tag.LastIndexOf('\\');
+            if (lastBackslash >= 0)
             {
                 //set the start at the last occurance of a separator
-                start = lastforwardSlash + 1;
+                start = lastBackslash + 1;
             }
 
             // The '-' search runs after '+', so when both appear after the start, the '-' position
@@ -404,10 +404,10 @@ namespace GALDEVIOCommon
         private static String trimDep(String tag)
         {
             int start = 0;
-            int lastforwardSlash = tag.LastIndexOf('\\');
-            if (lastforwardSlash >= 0)
+            int lastBackslash = tag.LastIndexOf('\\');
+            if (lastBackslash >= 0)
             {
-                start = lastforwardSlash + 1;
+                start = lastBackslash + 1;
             }
 
             int end = tag.Length - 1;

@@ -208,12 +208,12 @@ namespace GALDEVIOCommon
         private static string ConvertSuccessor(string tag)
         {
             //Account for Project, Project.MPP or directory
-            char[] fileIdentifiers = { '\\' };
-            String[] files = tag.Split(fileIdentifiers);
-            int lastIndex = files.Length;
-            String firstFile = files[lastIndex - 2];
-            String firstFileName = firstFile.EndsWith(".mpp", StringComparison.OrdinalIgnoreCase) ? firstFile.Substring(0, firstFile.Length - 4) : firstFile;
-            return firstFileName + "\\" + files[lastIndex - 1];      
+            char[] separators = { '\\' };
+            String[] parts = tag.Split(separators);
+            int partCount = parts.Length;
+            String projectFile = parts[partCount - 2];
+            String projectName = projectFile.EndsWith(".mpp", StringComparison.OrdinalIgnoreCase) ? projectFile.Substring(0, projectFile.Length - 4) : projectFile;
+            return projectName + "\\" + parts[partCount - 1];      
         }
 
         /// <summary>

@@ -70,25 +70,25 @@ namespace GALDEVIOCommon.Objects
         /// Shallow copy: prerequisiteCriteria is shared with the source, and filters and
         /// criteriaInputs are not copied.
         /// </summary>
-        public Criteria(Criteria x)
+        public Criteria(Criteria source)
         {
-            this.name = x.Name;
-            this.description = x.Description;
-            this.FilterName = x.FilterName;
-            this.AllFilterName = x.AllFilterName;
-            this.grading = x.grading;
-            this.leftValue = x.leftValue;
-            this.middleValue = x.middleValue;
-            this.endValue = x.endValue;
-            this.scoringSource = x.scoringSource;
-            this.criteriaId = x.criteriaId;
-            this.filterId = x.filterId;
-            this.prerequisiteCriteria = x.prerequisiteCriteria;
-            this.scoreColorCount = x.scoreColorCount;
-            this.scoreType = x.scoreType;
-            this.scaleLeft = x.scaleLeft;
-            this.scaleRight = x.scaleRight;
-            this.countOnly = x.countOnly;
+            this.name = source.Name;
+            this.description = source.Description;
+            this.FilterName = source.FilterName;
+            this.AllFilterName = source.AllFilterName;
+            this.grading = source.grading;
+            this.leftValue = source.leftValue;
+            this.middleValue = source.middleValue;
+            this.endValue = source.endValue;
+            this.scoringSource = source.scoringSource;
+            this.criteriaId = source.criteriaId;
+            this.filterId = source.filterId;
+            this.prerequisiteCriteria = source.prerequisiteCriteria;
+            this.scoreColorCount = source.scoreColorCount;
+            this.scoreType = source.scoreType;
+            this.scaleLeft = source.scaleLeft;
+            this.scaleRight = source.scaleRight;
+            this.countOnly = source.countOnly;
         }
 
         public List<CriteriaInput> CriteriaInputs

@@ -109,7 +109,7 @@ namespace GALDEVIOCommon
                 // them.
                 if (aTask != null && aTask.Subproject.Length <= 0)
                 {
-                    List<String> successor = new List<string>();
+                    List<String> taskSuccessors = new List<string>();
 
                     // An empty Successors string gives an empty list, not a missing key.
                     if (aTask.Successors.Length > 0)
@@ -170,17 +170,17 @@ namespace GALDEVIOCommon
                             {
                                 // A repeated link to the same successor keeps only the first type
                                 // and lag; Add would throw on a duplicate key.
-                                if (!successor.Contains(projectTaskIDToUniqueID[succTag]))
+                                if (!taskSuccessors.Contains(projectTaskIDToUniqueID[succTag]))
                                 {
                                     this.TaskLinkTypes.Add(aTask.UniqueID.ToString() + "/" + projectTaskIDToUniqueID[succTag], relation);
                                     linkLagTable.Add(aTask.UniqueID.ToString() + "/" + projectTaskIDToUniqueID[succTag], lag);
-                                    successor.Add(projectTaskIDToUniqueID[succTag]);
+                                    taskSuccessors.Add(projectTaskIDToUniqueID[succTag]);
                                 }
                             }
                         }
                     }
                     // Add throws if two tasks share a UniqueID.
-                    successors.Add(aTask.UniqueID, successor);
+                    successors.Add(aTask.UniqueID, taskSuccessors);
                 }
             }
 

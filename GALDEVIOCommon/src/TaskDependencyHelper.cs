@@ -228,20 +228,20 @@ namespace GALDEVIOCommon
                 BuildSuccessors();
             }
 
-            foreach (String aTask in successors.Keys)
+            foreach (String taskUID in successors.Keys)
             {
-                List<String> mySuccessors = successors[aTask];
+                List<String> mySuccessors = successors[taskUID];
                 foreach (String aSuccessor in mySuccessors)
                 {
                     if (predecessors.ContainsKey(aSuccessor))
                     {
                         List<String> preds = predecessors[aSuccessor];
-                        preds.Add(aTask);
+                        preds.Add(taskUID);
                     }
                     else
                     {
                         List<String> preds = new List<String>();
-                        preds.Add(aTask);
+                        preds.Add(taskUID);
                         predecessors.Add(aSuccessor, preds);
                     }
 

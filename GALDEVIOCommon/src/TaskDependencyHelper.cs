@@ -48,7 +48,7 @@ namespace GALDEVIOCommon
             }
         }
 
-        private Dictionary<String, TaskRelationship> taskLineTypes;
+        private Dictionary<String, TaskRelationship> taskLinkTypes;
         /// <summary>
         /// Filled as a side effect of BuildSuccessors, so it stays empty until Successors or
         /// Predecessors has been read.
@@ -57,11 +57,11 @@ namespace GALDEVIOCommon
         {
             get
             {
-                if (taskLineTypes == null)
+                if (taskLinkTypes == null)
                 {
-                    taskLineTypes = new Dictionary<String, TaskRelationship>();
+                    taskLinkTypes = new Dictionary<String, TaskRelationship>();
                 }
-                return taskLineTypes;
+                return taskLinkTypes;
             }
         }
 
@@ -109,7 +109,7 @@ namespace GALDEVIOCommon
                 // them.
                 if (aTask != null && aTask.Subproject.Length <= 0)
                 {
-                    List<String> successor = new List<string>();
+                    List<String> taskSuccessors = new List<string>();
 
                     // An empty Successors string gives an empty list, not a missing key.
                     if (aTask.Successors.Length > 0)
@@ -170,17 +170,17 @@ namespace GALDEVIOCommon
                             {
                                 // A repeated link to the same successor keeps only the first type
                                 // and lag; Add would throw on a duplicate key.
-                                if (!successor.Contains(projectTaskIDToUniqueID[succTag]))
+                                if (!taskSuccessors.Contains(projectTaskIDToUniqueID[succTag]))
                                 {
                                     this.TaskLinkTypes.Add(aTask.UniqueID.ToString() + "/" + projectTaskIDToUniqueID[succTag], relation);
                                     linkLagTable.Add(aTask.UniqueID.ToString() + "/" + projectTaskIDToUniqueID[succTag], lag);
-                                    successor.Add(projectTaskIDToUniqueID[succTag]);
+                                    taskSuccessors.Add(projectTaskIDToUniqueID[succTag]);
                                 }
                             }
                         }
                     }
                     // Add throws if two tasks share a UniqueID.
-                    successors.Add(aTask.UniqueID, successor);
+                    successors.Add(aTask.UniqueID, taskSuccessors);
                 }
             }
 
@@ -208,12 +208,12 @@ namespace GALDEVIOCommon
         private static string ConvertSuccessor(string tag)
         {
             //Account for Project, Project.MPP or directory
-            char[] fileIdentifiers = { '\\' };
-            String[] files = tag.Split(fileIdentifiers);
-            int lastIndex = files.Length;
-            String firstFile = files[lastIndex - 2];
-            String firstFileName = firstFile.EndsWith(".mpp", StringComparison.OrdinalIgnoreCase) ? firstFile.Substring(0, firstFile.Length - 4) : firstFile;
-            return firstFileName + "\\" + files[lastIndex - 1];      
+            char[] separators = { '\\' };
+            String[] parts = tag.Split(separators);
+            int partCount = parts.Length;
+            String projectFile = parts[partCount - 2];
+            String projectName = projectFile.EndsWith(".mpp", StringComparison.OrdinalIgnoreCase) ? projectFile.Substring(0, projectFile.Length - 4) : projectFile;
+            return projectName + "\\" + parts[partCount - 1];      
         }
 
         /// <summary>
@@ -228,20 +228,20 @@ namespace GALDEVIOCommon
                 BuildSuccessors();
             }
 
-            foreach (String aTask in successors.Keys)
+            foreach (String taskUID in successors.Keys)
             {
-                List<String> mySuccessors = successors[aTask];
+                List<String> mySuccessors = successors[taskUID];
                 foreach (String aSuccessor in mySuccessors)
                 {
                     if (predecessors.ContainsKey(aSuccessor))
                     {
                         List<String> preds = predecessors[aSuccessor];
-                        preds.Add(aTask);
+                        preds.Add(taskUID);
                     }
                     else
                     {
                         List<String> preds = new List<String>();
-                        preds.Add(aTask);
+                        preds.Add(taskUID);
                         predecessors.Add(aSuccessor, preds);
                     }
 
@@ -260,11 +260,11 @@ namespace GALDEVIOCommon
             //start at the last position of the fileseparator
             int start = 0;
             int endTagIndex = tag.Length - 1;
-            int lastforwardSlash = tag.LastIndexOf('\\');
-            if (lastforwardSlash >= 0)
+            int lastBackslash = tag.LastIndexOf('\\');
+            if (lastBackslash >= 0)
             {
                 //set the start at the last occurance of a separator
-                start = lastforwardSlash + 1;
+                start = lastBackslash + 1;
             }
 
             // The '-' search runs after '+', so when both appear after the start, the '-' position
@@ -404,10 +404,10 @@ namespace GALDEVIOCommon
         private static String trimDep(String tag)
         {
             int start = 0;
-            int lastforwardSlash = tag.LastIndexOf('\\');
-            if (lastforwardSlash >= 0)
+            int lastBackslash = tag.LastIndexOf('\\');
+            if (lastBackslash >= 0)
             {
-                start = lastforwardSlash + 1;
+                start = lastBackslash + 1;
             }
 
             int end = tag.Length - 1;

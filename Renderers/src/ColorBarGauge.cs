@@ -138,7 +138,7 @@ namespace Renderers
 
             // Draw the color bar
 			float totalFigRange = (float)(figRange - scale);
- 			float mi = 50;
+ 			float mi = leftMargin;
 			float barWid = (width - leftMargin - rightMargin) / totalFigRange;
             float skip1 = 0.0f;
             float skip2 = 0.0f;
@@ -148,17 +148,17 @@ namespace Renderers
                 g.FillRectangle(grey, x + leftMargin, y + topBar, totalFigRange * barWid, barHeight);
             else if (crit.Grading == GradingType.Ideal)
             {
-                skip1 = 50 + (float)crit.LeftValue * barWid - (float)crit.MiddleValue * barWid;
-                if (skip1 < 50)
-                    skip1 = 50;
-                diff = 50 + ((float)crit.LeftValue +(float)crit.MiddleValue) * barWid - skip1;
+                skip1 = leftMargin + (float)crit.LeftValue * barWid - (float)crit.MiddleValue * barWid;
+                if (skip1 < leftMargin)
+                    skip1 = leftMargin;
+                diff = leftMargin + ((float)crit.LeftValue +(float)crit.MiddleValue) * barWid - skip1;
                 skip2 = skip1 + diff;
                 g.FillRectangle(green, x + skip1, y + topBar, diff, barHeight);
 
                 {
                     skip3 = skip1 - (float)crit.EndValue * barWid;
-                    if (skip3 < 50)
-                        skip3 = 50;
+                    if (skip3 < leftMargin)
+                        skip3 = leftMargin;
                     if (crit.ScoreColorCount == 2)
                         g.FillRectangle(red, x + skip3, y + topBar, skip1 - skip3, barHeight);
                     else
@@ -172,7 +172,7 @@ namespace Renderers
                     g.FillRectangle(red, x + skip4, y + topBar, wid2, barHeight);
 
                     // first colored  bar
-                    wid2 = skip3 - 50;
+                    wid2 = skip3 - leftMargin;
                     g.FillRectangle(red, x + leftMargin, y + topBar, wid2, barHeight);
                 }
                 
@@ -189,7 +189,7 @@ namespace Renderers
                      {
                         diff = (float)crit.MiddleValue * barWid; 
                         g.FillRectangle(green, x + mi, y + topBar, diff, barHeight);
-                        mi = 50 + (float)crit.MiddleValue * barWid;
+                        mi = leftMargin + (float)crit.MiddleValue * barWid;
                         diff = (totalFigRange - (float)crit.MiddleValue) * barWid;
                         g.FillRectangle(red, x + mi, y + topBar, diff, barHeight);
                     }
@@ -197,7 +197,7 @@ namespace Renderers
                     {
                         diff = (float)crit.MiddleValue * barWid;
                         g.FillRectangle(red, x + mi, y + topBar, diff, barHeight);
-                        mi = 50 + (float)crit.MiddleValue * barWid;
+                        mi = leftMargin + (float)crit.MiddleValue * barWid;
                         diff = (totalFigRange - (float)crit.MiddleValue) * barWid;
                         g.FillRectangle(green, x + mi, y + topBar, diff, barHeight);
                     }
@@ -208,10 +208,10 @@ namespace Renderers
                      {
                         diff = (float)crit.LeftValue * barWid;
                         g.FillRectangle(green, x + mi, y + topBar, diff, barHeight);
-                        mi = 50 + (float)crit.LeftValue * barWid;
+                        mi = leftMargin + (float)crit.LeftValue * barWid;
                         diff = ((float)crit.MiddleValue - (float)crit.LeftValue) * barWid;
                         g.FillRectangle(gold, x + mi, y + topBar, diff, barHeight);
-                        mi = 50 + (float)crit.MiddleValue * barWid;
+                        mi = leftMargin + (float)crit.MiddleValue * barWid;
                         diff = (totalFigRange - (float)crit.MiddleValue) * barWid;
                         g.FillRectangle(red, x + mi, y + topBar, diff, barHeight);
                     }
@@ -219,10 +219,10 @@ namespace Renderers
                     {
                         diff = (float)crit.LeftValue * barWid;
                         g.FillRectangle(red, x + mi, y + topBar, diff, barHeight);
-                        mi = 50 + (float)crit.LeftValue * barWid;
+                        mi = leftMargin + (float)crit.LeftValue * barWid;
                         diff = ((float)crit.MiddleValue - (float)crit.LeftValue) * barWid;
                         g.FillRectangle(gold, x + mi, y + topBar, diff, barHeight);
-                        mi = 50 + (float)crit.MiddleValue * barWid;
+                        mi = leftMargin + (float)crit.MiddleValue * barWid;
                         diff = (totalFigRange - (float)crit.MiddleValue) * barWid;
                         g.FillRectangle(green, x + mi, y + topBar, diff, barHeight);
                     }
@@ -276,8 +276,7 @@ namespace Renderers
                 if (score.PrerequisitesSatisfied)
                     g.FillPolygon(black, pts);
 
-                var s1 = g.MeasureString(crit.LeftValue.ToString(), fontMI);
-                float wid1 = s1.Width;
+                float wid1 = g.MeasureString(crit.LeftValue.ToString(), fontMI).Width;
                 float wid2 = g.MeasureString(crit.MiddleValue.ToString(), fontMI).Width;
                 
                 // Calculation of triWidth

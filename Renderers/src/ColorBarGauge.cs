@@ -231,8 +231,8 @@ namespace Renderers
 			
             #region Right Triangles for first two scaling values
             // Draw the score marker and the labels for the respective band
-            float triWidth = 0;
-            float midTW = 0;
+            float leftLabelX = 0;
+            float middleLabelX = 0;
             if (crit.Grading != GradingType.BooleanGrade && crit.Grading != GradingType.NoGrade)
             {
                 float value = 0;
@@ -279,69 +279,69 @@ namespace Renderers
                 float wid1 = g.MeasureString(crit.LeftValue.ToString(), fontMI).Width;
                 float wid2 = g.MeasureString(crit.MiddleValue.ToString(), fontMI).Width;
                 
-                // Calculation of triWidth
+                // Calculation of leftLabelX
                 if (crit.Grading == GradingType.Ideal)
                 {
-                    triWidth = x + skip1 + diff / 2 - wid1 / 2;   // set text in the middle
+                    leftLabelX = x + skip1 + diff / 2 - wid1 / 2;   // set text in the middle
                 }
                 else
-                    triWidth = x + leftMargin + (float)crit.LeftValue * barWid - wid1 / 2;   // set text in the middle
+                    leftLabelX = x + leftMargin + (float)crit.LeftValue * barWid - wid1 / 2;   // set text in the middle
                
 
               
-                midTW = x + leftMargin + (float)crit.MiddleValue * barWid - wid2 / 2;
+                middleLabelX = x + leftMargin + (float)crit.MiddleValue * barWid - wid2 / 2;
 
                 // Match Score Percent Text Layout
                 if (crit.LeftValue > value)
                 {
                      // Left Text Layout
-                    if (triWidth - target < rightOffset)
+                    if (leftLabelX - target < rightOffset)
                     {
-                        triWidth = target + rightOffset;
+                        leftLabelX = target + rightOffset;
                     }
-                    if (midTW - triWidth < wid1)
+                    if (middleLabelX - leftLabelX < wid1)
                     {
-                        midTW = triWidth + wid1;
+                        middleLabelX = leftLabelX + wid1;
                     }
                 }
                 else if (crit.Grading == GradingType.Ideal)
                 {
-                   if(target - triWidth < wid1 + leftOffset)
+                   if(target - leftLabelX < wid1 + leftOffset)
                    {
-                       triWidth = target - (wid1 + leftOffset);
+                       leftLabelX = target - (wid1 + leftOffset);
                    }
                 }
                 else if (crit.MiddleValue > value)
                 {
-                    if (target - triWidth < wid1 + leftOffset)
+                    if (target - leftLabelX < wid1 + leftOffset)
                     {
-                        triWidth = target - (wid1 + leftOffset);
+                        leftLabelX = target - (wid1 + leftOffset);
                     }
-                    if (midTW - target < rightOffset)
+                    if (middleLabelX - target < rightOffset)
                     {
-                        midTW = target + rightOffset;
+                        middleLabelX = target + rightOffset;
                     }
                 }
                 else
                 {
-                    if (target - midTW < wid2 + leftOffset)
+                    if (target - middleLabelX < wid2 + leftOffset)
                     {
-                        midTW = target - (wid2 + leftOffset);
+                        middleLabelX = target - (wid2 + leftOffset);
 
                     }
-                    if (midTW - triWidth < wid1)
+                    if (middleLabelX - leftLabelX < wid1)
                     {
-                        triWidth = midTW - wid1;
+                        leftLabelX = middleLabelX - wid1;
                     }
                 }
                 if (score.PrerequisitesSatisfied)
                 {
                     // Don't draw the first text if scale is only two scaling value.  
                     if (crit.ScoreColorCount > 2)
-                        g.DrawString(crit.LeftValue.ToString(), fontMI, black, triWidth, y);
+                        g.DrawString(crit.LeftValue.ToString(), fontMI, black, leftLabelX, y);
                     // Don't draw middle scale in case of range's middle scale.
                     if (crit.Grading != GradingType.Ideal )
-                        g.DrawString(crit.MiddleValue.ToString(), fontMI, black, midTW, y);
+                        g.DrawString(crit.MiddleValue.ToString(), fontMI, black, middleLabelX, y);
                 }
 
           }

@@ -187,15 +187,15 @@ namespace Renderers
             // create value strip
             System.Drawing.Font font = new System.Drawing.Font("Tahoma", 9.0F);
 
-            bool hasMisFilter = true;
-            bool hasMesFilter = true;
+            bool hasFirstFilter = true;
+            bool hasSecondFilter = true;
 
             if (crit.Grading != GradingType.BooleanGrade)
             {
                 // A Matched of -1 means no first-filter result; a Total of -1 or 0 means the
                 // second filter gave nothing to measure against.
-                hasMisFilter = !(score.Matched == -1);
-                hasMesFilter = hasMisFilter && score.Total != -1 && score.Total != 0;
+                hasFirstFilter = !(score.Matched == -1);
+                hasSecondFilter = hasFirstFilter && score.Total != -1 && score.Total != 0;
             }
 
             // The gauge sits at the right edge, and the help button, link and description are
@@ -313,16 +313,16 @@ namespace Renderers
             // Runs after the buttons are set up and overrides the earlier visibility setting
             // whenever prerequisites are met.
             if (score.PrerequisitesSatisfied)
-                tasks.Visible = hasMisFilter;
+                tasks.Visible = hasFirstFilter;
 
-            gauge.Visible = hasMesFilter;
+            gauge.Visible = hasSecondFilter;
 
             // Count-only criteria keep their gauge when a count exists even if there is no usable
             // total.
             if (!gauge.Visible && crit.ScoreType == ScoreType.TaskCount && score.Matched != -1)
                 gauge.Visible = true;
 
-            if (!hasMisFilter || !hasMesFilter)
+            if (!hasFirstFilter || !hasSecondFilter)
             {
                 if (crit.ScoreType == ScoreType.Percentage)
                 {
@@ -331,7 +331,7 @@ namespace Renderers
                     lbl.Location = gauge.Location;
                     lbl.Size = gauge.Size;
 
-                    if (!hasMisFilter)
+                    if (!hasFirstFilter)
                         lbl.Text = "Missing first filter";
                     else if (score.Total == 0)
                     {
@@ -386,8 +386,7 @@ namespace Renderers
 
             g.FillRectangle(System.Drawing.Brushes.White, 0, 0, width, Height);
 
-            System.Drawing.Image image = GetLEDImage();
-            g.DrawImage(image, x + 5, y);
+            g.DrawImage(GetLEDImage(), x + 5, y);
             x += 30;
             AppendToLine(g, crit.Name, ref x, y);
             // Always "tasks", even for a count of one, unlike the on-screen link.

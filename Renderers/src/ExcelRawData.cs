@@ -194,26 +194,26 @@ namespace Renderers
                     foreach (ReportOutputItem outputItem in reportOutput.OutputItems)
                     {
                         // Extract the score for the strength criterion
-                        Score score = ((Dictionary<string, Score>)outputItem.Score)[key];
+                        Score score = outputItem.Score[key];
 
                         // Retrieve the criteria object for a detailed breakdown
                         Criteria crit = outputItem.Criteria;
 
                         /*retrieve the correct score to display*/
-                        float iScore = 0;
+                        float scoreValue = 0;
                         // Percent is also the fallback for any unlisted score type, matching
                         // GetLEDImage in ScoreStrip.
                         switch (crit.ScoreType)
                         {
                             case ScoreType.TaskCount:
-                                iScore = score.Matched;
+                                scoreValue = score.Matched;
                                 break;
                             case ScoreType.Percentage:
                             default:
-                                iScore = (float)score.Percent;
+                                scoreValue = (float)score.Percent;
                                 break;
                             case ScoreType.RawValue:
-                                iScore = score.Raw;
+                                scoreValue = score.Raw;
                                 break;
                         }
 
@@ -225,7 +225,7 @@ namespace Renderers
                             sb.Append("\"" + score.Matched.ToString() + "\"" + "\t");
                             sb.Append("\"" + crit.LeftValue.ToString() + "\"" + "\t");
                             sb.Append("\"" + crit.MiddleValue.ToString() + "\"" + "\t");
-                            sb.Append("\"" + iScore.ToString() + "\"" + "\t");
+                            sb.Append("\"" + scoreValue.ToString() + "\"" + "\t");
                             sb.Append("\"" + crit.Grading.ToString() + "\"" + System.Environment.NewLine);
                         }
 
@@ -261,8 +261,8 @@ namespace Renderers
                         }
 
                     bool bHeaderFinished = false;
-                    StringBuilder sb1 = new StringBuilder();
-                    StringBuilder sb2 = new StringBuilder();
+                    StringBuilder headerLine = new StringBuilder();
+                    StringBuilder bodyLines = new StringBuilder();
 
                     /* go through each project row by row */
                     foreach (int rowNumber in rows.Keys)
@@ -275,31 +275,31 @@ namespace Renderers
                         // finds one.
                         ReportOutputItem rowDefinition = row.Keys.Single<ReportOutputItem>();
 
-                        sb2.Append("\"" + rowDefinition.Criteria.Name + "\"" + ",");
+                        bodyLines.Append("\"" + rowDefinition.Criteria.Name + "\"" + ",");
 
                         if (!bHeaderFinished)
                         {
                             // Leading empty cell above the row-name column.
-                            sb1.Append(",");
+                            headerLine.Append(",");
                         }
 
                         foreach (ReportOutputItem columnScore in row[rowDefinition])
                         {
-                            List<string> rawData = ((Dictionary<string, Score>)rowDefinition.Score)[key].MatchedIds;
+                            List<string> rawData = rowDefinition.Score[key].MatchedIds;
                             // Cell value is how many ids match both the row and the column
                             // criterion. Example: row ids {a,b,c} with column ids {b,c,d} give
                             // "2".
-                            List<string> filteredRawData = rawData.Where(v => ((Dictionary<string, Score>)columnScore.Score)[key].MatchedIds.Contains(v)).ToList();
+                            List<string> filteredRawData = rawData.Where(v => columnScore.Score[key].MatchedIds.Contains(v)).ToList();
                             
                             /* make the header string */
                             if (!bHeaderFinished)
                             {
-                                sb1.Append("\"" + columnScore.Criteria.Name + "\"" + ",");
+                                headerLine.Append("\"" + columnScore.Criteria.Name + "\"" + ",");
                             }
 
-                            sb2.Append("\"" + filteredRawData.Count.ToString() + "\"" + ",");
+                            bodyLines.Append("\"" + filteredRawData.Count.ToString() + "\"" + ",");
                         }
-                        sb2.AppendLine();
+                        bodyLines.AppendLine();
                         // The header is built only during the first row; later rows reuse the same
                         // column order.
                         bHeaderFinished = true;
@@ -307,8 +307,8 @@ namespace Renderers
 
                     // Header and body are buffered apart so the header, finished only after the
                     // first row, can be written first.
-                    writer.WriteLine(sb1.ToString());
-                    writer.Write(sb2.ToString());
+                    writer.WriteLine(headerLine.ToString());
+                    writer.Write(bodyLines.ToString());
 
                     #endregion
                 }
@@ -357,11 +357,11 @@ namespace Renderers
             {
                 // Opens the file through its shell association using the "Open" verb; any failure
                 // is caught and the message goes to LastError.
-                System.Diagnostics.Process protoProc = new System.Diagnostics.Process();
-                protoProc.StartInfo.FileName = outputDefinition.OutputFileName;
-                protoProc.StartInfo.Verb = "Open";
-                protoProc.Start();
-                protoProc.Dispose();
+                System.Diagnostics.Process process = new System.Diagnostics.Process();
+                process.StartInfo.FileName = outputDefinition.OutputFileName;
+                process.StartInfo.Verb = "Open";
+                process.Start();
+                process.Dispose();
             }
             catch (Exception x)
             {

@@ -72,18 +72,18 @@ namespace Renderers
             string templateFile = "";
             string outputDirectory = "";
             string sheetName = "";
-            string sctaskSheet = "";
+            string createTaskString = "";
             bool changed = false;
 
             // TryGetValue sets a missing key to null, so the form may receive null values.
             settings.TryGetValue("TemplateFile", out templateFile);
             settings.TryGetValue("OutputDirectory", out outputDirectory);
             settings.TryGetValue("SheetName", out sheetName);
-            settings.TryGetValue("CreateTaskSheets", out sctaskSheet);
+            settings.TryGetValue("CreateTaskSheets", out createTaskString);
 
-            if (!String.IsNullOrEmpty(sctaskSheet))
+            if (!String.IsNullOrEmpty(createTaskString))
             {
-                createTaskSheet = Boolean.Parse(sctaskSheet);
+                createTaskSheet = Boolean.Parse(createTaskString);
             }
 
             var form = new ExcelGraphicsDriverSettings();
@@ -117,18 +117,18 @@ namespace Renderers
         /// </summary>
         public bool Initialize(Dictionary<string, string> settings)
         {
-            string sctaskSheet;
+            string createTaskString;
             settings.TryGetValue("TemplateFile", out fileName);
             settings.TryGetValue("OutputDirectory", out outputDirectory);
             settings.TryGetValue("SheetName", out sheetName);
-            settings.TryGetValue("CreateTaskSheets", out sctaskSheet);
+            settings.TryGetValue("CreateTaskSheets", out createTaskString);
             // The template is always read from "Sheet1", whatever SheetName the settings hold; the
             // value read just above is replaced here.
             sheetName = "Sheet1";
 
-            if (!String.IsNullOrEmpty(sctaskSheet))
+            if (!String.IsNullOrEmpty(createTaskString))
             {
-                createTaskSheet = Boolean.Parse(sctaskSheet);
+                createTaskSheet = Boolean.Parse(createTaskString);
             }
             return true;
         }
@@ -308,17 +308,17 @@ namespace Renderers
         private Worksheet GetSheetByName(_Application app, string sheetName)
         {
             Worksheet sheet = null;
-            foreach (Worksheet temp in ((Workbook)app.ActiveWorkbook).Worksheets)
+            foreach (Worksheet worksheet in app.ActiveWorkbook.Worksheets)
             {
-                if (temp.Name == sheetName)
+                if (worksheet.Name == sheetName)
                 {
-                    sheet = temp;
+                    sheet = worksheet;
                     break;
                 }
             }
             if (sheet == null)
             {
-                sheet = ((Workbook)app.ActiveWorkbook).Worksheets.Add(missing, missing, missing, missing) as Worksheet;
+                sheet = app.ActiveWorkbook.Worksheets.Add(missing, missing, missing, missing) as Worksheet;
                 sheet.Name = sheetName;
             }
             return sheet;
@@ -344,23 +344,23 @@ namespace Renderers
 
                 //find start of data and place results there
                 //find cell with "x-axis" text
-                foreach (Range temp in wsTemplate.UsedRange)
+                foreach (Range usedCell in wsTemplate.UsedRange)
                 {
-                    if (temp.Value2 != null)
+                    if (usedCell.Value2 != null)
                     {
-                        string fieldValue = temp.Value2.ToString();
+                        string fieldValue = usedCell.Value2.ToString();
                         if (fieldValue.StartsWith("{") && fieldValue.EndsWith("}"))
                         {
                             fieldValue = fieldValue.Trim(charsToTrim);
                             if (fieldValue.ToLower() == "x-axis")
                             {
-                                startingColumnX = temp.Column;
-                                startingRowX = temp.Row;
+                                startingColumnX = usedCell.Column;
+                                startingRowX = usedCell.Row;
                             }
                             if (fieldValue.ToLower() == "y-axis")
                             {
-                                startingColumnY = temp.Column;
-                                startingRowY = temp.Row;
+                                startingColumnY = usedCell.Column;
+                                startingRowY = usedCell.Row;
                             }
                         }
                         // Scanning stops as soon as both tags are found. If a tag appears more
@@ -398,21 +398,21 @@ namespace Renderers
 
                 //Go down a row and start printing the y-axis, add 1 as we printed the x-axis criteria
                 currentRow++;
-                foreach (var criteriaColumn in criteriaY)
+                foreach (var rowCriteria in criteriaY)
                 {
                     currentColumn = startingColumnY;
                     Range cell = wsTemplate.Cells[currentRow, currentColumn] as Range;
-                    cell.Value2 = criteriaColumn.Criteria.Name;
+                    cell.Value2 = rowCriteria.Criteria.Name;
                     cell.Font.Bold = true;
                     cell.EntireColumn.AutoFit();
                     currentColumn++;
 
-                    foreach (var criteriaRow in criteriaX)
+                    foreach (var columnCriteria in criteriaX)
                     {
                         // A cell counts tasks matched by both the row criterion and the column
                         // criterion, joined on UniqueIdentifier. A task that appears twice in
                         // either list is counted once for each pairing.
-                        var matchedTasks = criteriaColumn.Score[key].MatchedTasks.Join(criteriaRow.Score[key].MatchedTasks, 
+                        var matchedTasks = rowCriteria.Score[key].MatchedTasks.Join(columnCriteria.Score[key].MatchedTasks, 
                             t => t.UniqueIdentifier, 
                             o => o.UniqueIdentifier, 
                             (t, o) => t).ToList();
@@ -423,7 +423,7 @@ namespace Renderers
                         // ReSharper disable once InvertIf
                         if (matchedTasks.Count > 0 && createTaskSheet)
                         {
-                            Worksheet taskSheet = reportUtils.CreateExcelTaskWorksheet(app, matchedTasks, criteriaColumn.Criteria.Name + "-" + criteriaRow.Criteria.Name);
+                            Worksheet taskSheet = reportUtils.CreateExcelTaskWorksheet(app, matchedTasks, rowCriteria.Criteria.Name + "-" + columnCriteria.Criteria.Name);
                             // The sheet name is quoted so that names with spaces or dashes still
                             // form a valid in-workbook reference.
                             cell.Hyperlinks.Add(cell, "", "'" + taskSheet.Name + "'!A1", matchedTasks.Count.ToString() + " tasks", matchedTasks.Count.ToString());
@@ -460,23 +460,23 @@ namespace Renderers
 
                 //find start of data and place results there
                 //find cell with "x-axis" text
-                foreach (Range temp in wsTemplate.UsedRange)
+                foreach (Range usedCell in wsTemplate.UsedRange)
                 {
-                    if (temp.Value2 != null)
+                    if (usedCell.Value2 != null)
                     {
-                        string fieldValue = temp.Value2.ToString();
+                        string fieldValue = usedCell.Value2.ToString();
                         if (fieldValue.StartsWith("{") && fieldValue.EndsWith("}"))
                         {
                             fieldValue = fieldValue.Trim(charsToTrim);
                             if (fieldValue.ToLower() == "x-axis")
                             {
-                                startingColumnX = temp.Column;
-                                startingRowX = temp.Row;
+                                startingColumnX = usedCell.Column;
+                                startingRowX = usedCell.Row;
                             }
                             if (fieldValue.ToLower() == "y-axis")
                             {
-                                startingColumnY = temp.Column;
-                                startingRowY = temp.Row;
+                                startingColumnY = usedCell.Column;
+                                startingRowY = usedCell.Row;
                             }
                         }
                         if (startingRowX > -1 && startingColumnX > -1 && startingColumnY > -1 && startingRowY > -1)
@@ -584,13 +584,13 @@ namespace Renderers
                             var index = fieldValue.IndexOf(":");
                             if (index > -1)
                             {
-                                var cleanedFirst = fieldValue.Substring(0, index).Trim(charsToTrim);
+                                var criteriaName = fieldValue.Substring(0, index).Trim(charsToTrim);
                                 var cleanedField = fieldValue.Substring(index + 1, fieldValue.Length - index - 1).Trim(charsToTrim);
                                 // Tags naming a criterion that is not in this report are left in
                                 // the sheet unchanged.
-                                if (outputCriteria.ContainsKey(cleanedFirst))
+                                if (outputCriteria.ContainsKey(criteriaName))
                                 {
-                                    var itemCriteria = outputCriteria[cleanedFirst];
+                                    var itemCriteria = outputCriteria[criteriaName];
                                     cell.Value2 = RendererCommon.GetFieldText(cleanedField.ToLower(), InternalReportType.SimpleList, itemCriteria, key);
                                 }
                             }
@@ -632,18 +632,18 @@ namespace Renderers
                                             // Values are then written into consecutive columns
                                             // from the first tagged column onward, which assumes
                                             // there is no gap between tagged cells.
-                                            foreach (Range rangetemp in rowRange.Cells)
+                                            foreach (Range rowCell in rowRange.Cells)
                                             {
-                                                if (rangetemp.Value2 != null && !String.IsNullOrEmpty(rangetemp.Value2.ToString()))
+                                                if (rowCell.Value2 != null && !String.IsNullOrEmpty(rowCell.Value2.ToString()))
                                                 {
-                                                    var fieldTemp = rangetemp.Value2.ToString();
-                                                    if (fieldTemp.StartsWith("{") && fieldTemp.EndsWith("}"))
+                                                    var rowFieldValue = rowCell.Value2.ToString();
+                                                    if (rowFieldValue.StartsWith("{") && rowFieldValue.EndsWith("}"))
                                                     {
                                                         if (firstColumn == -1)
                                                         {
-                                                            firstColumn = rangetemp.Column;
+                                                            firstColumn = rowCell.Column;
                                                         }
-                                                        var cleanedField = fieldTemp.Trim(charsToTrim);
+                                                        var cleanedField = rowFieldValue.Trim(charsToTrim);
                                                         tags.Add(cleanedField);
                                                     }
                                                 }

@@ -145,28 +145,28 @@ namespace Renderers
                 createTaskSheet = Boolean.Parse(createTaskString);
             }
             // Display the dialog
-            HTMLDriverSettings reportSelectionForm = new HTMLDriverSettings();
-            reportSelectionForm.OutputDirectory = outputDir;
-            reportSelectionForm.TemplateDocument = templateFile;
-            reportSelectionForm.CreateTaskSheets = createTaskSheet;
+            HTMLDriverSettings settingsForm = new HTMLDriverSettings();
+            settingsForm.OutputDirectory = outputDir;
+            settingsForm.TemplateDocument = templateFile;
+            settingsForm.CreateTaskSheets = createTaskSheet;
             if (!String.IsNullOrEmpty(additionalFilesString))
             {
                 // The list is stored as one semicolon-separated string, so a path containing ';'
                 // would be split into two entries.
-                reportSelectionForm.AdditionalFiles = additionalFilesString.Split(';').ToList();
+                settingsForm.AdditionalFiles = additionalFilesString.Split(';').ToList();
             }
-            if (reportSelectionForm.ShowDialog() == true)
+            if (settingsForm.ShowDialog() == true)
             {
-                templateFile = reportSelectionForm.TemplateDocument;
-                outputDir = reportSelectionForm.OutputDirectory;
+                templateFile = settingsForm.TemplateDocument;
+                outputDir = settingsForm.OutputDirectory;
 
                 // Now grab other values...
-                settings["TemplateFile"] = reportSelectionForm.TemplateDocument;
-                settings["OutputDirectory"] = reportSelectionForm.OutputDirectory;
+                settings["TemplateFile"] = settingsForm.TemplateDocument;
+                settings["OutputDirectory"] = settingsForm.OutputDirectory;
                 // Joined back with ';' so that Initialize and this method can split it again the
                 // same way.
-                settings["AdditionalFiles"] = String.Join(";", reportSelectionForm.AdditionalFiles.ConvertAll<string>(p => p.ToString()).ToArray());
-                settings["CreateTaskSheets"] = reportSelectionForm.CreateTaskSheets.ToString();
+                settings["AdditionalFiles"] = String.Join(";", settingsForm.AdditionalFiles.ConvertAll<string>(p => p.ToString()).ToArray());
+                settings["CreateTaskSheets"] = settingsForm.CreateTaskSheets.ToString();
 
                 retVal = true;
             }

@@ -208,8 +208,6 @@ namespace Renderers
 
 		private bool ProcessReport(ReportOutput reportOutput, string key)
 		{
-			bool errors = false;
-
 			// Returns false with lastError set, and RenderOutput then adds no output entry.
 			if (!OfficeUtils.IsExcelInstalled())
 			{
@@ -261,10 +259,10 @@ namespace Renderers
 					// The denominator is all matched IDs, so for 10 matches with 4 discrete the
 					// share is 0.4, shown as "40.00 %"; the four shares need not sum to 1 because
 					// a task can fall into several groups or none.
-					discretePercentage = (double)discrete.Count() / (double)item.Score[key].MatchedIds.Count();
-					loePercentage = (double)loe.Count() / (double)item.Score[key].MatchedIds.Count();
-					ppkgPercentage = (double)ppkg.Count() / (double)item.Score[key].MatchedIds.Count();
-					detailPercentage = (double)detail.Count() / (double)item.Score[key].MatchedIds.Count();
+					discretePercentage = (double)discrete.Count() / item.Score[key].MatchedIds.Count();
+					loePercentage = (double)loe.Count() / item.Score[key].MatchedIds.Count();
+					ppkgPercentage = (double)ppkg.Count() / item.Score[key].MatchedIds.Count();
+					detailPercentage = (double)detail.Count() / item.Score[key].MatchedIds.Count();
 				}
 				items.Add(new DetailLineItem {
 					CriteriaName = item.Criteria.Name,
@@ -279,9 +277,7 @@ namespace Renderers
 				});
 			}
 
-			errors = !GenerateOutput(reportOutput, items, key);
-
-			return !errors;
+			return GenerateOutput(reportOutput, items, key);
 		}
 
 		public string LastError

@@ -69,10 +69,10 @@ namespace Renderers
             settingsDialog.ColorCells = colorCells;
             settingsDialog.IncludeMatchingTaskIds = includeMatchingTaskIds;
 
-            bool? DialogResult = settingsDialog.ShowDialog();
+            bool? dialogResult = settingsDialog.ShowDialog();
             // ShowDialog returns a nullable bool. The settings are written back only on an
             // explicit OK. On cancel, the dictionary keeps its old values.
-            if (DialogResult.HasValue && DialogResult.Value)
+            if (dialogResult.HasValue && dialogResult.Value)
             {
                 settings["BoldRedTasks"] = settingsDialog.BoldRedTasks.ToString();
                 settings["CreateTaskSheet"] = settingsDialog.CreateTaskSheet.ToString();
@@ -443,10 +443,10 @@ namespace Renderers
                 double centerValue = criteria.MiddleValue;
                 double rightValue = criteria.EndValue;
 
-                // Ideal bands, with left 50, middle 10 and end 5 as an example: upperSnagg = 40
+                // Ideal bands, with left 50, middle 10 and end 5 as an example: lower = 40
                 // and upper = 60, so green reads "40%-60%". upperSuper = 65, so yellow reads
                 // "35%-40%,60%-65%" and red reads "0%-35%,65%-100%".
-                double upperSnagg = leftValue - centerValue;
+                double lower = leftValue - centerValue;
 
                 // These need to duplicate the calculations for the scoring
                 // Otherwise you'll have slight mismatches (with 9.9999999 looking like 10 to you; to the computer it isn't that)
@@ -455,7 +455,7 @@ namespace Renderers
 
                 if (color == greenBackground)
                 {
-                    result = GetPercentString(upperSnagg) + "-" + GetPercentString(upper);
+                    result = GetPercentString(lower) + "-" + GetPercentString(upper);
                 }
                 // With only two score colours, yellow has no band and shows "N/A", while red takes
                 // both ranges outside green.
@@ -463,12 +463,12 @@ namespace Renderers
                 {
                     if (color == yellowBackground)
                     {
-                        result = GetPercentString(upperSnagg - rightValue) + "-" + GetPercentString(upperSnagg) + ","
+                        result = GetPercentString(lower - rightValue) + "-" + GetPercentString(lower) + ","
                                + GetPercentString(upper) + "-" + GetPercentString(upperSuper);
                     }
                     if (color == redBackground)
                     {
-                        result = "0%-" + GetPercentString(upperSnagg - rightValue) + ","
+                        result = "0%-" + GetPercentString(lower - rightValue) + ","
                                + GetPercentString(upperSuper) + "-100%";
                     }
                 }
@@ -480,7 +480,7 @@ namespace Renderers
                     }
                     if (color == redBackground)
                     {
-                        result = "0%-" + GetPercentString(upperSnagg) + ","
+                        result = "0%-" + GetPercentString(lower) + ","
                                + GetPercentString(upper) + "-100%";
                     }
                 }

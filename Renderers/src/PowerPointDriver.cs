@@ -174,7 +174,7 @@ namespace Renderers
         /// </summary>
         private bool ProcessReport(ReportOutput reportOutput, string key)
         {
-            bool returnValue = false;
+            bool hasErrors = false;
 
 
             // A template path that does not exist as given is retried relative to the install
@@ -196,9 +196,9 @@ namespace Renderers
             }
 
             app = OfficeUtils.GetPowerPointInstance();
-            // returnValue starts false and is set true only when no instance was obtained. That is
+            // hasErrors starts false and is set true only when no instance was obtained. That is
             // why the method returns its negation.
-            if (returnValue == false && app != null)
+            if (hasErrors == false && app != null)
             {
                 app.Visible = Office.MsoTriState.msoTrue;
 
@@ -268,11 +268,11 @@ namespace Renderers
             }
             else
             {
-                returnValue = true;
+                hasErrors = true;
                 lastError = "Unable to connect to PowerPoint instance";
             }
 
-            return !returnValue;
+            return !hasErrors;
         }
 
         /// <summary>
@@ -302,7 +302,6 @@ namespace Renderers
                                 if (cell.Shape.HasTextFrame == MsoTriState.msoTrue)
                                 {
                                     char[] charsToTrim = { '{', '}' };
-                                    var tr = cell.Shape.TextFrame.TextRange;
                                     if (cell.Shape.TextFrame.TextRange.Text != null && cell.Shape.TextFrame.TextRange.Text.StartsWith("{") && cell.Shape.TextFrame.TextRange.Text.EndsWith("}"))
                                     {
                                         PowerPoint.TextRange txtRng = cell.Shape.TextFrame.TextRange;
@@ -334,8 +333,8 @@ namespace Renderers
                                             foreach (var rowOutput in rowOutputs)
                                             {
                                                 int currentCellIdx = 1;
-                                                PowerPoint.Row row2 = table.Rows.Add(-1);
-                                                row2.Cells[1].Shape.TextFrame.TextRange.Text = rowOutput.Criteria.Name;
+                                                PowerPoint.Row newRow = table.Rows.Add(-1);
+                                                newRow.Cells[1].Shape.TextFrame.TextRange.Text = rowOutput.Criteria.Name;
                                                 foreach (var columnOutput in columnOutputs)
                                                 {
                                                     currentCellIdx++;
@@ -344,7 +343,7 @@ namespace Renderers
                                                     // into a false result.
                                                     var ids = rowOutput.Score[key].MatchedIds;
                                                     var itemsInBoth = ids.Where(v => columnOutput.Score[key].MatchedIds.Contains(v)).ToList();
-                                                    row2.Cells[currentCellIdx].Shape.TextFrame.TextRange.Text = itemsInBoth.Count.ToString();
+                                                    newRow.Cells[currentCellIdx].Shape.TextFrame.TextRange.Text = itemsInBoth.Count.ToString();
                                                 }
                                             }
                                         }
@@ -405,7 +404,6 @@ namespace Renderers
                                     if (cell.Shape.HasTextFrame == MsoTriState.msoTrue)
                                     {
                                         char[] charsToTrim = { '{', '}' };
-                                        var tr = cell.Shape.TextFrame.TextRange;
                                         if (cell.Shape.TextFrame.TextRange.Text != null && cell.Shape.TextFrame.TextRange.Text.StartsWith("{") && cell.Shape.TextFrame.TextRange.Text.EndsWith("}"))
                                         {
                                             PowerPoint.TextRange txtRng = cell.Shape.TextFrame.TextRange;
@@ -435,8 +433,8 @@ namespace Renderers
                                                 {
                                                     int currentCellIdx = 1;
                                                     //First column has the criteria names.
-                                                    PowerPoint.Row row2 = table.Rows.Add(-1);
-                                                    row2.Cells[currentCellIdx].Shape.TextFrame.TextRange.Text = rowOutput.Criteria.Name;
+                                                    PowerPoint.Row newRow = table.Rows.Add(-1);
+                                                    newRow.Cells[currentCellIdx].Shape.TextFrame.TextRange.Text = rowOutput.Criteria.Name;
                                                     currentCellIdx++;
                                                     foreach (string projectName in projectNames)
                                                     {
@@ -449,7 +447,7 @@ namespace Renderers
                                                             // its column.
                                                             if (fullScore.CriteriaId == rowOutput.Criteria.FilterId)
                                                             {
-                                                                row2.Cells[currentCellIdx].Shape.TextFrame.TextRange.Text = fullScore.Raw.ToString("f1");
+                                                                newRow.Cells[currentCellIdx].Shape.TextFrame.TextRange.Text = fullScore.Raw.ToString("f1");
                                                                 currentCellIdx++;
                                                             }
                                                         }
@@ -704,11 +702,11 @@ namespace Renderers
 							// Only the first colon separates criteria from section, so the section
 							// may itself contain colons. Criteria names not present in the report
 							// are left untouched.
-							int getSet = text.IndexOf(":");
-							if (getSet > -1)
+							int colonIndex = text.IndexOf(":");
+							if (colonIndex > -1)
 							{
-								String criteriaName = text.Substring(0, getSet).Trim(charsToTrim);
-								String sectionName = text.Substring(getSet + 1, text.Length - getSet - 1).Trim(charsToTrim);
+								String criteriaName = text.Substring(0, colonIndex).Trim(charsToTrim);
+								String sectionName = text.Substring(colonIndex + 1, text.Length - colonIndex - 1).Trim(charsToTrim);
 
 								if (outputCriteria.ContainsKey(criteriaName))
 								{

@@ -541,19 +541,19 @@ namespace Renderers
 
                                             foreach (ReportOutputItem rowOutputItem in rowOutputItems)
                                             {
-                                                var tr2 = doc.createElement("tr") as IHTMLDOMNode;
+                                                var newRow = doc.createElement("tr") as IHTMLDOMNode;
 
-                                                var td2 = doc.createElement("td") as IHTMLDOMNode;
-                                                tr2.appendChild(td2 as IHTMLDOMNode);
-                                                var cell2 = td2 as HTMLTableCell;
+                                                var nameNode = doc.createElement("td") as IHTMLDOMNode;
+                                                newRow.appendChild(nameNode);
+                                                var nameCell = nameNode as HTMLTableCell;
 
-                                                cell2.innerHTML = rowOutputItem.Criteria.Name;
+                                                nameCell.innerHTML = rowOutputItem.Criteria.Name;
 
                                                 foreach (ReportOutputItem columnOutputItem in columnOutputItems)
                                                 {
-                                                    var td3 = doc.createElement("td") as IHTMLDOMNode;
-                                                    tr2.appendChild(td3);
-                                                    var cell3 = td3 as HTMLTableCell;
+                                                    var valueNode = doc.createElement("td") as IHTMLDOMNode;
+                                                    newRow.appendChild(valueNode);
+                                                    var valueCell = valueNode as HTMLTableCell;
 
                                                     // One-to-one Review & Resource
                                                     var matchedIds = rowOutputItem.Score[key].MatchedIds;
@@ -578,15 +578,15 @@ namespace Renderers
                                                         sheetInformation.Add(sheetName, taskInformation);
                                                         sheetNames.Add(sheetName, rowOutputItem.Criteria.Name);
 
-                                                        cell3.innerHTML = @"<a href=""#" + sheetName + @""">" + intersectingMatchedIds.Count.ToString() + "</a>";
+                                                        valueCell.innerHTML = @"<a href=""#" + sheetName + @""">" + intersectingMatchedIds.Count.ToString() + "</a>";
                                                     }
                                                     else
                                                     {
-                                                        cell3.innerHTML = intersectingMatchedIds.Count.ToString();
+                                                        valueCell.innerHTML = intersectingMatchedIds.Count.ToString();
                                                     }
                                                 }
 
-                                                table.appendChild(tr2);
+                                                table.appendChild(newRow);
                                             }
                                         }
                                     }
@@ -674,13 +674,13 @@ namespace Renderers
 
                                             foreach (ReportOutputItem scoringCriteria in reportOutput.OutputItems)
                                             {
-                                                var tr2 = doc.createElement("tr") as IHTMLDOMNode;
+                                                var newRow = doc.createElement("tr") as IHTMLDOMNode;
 
-                                                var td2 = doc.createElement("td") as IHTMLDOMNode;
-                                                tr2.appendChild(td2 as IHTMLDOMNode);
-                                                var cell2 = td2 as HTMLTableCell;
+                                                var nameNode = doc.createElement("td") as IHTMLDOMNode;
+                                                newRow.appendChild(nameNode);
+                                                var nameCell = nameNode as HTMLTableCell;
 
-                                                cell2.innerHTML = scoringCriteria.Criteria.Name;
+                                                nameCell.innerHTML = scoringCriteria.Criteria.Name;
 
                                                 foreach (string column in columns)
                                                 {
@@ -693,9 +693,9 @@ namespace Renderers
                                                         // short row and several give extra cells.
                                                         if (score.CriteriaId == scoringCriteria.Criteria.FilterId)
                                                         {
-                                                            var td3 = doc.createElement("td") as IHTMLDOMNode;
-                                                            tr2.appendChild(td3);
-                                                            var cell3 = td3 as HTMLTableCell;
+                                                            var valueNode = doc.createElement("td") as IHTMLDOMNode;
+                                                            newRow.appendChild(valueNode);
+                                                            var valueCell = valueNode as HTMLTableCell;
 
                                                             if (createTaskSheet && score.Raw > 0)
                                                             {
@@ -705,11 +705,11 @@ namespace Renderers
 
                                                                 // Raw scores are shown with one decimal place, so 3
                                                                 // displays as "3.0".
-                                                                cell3.innerHTML = @"<a href=""#" + sheetName + @""">" + score.Raw.ToString("f1") + "</a>";
+                                                                valueCell.innerHTML = @"<a href=""#" + sheetName + @""">" + score.Raw.ToString("f1") + "</a>";
                                                             }
                                                             else
                                                             {
-                                                                cell3.innerHTML = score.Raw.ToString("f1");
+                                                                valueCell.innerHTML = score.Raw.ToString("f1");
                                                             }
                                                         }
                                                     }
@@ -717,7 +717,7 @@ namespace Renderers
                                                     // This append runs for every column, but
                                                     // re-appending the same row node only moves it, so
                                                     // the row appears once.
-                                                    table.appendChild(tr2);
+                                                    table.appendChild(newRow);
                                                 }
                                             }
                                         }
@@ -818,15 +818,15 @@ namespace Renderers
                                                 // record the header values and rebuild our trs
                                                 List<string> headers = new List<string>();
                                                 IHTMLElementCollection tds = row.getElementsByTagName("td");
-                                                foreach (IHTMLElement td1 in tds)
+                                                foreach (IHTMLElement templateElement in tds)
                                                 {
-                                                    if (td1 is HTMLTableCell)
+                                                    if (templateElement is HTMLTableCell)
                                                     {
-                                                        var header1 = td1 as HTMLTableCell;
+                                                        var templateCell = templateElement as HTMLTableCell;
                                                         // Header names come from every cell of the template
                                                         // row, so the cell count of the template row sets
                                                         // how many fields each new row gets.
-                                                        headers.Add(header1.innerText.Trim(trim).ToLower());
+                                                        headers.Add(templateCell.innerText.Trim(trim).ToLower());
                                                     }
                                                 }
 
@@ -869,11 +869,11 @@ namespace Renderers
                                                     int j = 0;
 
                                                     // insert each item in the row and replace the {CriteriaName: FieldName}
-                                                    foreach (IHTMLElement td2 in rowCells)
+                                                    foreach (IHTMLElement rowElement in rowCells)
                                                     {
-                                                        if (td2 is HTMLTableCell)
+                                                        if (rowElement is HTMLTableCell)
                                                         {
-                                                            HTMLTableCell cell2 = td2 as HTMLTableCell;
+                                                            HTMLTableCell rowCell = rowElement as HTMLTableCell;
 
                                                             // get the score for this filtered version
                                                             var score = reportOutputItem.Score[key];
@@ -885,12 +885,12 @@ namespace Renderers
                                                                 sheetInformation.Add(sheetName, score.MatchedTasks);
                                                                 sheetNames.Add(sheetName, reportOutputItem.Criteria.Name);
 
-                                                                td2.innerHTML = @"<a href=""#" + sheetName + @""">" +
+                                                                rowElement.innerHTML = @"<a href=""#" + sheetName + @""">" +
                                                                     RendererCommon.GetFieldText(headers[j], InternalReportType.SimpleList, reportOutputItem, key) + "</a>";
                                                             }
                                                             else
                                                             {
-                                                                cell2.innerText = RendererCommon.GetFieldText(headers[j], InternalReportType.SimpleList, reportOutputItem, key);
+                                                                rowCell.innerText = RendererCommon.GetFieldText(headers[j], InternalReportType.SimpleList, reportOutputItem, key);
                                                             }
 
                                                             j++;

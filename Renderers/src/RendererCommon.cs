@@ -28,10 +28,10 @@ namespace Renderers
                     Directory.CreateDirectory(outputDirectory);
                 }
             }
-            int tpos = templateDocument.LastIndexOf("\\");
+            int lastBackslash = templateDocument.LastIndexOf("\\");
             // The name is the text between the last backslash and the last dot; a template path
             // without a dot makes the length negative and Substring throws.
-            string fileWithoutExtension = templateDocument.Substring(tpos + 1, templateDocument.LastIndexOf(".") - tpos - 1);
+            string fileWithoutExtension = templateDocument.Substring(lastBackslash + 1, templateDocument.LastIndexOf(".") - lastBackslash - 1);
             if (string.IsNullOrEmpty(extension))
             {
                 // An empty extension means the output keeps the template's own extension,

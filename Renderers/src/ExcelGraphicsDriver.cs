@@ -655,9 +655,9 @@ namespace Renderers
                                                 var column = firstColumn;
                                                 foreach (var tag in tags)
                                                 {
-                                                    var cell1 = oRange.Cells[1, column] as Range;
+                                                    var targetCell = oRange.Cells[1, column] as Range;
                                                     var text = RendererCommon.GetFieldText(tag, InternalReportType.SimpleList, output, key);
-                                                    cell1.Value2 = text;
+                                                    targetCell.Value2 = text;
                                                     // The hyperlink is added only on the "Name" column.
                                                     // The match is case-sensitive, so the template tag
                                                     // must read {Name} exactly.
@@ -667,7 +667,7 @@ namespace Renderers
                                                         if (score.Raw > 0 && createTaskSheet)
                                                         {
                                                             var taskSheet = reportUtils.CreateExcelTaskWorksheet(app, score.MatchedTasks, output.Criteria.Name);
-                                                            cell1.Hyperlinks.Add(cell1, "", "'" + taskSheet.Name + "'!A1", score.Raw + " tasks", text);
+                                                            targetCell.Hyperlinks.Add(targetCell, "", "'" + taskSheet.Name + "'!A1", score.Raw + " tasks", text);
                                                         }
                                                     }
                                                     column++;

@@ -11,10 +11,10 @@ namespace Renderers
 {
     public class RendererUtils
     {
-        public static ReportOutput DeserializeReportObject(object xmlOutput)
+        public static ReportOutput DeserializeReportObject(object serializedOutput)
         {
             BinaryFormatter binFormat = new BinaryFormatter();
-            return binFormat.Deserialize((MemoryStream)xmlOutput) as ReportOutput;
+            return binFormat.Deserialize((MemoryStream)serializedOutput) as ReportOutput;
         }
 
         public static byte[] StringToUTF8ByteArray(string pXmlString)

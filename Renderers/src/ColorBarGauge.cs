@@ -138,7 +138,7 @@ namespace Renderers
 
             // Draw the color bar
 			float totalFigRange = (float)(figRange - scale);
- 			float mi = 50;
+ 			float mi = leftMargin;
 			float barWid = (width - leftMargin - rightMargin) / totalFigRange;
             float skip1 = 0.0f;
             float skip2 = 0.0f;
@@ -148,17 +148,17 @@ namespace Renderers
                 g.FillRectangle(grey, x + leftMargin, y + topBar, totalFigRange * barWid, barHeight);
             else if (crit.Grading == GradingType.Ideal)
             {
-                skip1 = 50 + (float)crit.LeftValue * barWid - (float)crit.MiddleValue * barWid;
-                if (skip1 < 50)
-                    skip1 = 50;
-                diff = 50 + ((float)crit.LeftValue +(float)crit.MiddleValue) * barWid - skip1;
+                skip1 = leftMargin + (float)crit.LeftValue * barWid - (float)crit.MiddleValue * barWid;
+                if (skip1 < leftMargin)
+                    skip1 = leftMargin;
+                diff = leftMargin + ((float)crit.LeftValue +(float)crit.MiddleValue) * barWid - skip1;
                 skip2 = skip1 + diff;
                 g.FillRectangle(green, x + skip1, y + topBar, diff, barHeight);
 
                 {
                     skip3 = skip1 - (float)crit.EndValue * barWid;
-                    if (skip3 < 50)
-                        skip3 = 50;
+                    if (skip3 < leftMargin)
+                        skip3 = leftMargin;
                     if (crit.ScoreColorCount == 2)
                         g.FillRectangle(red, x + skip3, y + topBar, skip1 - skip3, barHeight);
                     else
@@ -172,7 +172,7 @@ namespace Renderers
                     g.FillRectangle(red, x + skip4, y + topBar, wid2, barHeight);
 
                     // first colored  bar
-                    wid2 = skip3 - 50;
+                    wid2 = skip3 - leftMargin;
                     g.FillRectangle(red, x + leftMargin, y + topBar, wid2, barHeight);
                 }
                 
@@ -189,7 +189,7 @@ namespace Renderers
                      {
                         diff = (float)crit.MiddleValue * barWid; 
                         g.FillRectangle(green, x + mi, y + topBar, diff, barHeight);
-                        mi = 50 + (float)crit.MiddleValue * barWid;
+                        mi = leftMargin + (float)crit.MiddleValue * barWid;
                         diff = (totalFigRange - (float)crit.MiddleValue) * barWid;
                         g.FillRectangle(red, x + mi, y + topBar, diff, barHeight);
                     }
@@ -197,7 +197,7 @@ namespace Renderers
                     {
                         diff = (float)crit.MiddleValue * barWid;
                         g.FillRectangle(red, x + mi, y + topBar, diff, barHeight);
-                        mi = 50 + (float)crit.MiddleValue * barWid;
+                        mi = leftMargin + (float)crit.MiddleValue * barWid;
                         diff = (totalFigRange - (float)crit.MiddleValue) * barWid;
                         g.FillRectangle(green, x + mi, y + topBar, diff, barHeight);
                     }
@@ -208,10 +208,10 @@ namespace Renderers
                      {
                         diff = (float)crit.LeftValue * barWid;
                         g.FillRectangle(green, x + mi, y + topBar, diff, barHeight);
-                        mi = 50 + (float)crit.LeftValue * barWid;
+                        mi = leftMargin + (float)crit.LeftValue * barWid;
                         diff = ((float)crit.MiddleValue - (float)crit.LeftValue) * barWid;
                         g.FillRectangle(gold, x + mi, y + topBar, diff, barHeight);
-                        mi = 50 + (float)crit.MiddleValue * barWid;
+                        mi = leftMargin + (float)crit.MiddleValue * barWid;
                         diff = (totalFigRange - (float)crit.MiddleValue) * barWid;
                         g.FillRectangle(red, x + mi, y + topBar, diff, barHeight);
                     }
@@ -219,10 +219,10 @@ namespace Renderers
                     {
                         diff = (float)crit.LeftValue * barWid;
                         g.FillRectangle(red, x + mi, y + topBar, diff, barHeight);
-                        mi = 50 + (float)crit.LeftValue * barWid;
+                        mi = leftMargin + (float)crit.LeftValue * barWid;
                         diff = ((float)crit.MiddleValue - (float)crit.LeftValue) * barWid;
                         g.FillRectangle(gold, x + mi, y + topBar, diff, barHeight);
-                        mi = 50 + (float)crit.MiddleValue * barWid;
+                        mi = leftMargin + (float)crit.MiddleValue * barWid;
                         diff = (totalFigRange - (float)crit.MiddleValue) * barWid;
                         g.FillRectangle(green, x + mi, y + topBar, diff, barHeight);
                     }
@@ -231,8 +231,8 @@ namespace Renderers
 			
             #region Right Triangles for first two scaling values
             // Draw the score marker and the labels for the respective band
-            float triWidth = 0;
-            float midTW = 0;
+            float leftLabelX = 0;
+            float middleLabelX = 0;
             if (crit.Grading != GradingType.BooleanGrade && crit.Grading != GradingType.NoGrade)
             {
                 float value = 0;
@@ -276,73 +276,72 @@ namespace Renderers
                 if (score.PrerequisitesSatisfied)
                     g.FillPolygon(black, pts);
 
-                var s1 = g.MeasureString(crit.LeftValue.ToString(), fontMI);
-                float wid1 = s1.Width;
+                float wid1 = g.MeasureString(crit.LeftValue.ToString(), fontMI).Width;
                 float wid2 = g.MeasureString(crit.MiddleValue.ToString(), fontMI).Width;
                 
-                // Calculation of triWidth
+                // Calculation of leftLabelX
                 if (crit.Grading == GradingType.Ideal)
                 {
-                    triWidth = x + skip1 + diff / 2 - wid1 / 2;   // set text in the middle
+                    leftLabelX = x + skip1 + diff / 2 - wid1 / 2;   // set text in the middle
                 }
                 else
-                    triWidth = x + leftMargin + (float)crit.LeftValue * barWid - wid1 / 2;   // set text in the middle
+                    leftLabelX = x + leftMargin + (float)crit.LeftValue * barWid - wid1 / 2;   // set text in the middle
                
 
               
-                midTW = x + leftMargin + (float)crit.MiddleValue * barWid - wid2 / 2;
+                middleLabelX = x + leftMargin + (float)crit.MiddleValue * barWid - wid2 / 2;
 
                 // Match Score Percent Text Layout
                 if (crit.LeftValue > value)
                 {
                      // Left Text Layout
-                    if (triWidth - target < rightOffset)
+                    if (leftLabelX - target < rightOffset)
                     {
-                        triWidth = target + rightOffset;
+                        leftLabelX = target + rightOffset;
                     }
-                    if (midTW - triWidth < wid1)
+                    if (middleLabelX - leftLabelX < wid1)
                     {
-                        midTW = triWidth + wid1;
+                        middleLabelX = leftLabelX + wid1;
                     }
                 }
                 else if (crit.Grading == GradingType.Ideal)
                 {
-                   if(target - triWidth < wid1 + leftOffset)
+                   if(target - leftLabelX < wid1 + leftOffset)
                    {
-                       triWidth = target - (wid1 + leftOffset);
+                       leftLabelX = target - (wid1 + leftOffset);
                    }
                 }
                 else if (crit.MiddleValue > value)
                 {
-                    if (target - triWidth < wid1 + leftOffset)
+                    if (target - leftLabelX < wid1 + leftOffset)
                     {
-                        triWidth = target - (wid1 + leftOffset);
+                        leftLabelX = target - (wid1 + leftOffset);
                     }
-                    if (midTW - target < rightOffset)
+                    if (middleLabelX - target < rightOffset)
                     {
-                        midTW = target + rightOffset;
+                        middleLabelX = target + rightOffset;
                     }
                 }
                 else
                 {
-                    if (target - midTW < wid2 + leftOffset)
+                    if (target - middleLabelX < wid2 + leftOffset)
                     {
-                        midTW = target - (wid2 + leftOffset);
+                        middleLabelX = target - (wid2 + leftOffset);
 
                     }
-                    if (midTW - triWidth < wid1)
+                    if (middleLabelX - leftLabelX < wid1)
                     {
-                        triWidth = midTW - wid1;
+                        leftLabelX = middleLabelX - wid1;
                     }
                 }
                 if (score.PrerequisitesSatisfied)
                 {
                     // Don't draw the first text if scale is only two scaling value.  
                     if (crit.ScoreColorCount > 2)
-                        g.DrawString(crit.LeftValue.ToString(), fontMI, black, triWidth, y);
+                        g.DrawString(crit.LeftValue.ToString(), fontMI, black, leftLabelX, y);
                     // Don't draw middle scale in case of range's middle scale.
                     if (crit.Grading != GradingType.Ideal )
-                        g.DrawString(crit.MiddleValue.ToString(), fontMI, black, midTW, y);
+                        g.DrawString(crit.MiddleValue.ToString(), fontMI, black, middleLabelX, y);
                 }
 
           }

@@ -11,17 +11,16 @@ namespace Renderers
 {
     public class RendererUtils
     {
-        public static ReportOutput DeserializeReportObject(object xmlOutput)
+        public static ReportOutput DeserializeReportObject(object serializedOutput)
         {
             BinaryFormatter binFormat = new BinaryFormatter();
-            return binFormat.Deserialize((MemoryStream)xmlOutput) as ReportOutput;
+            return binFormat.Deserialize((MemoryStream)serializedOutput) as ReportOutput;
         }
 
         public static byte[] StringToUTF8ByteArray(string pXmlString)
         {
             UTF8Encoding encoding = new UTF8Encoding();
-            byte[] byteArray = encoding.GetBytes(pXmlString);
-            return byteArray;
+            return encoding.GetBytes(pXmlString);
         }
 
     }

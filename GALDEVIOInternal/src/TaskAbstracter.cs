@@ -81,7 +81,7 @@ namespace GALDEVIOInternal
         private bool RunProjectPrefilter(bool quickFilter, List<string> arguments)
         {
             List<ITaskProvider> providers = TaskProviderPluginManager.Instance.GetTaskProviderList();
-            bool hadError = false;
+            bool succeeded = false;
             foreach (ITaskProvider provider in providers)
             {
                 // Only the provider with this id is used; if none matches, the result is false and
@@ -92,7 +92,7 @@ namespace GALDEVIOInternal
                     {
                         // The provider's last error is added even when it is empty, so an empty
                         // string can appear in ErrorList.
-                        hadError = provider.RunCustomFilter(arguments);
+                        succeeded = provider.RunCustomFilter(arguments);
                         this.ErrorList.Add(provider.LastError);
                         break;
                     }
@@ -100,14 +100,14 @@ namespace GALDEVIOInternal
                     {
                         // Only the first argument is passed, so arguments must hold at least one
                         // entry here.
-                        hadError = provider.RunFilter(arguments[0]);
+                        succeeded = provider.RunFilter(arguments[0]);
                         this.ErrorList.Add(provider.LastError);
                         break;
                     }
                     
                 }
             }
-            return hadError;
+            return succeeded;
         }
 
         public void CreateInstance()
@@ -142,7 +142,7 @@ namespace GALDEVIOInternal
             // by two project sets is converted only for the first set.
             projectFilesExtracted.Clear();
             // Starts true, so an empty projectSets list also returns true.
-            bool hadError = true;
+            bool succeeded = true;
             ErrorList.Clear();
             WarningList.Clear();
 
@@ -163,7 +163,7 @@ namespace GALDEVIOInternal
                         
                 }
             }
-            return hadError;
+            return succeeded;
         }
 
         /// <summary>

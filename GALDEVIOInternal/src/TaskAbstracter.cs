@@ -395,10 +395,10 @@ namespace GALDEVIOInternal
         /// <summary>
         /// Recurses through outline children; the first task stored under an id wins.
         /// </summary>
-        private void AddToTaskDictionary(string projectUniqueId, Dictionary<string, IBelrovelTask> taskDictionary, IBelrovelTask convertedTask)
+        private void AddToTaskDictionary(string taskUniqueId, Dictionary<string, IBelrovelTask> taskDictionary, IBelrovelTask convertedTask)
         {
-            if (!taskDictionary.ContainsKey(projectUniqueId))
-                taskDictionary.Add(projectUniqueId, convertedTask);
+            if (!taskDictionary.ContainsKey(taskUniqueId))
+                taskDictionary.Add(taskUniqueId, convertedTask);
 
             if (convertedTask.OutlineChildren != null && convertedTask.OutlineChildren.Count > 0)
             {

@@ -947,15 +947,13 @@ namespace GALDEVIOInternal
         public static List<string> GetUserDefinableFlagFields()
         {
             ProjectCriteriaManager manager = new ProjectCriteriaManager();
-            List<string> fields = manager.GetUserFieldsOfType(CriteriaInputType.Boolean).ConvertAll(p => p.FieldType.ToString()).ToList();
-            return fields;
+            return manager.GetUserFieldsOfType(CriteriaInputType.Boolean).ConvertAll(p => p.FieldType.ToString()).ToList();
         }
 
         public static List<string> GetUserDefinableStringFields()
         {
             ProjectCriteriaManager manager = new ProjectCriteriaManager();
-            List<string> fields = manager.GetUserFieldsOfType(CriteriaInputType.String).ConvertAll(p => p.FieldType.ToString()).ToList();
-            return fields;
+            return manager.GetUserFieldsOfType(CriteriaInputType.String).ConvertAll(p => p.FieldType.ToString()).ToList();
         }
 
         /// <summary>
@@ -1048,7 +1046,7 @@ namespace GALDEVIOInternal
         public static List<int> GetCurrentlyFilteredIDs()
         {
             _MSProject app = null;
-            List<int> checkedOutFileNames = new List<int>();
+            List<int> filteredIds = new List<int>();
             try
             {
                 app = new pculib.PCUtil().LaunchProject();
@@ -1062,11 +1060,11 @@ namespace GALDEVIOInternal
                 // Reads the selection with no busy retry, so a rejected call throws to the caller.
                 foreach (Task task in app.ActiveSelection.Tasks)
                 {
-                    checkedOutFileNames.Add(task.UniqueID);
+                    filteredIds.Add(task.UniqueID);
                 }
             }
 
-            return checkedOutFileNames;
+            return filteredIds;
         }
 
         /// <summary>

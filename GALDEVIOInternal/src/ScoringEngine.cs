@@ -177,7 +177,7 @@ namespace GALDEVIOInternal
 
                 // The counter starts at 1, so each report already counts the criterion about to be
                 // scored. For example, with 4 criteria the reports are 25, 50, 75 and 100.
-                double progress = (double)progressCounter / (double)criteriaDictionary.Count;
+                double progress = (double)progressCounter / criteriaDictionary.Count;
                 progress *= 100;
                 UpdateWorkerProgress((int)progress, criteria.Name, "Scoring");
                 // give the user some time to see the status - just incase
@@ -206,9 +206,9 @@ namespace GALDEVIOInternal
 
                     // The filter-based path counts on the active plan, so this plan is made active first.
                     projectTaskProvider.SetActiveProject(project);
-                    var tempscore = ScoreCriteria(criteria, projectTasks, projInfo);
+                    var score = ScoreCriteria(criteria, projectTasks, projInfo);
 
-                    scoreList.Add(tempscore);
+                    scoreList.Add(score);
 
                     if (!Scores.ContainsKey(project))
                     {
@@ -217,7 +217,7 @@ namespace GALDEVIOInternal
 
                     // This Add cannot collide: each criterion in criteriaDictionary came from
                     // allCriteria under its own FilterId, and Scores is fresh for this run.
-                    Scores[project].Add(criteria.FilterId, tempscore);
+                    Scores[project].Add(criteria.FilterId, score);
                 }
 
                 progressCounter++;
@@ -324,11 +324,11 @@ namespace GALDEVIOInternal
                     if (criteriaPlugin.PerformCalculation(tasks, projectInfo))
                     {
                         WriteLogLine(LogType.Info, "PerformCalculation completed successfully");
-                        score.Matched = (float)(criteriaPlugin.GetMatched());
+                        score.Matched = criteriaPlugin.GetMatched();
                         score.Total = (criteriaPlugin.GetTotal());
 
                         // Percent and Raw both take the plug-in's score value.
-                        score.Percent = (double)(criteriaPlugin.GetScore());
+                        score.Percent = criteriaPlugin.GetScore();
 
                         score.Raw = criteriaPlugin.GetScore();
                         score.CriteriaId = criteria.FilterId;

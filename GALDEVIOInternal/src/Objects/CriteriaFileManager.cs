@@ -145,24 +145,24 @@ namespace GALDEVIOInternal.Objects
                                     }
                                     else if (textReader.Name.Equals("Grading"))
                                     {
-                                        string type = textReader.GetAttribute("type");
-                                        criteria.Grading = (GradingType)Enum.Parse(typeof(GradingType), type);
-                                        type = textReader.GetAttribute("left");
+                                        string attributeValue = textReader.GetAttribute("type");
+                                        criteria.Grading = (GradingType)Enum.Parse(typeof(GradingType), attributeValue);
+                                        attributeValue = textReader.GetAttribute("left");
                                         // left and middle must be integer text; a value such as
                                         // "2.5" makes int.Parse throw, which ends the whole load.
-                                        criteria.LeftValue = (double)int.Parse(type);
-                                        type = textReader.GetAttribute("middle");
-                                        criteria.MiddleValue = (double)int.Parse(type);
+                                        criteria.LeftValue = int.Parse(attributeValue);
+                                        attributeValue = textReader.GetAttribute("middle");
+                                        criteria.MiddleValue = int.Parse(attributeValue);
                                         // The scoringSource value is read but never assigned to
                                         // the criteria.
                                         if (textReader.MoveToAttribute("scoringSource"))
                                         {
-                                            type = textReader.GetAttribute("scoringSource");
+                                            attributeValue = textReader.GetAttribute("scoringSource");
                                         }
                                         if (textReader.MoveToAttribute("end"))
                                         {
-                                            type = textReader.GetAttribute("end");
-                                            criteria.EndValue = Convert.ToInt32(type, 10);
+                                            attributeValue = textReader.GetAttribute("end");
+                                            criteria.EndValue = Convert.ToInt32(attributeValue, 10);
                                         }
                                         // A CriteriaId on Grading overrides the criteriaId taken
                                         // from the Criteria element.
@@ -216,12 +216,10 @@ namespace GALDEVIOInternal.Objects
          
             // Overwrites or creates the file; serializer or I/O exceptions propagate, and isDirty
             // stays unchanged when they do.
-            TextWriter tw = null;
             lock (lockObject)
             {
-              using (TextWriter tw1 = new System.IO.StreamWriter(fileName))
+              using (TextWriter tw = new System.IO.StreamWriter(fileName))
                 {
-                    tw = tw1;
                     XmlSerializer serializer = new XmlSerializer(typeof(List<Criteria>));
                     serializer.Serialize(tw, criteriaList);
                 }

@@ -427,10 +427,10 @@ namespace GALDEVIOInternal
 			// Eight columns, one for each header cell written below.
 			Microsoft.Office.Interop.Word.Table table =
 				doc.Tables.Add(range, count + 1, 8, ref missing, ref behavior);
-			object r = WdTableFormat.wdTableFormatGrid1;
+			object tableFormat = WdTableFormat.wdTableFormatGrid1;
 
 			// Uses the same AutoFormat flags as CreateWordTable, with the Grid1 format fixed.
-			table.AutoFormat(ref r, ref otrue, ref otrue, ref otrue, ref otrue,
+			table.AutoFormat(ref tableFormat, ref otrue, ref otrue, ref otrue, ref otrue,
 				ref otrue, ref ofalse, ref ofalse, ref ofalse, ref otrue);
 
 			int currentRow = 1;
@@ -439,8 +439,8 @@ namespace GALDEVIOInternal
 			// non-empty.
 			if (!string.IsNullOrEmpty(bookmarkId))
 			{
-				object x = table.Range;
-				doc.Bookmarks.Add(bookmarkId, ref x);
+				object tableRange = table.Range;
+				doc.Bookmarks.Add(bookmarkId, ref tableRange);
 			}
 
 			// Write out the table title row
@@ -521,12 +521,11 @@ namespace GALDEVIOInternal
 			// Hyperlinking for Table Name, Start Cell and End Cell
 			Microsoft.Office.Interop.Word.Range hyperlink =
 				doc.ActiveWindow.Selection.Range;
-			object link = (object)hyperlink;
 			// Hyperlinks.Add takes Anchor, Address, SubAddress, ScreenTip, TextToDisplay and
 			// Target. With no Address, the link points to the "_top" sub-address within this
 			// document.
 			doc.ActiveWindow.Selection.Hyperlinks.Add(
-				link, ref missing, ref point, ref missing, ref displayText, ref missing);
+				hyperlink, ref missing, ref point, ref missing, ref displayText, ref missing);
 	
 			return table;
 		}

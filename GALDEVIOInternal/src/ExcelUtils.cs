@@ -26,8 +26,8 @@ namespace GALDEVIOInternal
         /// <summary>
         /// Boxed once and reused as the SaveChanges argument of Close, which takes an object.
         /// </summary>
-        private static object otrue = ((object)true);
-        private static object ofalse = ((object)false);
+        private static object otrue = true;
+        private static object ofalse = false;
 
         public static Workbook TryOpenWorkbook(_Application app, string fileName)
         {

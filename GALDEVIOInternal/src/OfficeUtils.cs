@@ -102,8 +102,8 @@ namespace GALDEVIOInternal
             // would leave it minimized.
             if (app.WindowState == Microsoft.Office.Interop.Excel.XlWindowState.xlMinimized)
                 app.WindowState = Microsoft.Office.Interop.Excel.XlWindowState.xlNormal;
-            IntPtr activeMPWindow = new IntPtr(app.Hwnd);
-            Win32Helper.SetForegroundWindow(activeMPWindow);
+            IntPtr activeWindow = new IntPtr(app.Hwnd);
+            Win32Helper.SetForegroundWindow(activeWindow);
         }
         public static void ForceProjectToForeground(Microsoft.Office.Interop.MSProject.Application app)
         {
@@ -130,8 +130,8 @@ namespace GALDEVIOInternal
             {
                 if (app.WindowState == Microsoft.Office.Interop.Word.WdWindowState.wdWindowStateMinimize)
                     app.WindowState = Microsoft.Office.Interop.Word.WdWindowState.wdWindowStateNormal;
-                IntPtr activeMPWindow = new IntPtr(windowHnd);
-                Win32Helper.SetForegroundWindow(activeMPWindow);
+                IntPtr activeWindow = new IntPtr(windowHnd);
+                Win32Helper.SetForegroundWindow(activeWindow);
             }
         }
     }

@@ -26,9 +26,9 @@ namespace GALDEVIOInternal
         {
             SerializableDictionary<TKey, TValue> items = new SerializableDictionary<TKey, TValue>();
             // Entries are copied one by one. A null source throws before anything is copied.
-            foreach (TKey item in source.Keys)
+            foreach (TKey key in source.Keys)
             {
-                items.Add(item, source[item]);
+                items.Add(key, source[key]);
             }
             return items;
         }
@@ -69,17 +69,17 @@ namespace GALDEVIOInternal
         }
 
 
-        public static void Upsert<TKey, TValue>(this Dictionary<TKey,TValue> item, TKey key, TValue val)
+        public static void Upsert<TKey, TValue>(this Dictionary<TKey,TValue> dictionary, TKey key, TValue val)
         {
             // Inserts or replaces, so a duplicate key overwrites the old value instead of throwing
             // as Add would.
-            if(item.ContainsKey(key))
+            if(dictionary.ContainsKey(key))
             {
-                item[key] = val;
+                dictionary[key] = val;
             }
             else
             {
-                item.Add(key, val);
+                dictionary.Add(key, val);
             }
         }
     }

@@ -511,7 +511,7 @@ namespace GALDEVIO.Tools
 
                 foreach (object key in tool.AddedTasks.Keys)
                 {
-                    Task t = (Task)tool.AddedTasks[key];
+                    Task t = tool.AddedTasks[key];
                     System.DateTime date = ProjectUtils.ParseProjectDate(t.Finish);
 
                     builder.AppendLine("<tr>");
@@ -542,7 +542,7 @@ namespace GALDEVIO.Tools
 
                 foreach (object key in tool.RemovedTasks.Keys)
                 {
-                    Task t = (Task)tool.RemovedTasks[key];
+                    Task t = tool.RemovedTasks[key];
                     System.DateTime date = ProjectUtils.ParseProjectDate(t.Finish);
 
                     builder.AppendLine("<tr>");
@@ -576,8 +576,8 @@ namespace GALDEVIO.Tools
                 // in both.
                 foreach (object key in tool.DidNotStartKeys)
                 {
-                    Task t1 = (Task)tool.P1Tasks[key];
-                    Task t2 = (Task)tool.P2Tasks[key];
+                    Task t1 = tool.P1Tasks[key];
+                    Task t2 = tool.P2Tasks[key];
 
                     System.DateTime start1 = ProjectUtils.ParseProjectDate(t1.Start);
                     System.DateTime start2 = ProjectUtils.ParseProjectDate(t2.Start);
@@ -613,8 +613,8 @@ namespace GALDEVIO.Tools
 
                 foreach (object key in tool.DidNotFinishKeys)
                 {
-                    Task t1 = (Task)tool.P1Tasks[key];
-                    Task t2 = (Task)tool.P2Tasks[key];
+                    Task t1 = tool.P1Tasks[key];
+                    Task t2 = tool.P2Tasks[key];
 
                     System.DateTime finish1 = ProjectUtils.ParseProjectDate(t1.Finish);
                     System.DateTime finish2 = ProjectUtils.ParseProjectDate(t2.Finish);
@@ -649,8 +649,8 @@ namespace GALDEVIO.Tools
 
                 foreach (object key in tool.ShouldNotHaveStartedKeys)
                 {
-                    Task t1 = (Task)tool.P1Tasks[key];
-                    Task t2 = (Task)tool.P2Tasks[key];
+                    Task t1 = tool.P1Tasks[key];
+                    Task t2 = tool.P2Tasks[key];
 
                     System.DateTime start1 = ProjectUtils.ParseProjectDate(t1.Start);
                     System.DateTime start2 = ProjectUtils.ParseProjectDate(t2.Start);
@@ -685,8 +685,8 @@ namespace GALDEVIO.Tools
 
                 foreach (object key in tool.ShouldNotHaveFinishedKeys)
                 {
-                    Task t1 = (Task)tool.P1Tasks[key];
-                    Task t2 = (Task)tool.P2Tasks[key];
+                    Task t1 = tool.P1Tasks[key];
+                    Task t2 = tool.P2Tasks[key];
 
                     System.DateTime finish1 = ProjectUtils.ParseProjectDate(t1.Finish);
                     System.DateTime finish2 = ProjectUtils.ParseProjectDate(t2.Finish);
@@ -721,8 +721,8 @@ namespace GALDEVIO.Tools
 
                 foreach (object key in tool.StartChangedKeys)
                 {
-                    Task t1 = (Task)tool.P1Tasks[key];
-                    Task t2 = (Task)tool.P2Tasks[key];
+                    Task t1 = tool.P1Tasks[key];
+                    Task t2 = tool.P2Tasks[key];
 
                     System.DateTime start1 = ProjectUtils.ParseProjectDate(t1.Start);
                     System.DateTime start2 = ProjectUtils.ParseProjectDate(t2.Start);
@@ -764,8 +764,8 @@ namespace GALDEVIO.Tools
 
                 foreach (object key in tool.FinishChangedKeys)
                 {
-                    Task t1 = (Task)tool.P1Tasks[key];
-                    Task t2 = (Task)tool.P2Tasks[key];
+                    Task t1 = tool.P1Tasks[key];
+                    Task t2 = tool.P2Tasks[key];
 
                     System.DateTime finish1 = ProjectUtils.ParseProjectDate(t1.Finish);
                     System.DateTime finish2 = ProjectUtils.ParseProjectDate(t2.Finish);
@@ -804,8 +804,8 @@ namespace GALDEVIO.Tools
 
                 foreach (object key in tool.DurationChangedKeys)
                 {
-                    Task t1 = (Task)tool.P1Tasks[key];
-                    Task t2 = (Task)tool.P2Tasks[key];
+                    Task t1 = tool.P1Tasks[key];
+                    Task t2 = tool.P2Tasks[key];
 
                     // Duration is read as minutes and divided by 480 (60 × 8), which reports it in
                     // 8-hour days. For example, 2400 minutes gives 5 days, and 720 gives 1.5. Days
@@ -920,7 +920,7 @@ namespace GALDEVIO.Tools
             GALDEVIOInternal.OfficeUtils.ForceProjectToForeground(app.Application);
 
             // negate all but the unique tasks we want
-            PjCalculation calcValue = (PjCalculation)project.Application.Calculation;
+            PjCalculation calcValue = project.Application.Calculation;
             try
             {
                 project.Application.OptionsCalculation(false, missing, missing, missing,

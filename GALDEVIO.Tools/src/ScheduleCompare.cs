@@ -83,15 +83,15 @@ namespace GALDEVIO.Tools
 
 
             // populate the list of possible unique fields
-            List<CriteriaFieldType> fireNExcludedFieldNames = new List<CriteriaFieldType>();
+            List<CriteriaFieldType> uniqueFieldChoices = new List<CriteriaFieldType>();
             // Unique ID comes first and is preselected. Text and number custom fields follow as
             // other possible match keys.
-            fireNExcludedFieldNames.Add(CriteriaFieldType.UniqueID);
-            fireNExcludedFieldNames.AddRange(ProjectUtils.GetUserDefinableFieldsOfFieldType("Text"));
-            fireNExcludedFieldNames.AddRange(ProjectUtils.GetUserDefinableFieldsOfFieldType("Number"));
+            uniqueFieldChoices.Add(CriteriaFieldType.UniqueID);
+            uniqueFieldChoices.AddRange(ProjectUtils.GetUserDefinableFieldsOfFieldType("Text"));
+            uniqueFieldChoices.AddRange(ProjectUtils.GetUserDefinableFieldsOfFieldType("Number"));
             // Both combos share one list, so the same choices are offered for each schedule.
-            comboBoxFile1.ItemsSource = fireNExcludedFieldNames;
-            comboBoxFile2.ItemsSource = fireNExcludedFieldNames;
+            comboBoxFile1.ItemsSource = uniqueFieldChoices;
+            comboBoxFile2.ItemsSource = uniqueFieldChoices;
             comboBoxFile1.SelectedValue = CriteriaFieldType.UniqueID;            
             comboBoxFile2.SelectedValue = CriteriaFieldType.UniqueID;
 
@@ -277,7 +277,6 @@ namespace GALDEVIO.Tools
             project2 = ProjectUtils.TryGetActiveProject(app);
             this.Activate();
 
-            string folder = this.appDataFolder;
             // The unique fields are read again from the combos to render each task's key. Tasks
             // from the second schedule use field 2, and tasks from the first use field 1.
             CriteriaFieldType uniqueFieldType1 = (CriteriaFieldType)comboBoxFile1.SelectedValue;
@@ -812,14 +811,14 @@ namespace GALDEVIO.Tools
                     // of any other length are still measured against 8 hours.
                     double dur1 = ProjectUtils.ParseProjectDouble(t1.Duration) / (60.0 * 8.0);
                     double dur2 = ProjectUtils.ParseProjectDouble(t2.Duration) / (60.0 * 8.0);
-                    double df = dur2 - dur1;
+                    double difference = dur2 - dur1;
                     
                     builder.AppendLine("<tr>");
                     builder.AppendLine("<td>" + HtmlText(t2.Name) + "</td>");
                     builder.AppendLine("<td align=\"center\">" + HtmlText(tool.GetUniqueFieldTypeValue(uniqueFieldType2, t2).ToString()) + "</td>");
                     builder.AppendLine("<td>" + dur1.ToString() + " days</td>");
                     builder.AppendLine("<td>" + dur2.ToString() + " days</td>");
-                    builder.AppendLine("<td>" + df.ToString() + " days</td>");                    
+                    builder.AppendLine("<td>" + difference.ToString() + " days</td>");                    
                     builder.AppendLine("</tr>");
                 }
 
@@ -832,7 +831,7 @@ namespace GALDEVIO.Tools
             builder.AppendLine("</HTML>");
 
             // dump string to disk
-            string path = folder + "\\schedulecompare.html";
+            string path = this.appDataFolder + "\\schedulecompare.html";
             // The page is rewritten in the app data folder on each run, replacing the previous
             // report.
             try
@@ -933,16 +932,16 @@ namespace GALDEVIO.Tools
                     {
                         try
                         {
-                            var o = tool.GetUniqueFieldTypeValue(uniqueFieldType, task);
+                            var uniqueValue = tool.GetUniqueFieldTypeValue(uniqueFieldType, task);
                             // mark tasks based on user settings
-                            if (tasksToKeep.Contains(o))
+                            if (tasksToKeep.Contains(uniqueValue))
                                 task.Marked = true;
                             else
                                 task.Marked = false;
                         }
                         catch (COMException)
                         {
-                            // added for mpp file 12 bad guid testing
+                            // a task that cannot be read or marked is listed for the error form
                             errorTasks.Add(new ErrorTasks(task.UniqueID, task.Project, task.Name));
                         }
                     }

@@ -80,21 +80,21 @@ namespace GALDEVIO.Tools.filecompare
         public ScheduleCompareTool(string projectFile1, string projectFile2, DateTime file2AccessDate, CriteriaFieldType p1UniqueFieldType, CriteriaFieldType p2UniqueFieldType, ExtendedBackgroundWorker worker)
         {
             pculib.PCUtil u = new pculib.PCUtil();
-            Application proj = u.LaunchProject();
-            if (proj != null)
+            Application app = u.LaunchProject();
+            if (app != null)
             {
                 // The second file must be opened after the first has been captured, because
                 // project1 and project2 are both taken from ActiveProject right after each open.
-                ProjectUtils.TryOpenFile((_MSProject)proj, projectFile1, false);
-                project1 = proj.ActiveProject;
-                proj.SelectAll();
+                ProjectUtils.TryOpenFile(app, projectFile1, false);
+                project1 = app.ActiveProject;
+                app.SelectAll();
                 // Showing all tasks before reading means collapsed or filtered tasks still appear
                 // in the Tasks enumeration used by Calculate.
-                ProjectUtils.TryShowAllTasks((_MSProject)proj);
-                ProjectUtils.TryOpenFile((_MSProject)proj, projectFile2, false);
-                project2 = proj.ActiveProject;
-                proj.SelectAll();
-                ProjectUtils.TryShowAllTasks((_MSProject)proj);
+                ProjectUtils.TryShowAllTasks(app);
+                ProjectUtils.TryOpenFile(app, projectFile2, false);
+                project2 = app.ActiveProject;
+                app.SelectAll();
+                ProjectUtils.TryShowAllTasks(app);
             }
 
             this.p1UniqueFieldType = p1UniqueFieldType;

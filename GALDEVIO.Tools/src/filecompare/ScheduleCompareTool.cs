@@ -280,7 +280,7 @@ namespace GALDEVIO.Tools.filecompare
             // Spreads the remaining 50 progress points over the first file's tasks, e.g. 200 tasks
             // give 0.25 per task, finishing near 90. With no tasks the division yields infinity,
             // but the loop body then never runs.
-            double complete =  Math.Round((50.0 / P1Tasks.Count), 2);
+            double progressPerTask =  Math.Round((50.0 / P1Tasks.Count), 2);
             
             //Compute Changed Tasks and Removed Tasks
             foreach (KeyValuePair<object, Task> item in P1Tasks)
@@ -294,31 +294,31 @@ namespace GALDEVIO.Tools.filecompare
                     // Falls back to the access date passed in when the second file has no status
                     // date.
                     DateTime effectiveDate = P2StatusDate != DateTime.MinValue ? P2StatusDate : file2AccessDate;
-                    DateTime p1OldStart = ProjectUtils.ParseProjectDate(item.Value.Start);
-                    DateTime p2OldStart = ProjectUtils.ParseProjectDate(P2Tasks[item.Key].Start);
-                    DateTime p1Start = ProjectUtils.ParseProjectDate(item.Value.ActualStart);
-                    DateTime p2Start = ProjectUtils.ParseProjectDate(P2Tasks[item.Key].ActualStart);
-                    DateTime p1OldFinish = ProjectUtils.ParseProjectDate(item.Value.Finish);
-                    DateTime p2OldFinish = ProjectUtils.ParseProjectDate(P2Tasks[item.Key].Finish);
-                    DateTime p1Finish = ProjectUtils.ParseProjectDate(item.Value.ActualFinish);
-                    DateTime p2Finish = ProjectUtils.ParseProjectDate(P2Tasks[item.Key].ActualFinish);
+                    DateTime p1PlannedStart = ProjectUtils.ParseProjectDate(item.Value.Start);
+                    DateTime p2PlannedStart = ProjectUtils.ParseProjectDate(P2Tasks[item.Key].Start);
+                    DateTime p1ActualStart = ProjectUtils.ParseProjectDate(item.Value.ActualStart);
+                    DateTime p2ActualStart = ProjectUtils.ParseProjectDate(P2Tasks[item.Key].ActualStart);
+                    DateTime p1PlannedFinish = ProjectUtils.ParseProjectDate(item.Value.Finish);
+                    DateTime p2PlannedFinish = ProjectUtils.ParseProjectDate(P2Tasks[item.Key].Finish);
+                    DateTime p1ActualFinish = ProjectUtils.ParseProjectDate(item.Value.ActualFinish);
+                    DateTime p2ActualFinish = ProjectUtils.ParseProjectDate(P2Tasks[item.Key].ActualFinish);
                     double p1Duration  = ProjectUtils.ParseProjectDouble(item.Value.Duration);
                     double p2Duration = ProjectUtils.ParseProjectDouble(P2Tasks[item.Key].Duration);
                     
                     // Planned start in the first file was on or before the cutoff, yet the second
                     // file shows no actual start by then.
-                    if ((p1OldStart != DateTime.MinValue) && p1OldStart <= effectiveDate)
+                    if ((p1PlannedStart != DateTime.MinValue) && p1PlannedStart <= effectiveDate)
                     {
-                        if ((p2Start == DateTime.MinValue) || p2Start > effectiveDate)
+                        if ((p2ActualStart == DateTime.MinValue) || p2ActualStart > effectiveDate)
                         {
                             DidNotStartKeys.Add(item.Key);
                         }
                     }
                     // Same test for finishes: planned finish by the cutoff but no actual finish by
                     // the cutoff in the second file.
-                    if ((p1OldFinish != DateTime.MinValue) && p1OldFinish <= effectiveDate)
+                    if ((p1PlannedFinish != DateTime.MinValue) && p1PlannedFinish <= effectiveDate)
                     {
-                        if ((p2Finish == DateTime.MinValue) || p2Finish > effectiveDate)
+                        if ((p2ActualFinish == DateTime.MinValue) || p2ActualFinish > effectiveDate)
                         {
                             DidNotFinishKeys.Add(item.Key);
                         }
@@ -327,24 +327,24 @@ namespace GALDEVIO.Tools.filecompare
                     // Started in the second file by the cutoff although the first file planned the
                     // start after it. A MinValue planned start is never greater, so tasks without
                     // a start are skipped.
-                    if ((p2Start != DateTime.MinValue) && (p2Start <= effectiveDate) && (p1OldStart > effectiveDate))
+                    if ((p2ActualStart != DateTime.MinValue) && (p2ActualStart <= effectiveDate) && (p1PlannedStart > effectiveDate))
                     {
                         ShouldNotHaveStartedKeys.Add(item.Key);
                     }
 
-                    if ((p2Finish != DateTime.MinValue) && (p2Finish <= effectiveDate) && (p1OldFinish > effectiveDate))
+                    if ((p2ActualFinish != DateTime.MinValue) && (p2ActualFinish <= effectiveDate) && (p1PlannedFinish > effectiveDate))
                     {
                         ShouldNotHaveFinishedKeys.Add(item.Key);
                     }
 
                     // These three checks compare the two files' scheduled values directly and
                     // ignore the cutoff date.
-                    if (p1OldStart != p2OldStart)
+                    if (p1PlannedStart != p2PlannedStart)
                     {
                         StartChangedKeys.Add(item.Key);
                     }
 
-                    if (p1OldFinish != p2OldFinish)
+                    if (p1PlannedFinish != p2PlannedFinish)
                     {
                         FinishChangedKeys.Add(item.Key);
                     }
@@ -356,7 +356,7 @@ namespace GALDEVIO.Tools.filecompare
                         DurationChangedKeys.Add(item.Key);
                     }
                 }
-                AmountCompleted += complete;
+                AmountCompleted += progressPerTask;
                 this.PostProgress((int)AmountCompleted, "");
             }  
         }

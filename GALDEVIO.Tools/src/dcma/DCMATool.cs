@@ -642,7 +642,7 @@ namespace GALDEVIO.Tools.dcma
             // totalTasks.Count of zero makes this division NaN or infinite. A NaN percent fails
             // the > 0 test, but a positive count over zero tasks gives infinity and still adds the
             // message.
-            float nomissingbaselinepercent = (float)(nomissingbaseline) / (float)(totalTasks.Count) * 100;
+            float nomissingbaselinepercent = (float)(nomissingbaseline) / totalTasks.Count * 100;
             if (nomissingbaselinepercent > 0)
             {
                 messages.Add(nomissingbaseline + " tasks ("
@@ -662,13 +662,13 @@ namespace GALDEVIO.Tools.dcma
             ffssScore = (float)(fflinks + sslinks) / totalLinks * 100;
             sfScore = (float)(sflinks) / totalLinks * 100;
 
-            missingLogicScore = (float)(missingLogicTasks.Count) / (float)(incompleteTasks.Count) * 100;
-            haveLagScore = (float)(totalLags)/(float)(totalLinks) * 100;
-            haveLeadScore = (float)(totalLeads) / (float)(totalLinks) * 100;
-            hardConstraintScore = (float)(hardConstraintTasks.Count) / (float)(incompleteTasks.Count) * 100;
-            highFloatScore = (float)(highFloatTasks.Count) / (float)(incompleteTasks.Count) * 100;
-            negativeFloatScore = (float)(negativeFloatTasks.Count) / (float)(incompleteTasks.Count) * 100;
-            highDurationScore = (float)(highDurationTasks.Count) / (float)(incompleteTasks.Count) * 100;
+            missingLogicScore = (float)(missingLogicTasks.Count) / incompleteTasks.Count * 100;
+            haveLagScore = (float)(totalLags)/totalLinks * 100;
+            haveLeadScore = (float)(totalLeads) / totalLinks * 100;
+            hardConstraintScore = (float)(hardConstraintTasks.Count) / incompleteTasks.Count * 100;
+            highFloatScore = (float)(highFloatTasks.Count) / incompleteTasks.Count * 100;
+            negativeFloatScore = (float)(negativeFloatTasks.Count) / incompleteTasks.Count * 100;
+            highDurationScore = (float)(highDurationTasks.Count) / incompleteTasks.Count * 100;
             // Division by twice the task count weights each invalid-date task as half, because
             // each task carries two dates that may be wrong. Integer multiplication happens before
             // the float division.
@@ -685,17 +685,17 @@ namespace GALDEVIO.Tools.dcma
             noAssignedResourcesScore =
                 (float)(noAssignedResourcesTasks.Count) / incompleteTasks.Count * 100;
 
-            missedTasksScore = (float)(missedTasks.Count) / (float)(baselinedAsCompleteTasks.Count) * 100;
+            missedTasksScore = (float)(missedTasks.Count) / baselinedAsCompleteTasks.Count * 100;
 
             // These are plain ratios, not percentages. When nothing is baselined as complete, the
             // denominator is 0 and the result is NaN or infinity.
             traditionalBEIScore =
-                 (float)(completeTasks.Count) / (float)(baselinedAsCompleteTasks.Count);
+                 (float)(completeTasks.Count) / baselinedAsCompleteTasks.Count;
 
             // Tasks with no baseline finish are added to the denominator, so unbaselined work
             // lowers the revised index.
             revisedBEIScore =
-                (float)(completeTasks.Count) / (float)(baselinedAsCompleteTasks.Count + nomissingbaseline);
+                (float)(completeTasks.Count) / (baselinedAsCompleteTasks.Count + nomissingbaseline);
 
             // Calculate CPLI (dummy object is added and later removed from MSP)
             object Nothing = System.Type.Missing;
@@ -1260,7 +1260,7 @@ namespace GALDEVIO.Tools.dcma
                 {
                     return 0;
                 }
-                return (float)this.traditionalBEIScore; 
+                return this.traditionalBEIScore; 
             }
         }
 
@@ -1272,7 +1272,7 @@ namespace GALDEVIO.Tools.dcma
                 {
                     return 0;
                 }
-                return (float)this.revisedBEIScore; 
+                return this.revisedBEIScore; 
             }
         }
 

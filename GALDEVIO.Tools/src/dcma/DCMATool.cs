@@ -122,7 +122,7 @@ namespace GALDEVIO.Tools.dcma
         /// </summary>
         public bool calculate()
         {
-            int nomissingbaseline = 0;
+            int missingBaselineCount = 0;
             this.fslinks = 0;
             this.fflinks = 0;
             this.sslinks = 0;
@@ -409,25 +409,23 @@ namespace GALDEVIO.Tools.dcma
                 }
 
                 // flag to use in later calculations for BEI
-                bool haveBaselineStart = false;
+                bool haveBaselineFinish = false;
 
                 // check if got baseline date value
                 if (isTotalTask == true)
                 {
-                    // baselineFinish decides whether a baseline exists, despite the flag's name
-                    // referring to the start.
                     if (baselineFinish == DateTime.MinValue)
                     {
                         // not baseline, number of tasks that do not have baseline end dates
-                        nomissingbaseline++;
+                        missingBaselineCount++;
                     }
                     else
                     {
-                        haveBaselineStart = true;
+                        haveBaselineFinish = true;
                     }
 
                     // if have a Baseline End and it is on or before the status date ...
-                    if (haveBaselineStart && baselineFinish <= statusDate)
+                    if (haveBaselineFinish && baselineFinish <= statusDate)
                     {
                         baselinedAsCompleteTasks.Add(task.UniqueID, task);
                         isBaselinedAsComplete = true;
@@ -629,7 +627,7 @@ namespace GALDEVIO.Tools.dcma
                 }
                 // The revised set also takes in every total task that has no baseline finish.
                 if ((isBaselinedAsComplete == true && haveActualFinish == false)
-                    || (isTotalTask == true && haveBaselineStart == false))
+                    || (isTotalTask == true && haveBaselineFinish == false))
                 {
                     revisedBEITasks.Add(task.UniqueID, task);
                 }
@@ -642,11 +640,11 @@ namespace GALDEVIO.Tools.dcma
             // totalTasks.Count of zero makes this division NaN or infinite. A NaN percent fails
             // the > 0 test, but a positive count over zero tasks gives infinity and still adds the
             // message.
-            float nomissingbaselinepercent = (float)(nomissingbaseline) / totalTasks.Count * 100;
-            if (nomissingbaselinepercent > 0)
+            float missingBaselinePercent = (float)(missingBaselineCount) / totalTasks.Count * 100;
+            if (missingBaselinePercent > 0)
             {
-                messages.Add(nomissingbaseline + " tasks ("
-                    + nomissingbaselinepercent.ToString("f1")
+                messages.Add(missingBaselineCount + " tasks ("
+                    + missingBaselinePercent.ToString("f1")
                     + "% of Total Tasks) were missing a baseline finish value required for correct calculation of some of the metrics.  The Planned dates were used instead. Where baseline values are missing, the results are not valid.<p>Recommendation: Save a baseline and and run the tool again.");
             }
 
@@ -695,10 +693,10 @@ namespace GALDEVIO.Tools.dcma
             // Tasks with no baseline finish are added to the denominator, so unbaselined work
             // lowers the revised index.
             revisedBEIScore =
-                (float)(completeTasks.Count) / (baselinedAsCompleteTasks.Count + nomissingbaseline);
+                (float)(completeTasks.Count) / (baselinedAsCompleteTasks.Count + missingBaselineCount);
 
             // Calculate CPLI (dummy object is added and later removed from MSP)
-            object Nothing = System.Type.Missing;
+            object missing = System.Type.Missing;
             this.cpliScore = -1;
             // latestEFinish stays at DateTime.MinValue when no non-summary linked task has total
             // slack <= 0, so this check also catches that case. cpliScore is left at -1 and the
@@ -712,7 +710,7 @@ namespace GALDEVIO.Tools.dcma
             // explanatory text is set.
             if (!project.ReadOnly)
             {
-                Task dummy = project.Tasks.Add("GALDEVIO DUMMY TASK", Nothing);
+                Task dummy = project.Tasks.Add("GALDEVIO DUMMY TASK", missing);
                 dummy.ConstraintType = "Start No Earlier Than";
                 dummy.ConstraintDate = statusDate as object;
                 // Start the dummy at its total slack plus sixty working days, in minutes, so that

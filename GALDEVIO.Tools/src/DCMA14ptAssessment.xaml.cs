@@ -224,7 +224,7 @@ namespace GALDEVIO.Tools {
       // date first.
       if (radioButtonDateRange.IsChecked == true) {
         DPP = DetailPlanningPeriod.CustomDateRange;
-        endDate = dateTimePickerDPPTo.Value.HasValue ? endDate = dateTimePickerDPPTo.Value.Value : DateTime.MaxValue;
+        endDate = dateTimePickerDPPTo.Value.HasValue ? dateTimePickerDPPTo.Value.Value : DateTime.MaxValue;
       }
 
       // Progress reporting and cancellation are both enabled because the ProgressChanged handler
@@ -236,8 +236,6 @@ namespace GALDEVIO.Tools {
       backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.backgroundWorker_DoWork);
       backgroundWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.backgroundWorker_RunWorkerCompleted);
       backgroundWorker.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(this.backgroundWorker_ProgressChanged);
-
-      ExtendedBackgroundWorker bw = backgroundWorker;
 
       // The settings are built after the worker is created but before RunWorkerAsync. Once the
       // worker starts, this object is the only input DoWork receives, through e.Argument.
@@ -251,7 +249,7 @@ namespace GALDEVIO.Tools {
       dcmaSettings.PlanningPeriod = DPP;
       dcmaSettings.DetailPeriodEndDate = endDate;
 
-      bw.RunWorkerAsync(dcmaSettings);
+      backgroundWorker.RunWorkerAsync(dcmaSettings);
 
     }
 
@@ -333,7 +331,6 @@ namespace GALDEVIO.Tools {
     /// browser at the file.
     /// </summary>
     private void DisplayResults(bool haveData) {
-      string appDataFolder = this.appDataFolder;
       StringBuilder sb = new StringBuilder();
       sb.AppendLine("<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">");
       sb.AppendLine("<html xmlns=\"http://www.w3.org/1999/xhtml\">");

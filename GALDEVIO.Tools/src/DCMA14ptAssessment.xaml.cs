@@ -479,17 +479,17 @@ namespace GALDEVIO.Tools {
         sb.AppendLine("Having leads (negative lag) in a schedule makes it harder to analyze the critical path, distorts the total float in a schedule, and may cause resource conflicts. For these reasons, using leads in a schedule is not encouraged.<p>");
         sb.AppendLine("Score: ");
         int countHaveLeadTasks = dcmaTool.HaveLeadTasks.Count;
-        int countHaveLeads = dcmaTool.numTotalLeads();
+        int linkCount = dcmaTool.numTotalLeads();
         // Leads are judged by count rather than percentage: a single lead link marks the metric
         // noncompliant, whatever HaveLeadScore is.
-        compliance = countHaveLeads > 0 ? "noncompliant" : "compliant";
+        compliance = linkCount > 0 ? "noncompliant" : "compliant";
         sb.Append("<span class=\"" + compliance + "\">");
-        sb.Append(countHaveLeads + " (");
+        sb.Append(linkCount + " (");
         float haveLeadScore = dcmaTool.HaveLeadScore;
         sb.Append(haveLeadScore.ToString("f2"));
         sb.Append("%)");
         sb.AppendLine("</span><p>");
-        if (countHaveLeads == 0) {
+        if (linkCount == 0) {
           sb.AppendLine("Have Leads: 0 links");
         } else {
           sb.Append("Have Leads: <a href=\"#haveleadtasks\">" + countHaveLeadTasks);
@@ -501,22 +501,22 @@ namespace GALDEVIO.Tools {
         sb.AppendLine("<h2>3. Have Lags</h2>");
         sb.AppendLine("Having lags in a schedule makes it harder to analyze the critical path and can be used to manipulate float or constrain the schedule.<p>");
         sb.AppendLine("Score: ");
-        int countHaveLagTasks = dcmaTool.HaveLagTasks.Count;
-        // countHaveLeads is reused here to hold the lag link count. The compliance test for lags
+        int taskCount = dcmaTool.HaveLagTasks.Count;
+        // linkCount now holds the lag link count. The compliance test for lags
         // uses the percentage with a 5% threshold, not the count.
-        countHaveLeads = dcmaTool.numTotalLags();
+        linkCount = dcmaTool.numTotalLags();
         score1 = dcmaTool.HaveLagScore;
         compliance = score1 > 5f ? "noncompliant" : "compliant";
         sb.Append("<span class=\"" + compliance + "\">");
-        sb.Append(countHaveLeads + " (");
+        sb.Append(linkCount + " (");
         sb.Append(score1.ToString("f2"));
         sb.AppendLine("%)</span>");
         sb.AppendLine("<p>");
-        if (countHaveLeads == 0) {
+        if (linkCount == 0) {
           sb.AppendLine("Have Lags: 0 Links");
         } else {
-          sb.Append("Have Lags: <a href=\"#havelagtasks\">" + countHaveLagTasks);
-          sb.AppendLine(" Task" + (countHaveLagTasks == 1 ? "" : "s") + "</a>");
+          sb.Append("Have Lags: <a href=\"#havelagtasks\">" + taskCount);
+          sb.AppendLine(" Task" + (taskCount == 1 ? "" : "s") + "</a>");
           sb.AppendLine("&nbsp;&nbsp;&nbsp;<a href=\"data:text/html;charset=utf-8,3\">Filter in Project</a>");
         }
 
@@ -655,34 +655,34 @@ namespace GALDEVIO.Tools {
         sb.AppendLine("<h2>9. Invalid Dates</h2>");
         sb.AppendLine("Tasks that haven't yet started should not have projected start or finish dates before the status date.  If they do, we know already that they're wrong.  For the same reason, there should not be any actual start dates after the status date.<p>");
         sb.AppendLine("Scores:<p>");
-        // countHaveLagTasks is reused as a scratch count for the invalid date sections and No
+        // taskCount is reused as the count for the invalid date sections and No
         // Assigned Resources. For invalid forecast dates, compliance depends on the task count, so
         // any single task is flagged.
-        countHaveLagTasks = dcmaTool.InvalidForecastDatesTasks.Count;
-        compliance = countHaveLagTasks > 0 ? "noncompliant" : "compliant";
+        taskCount = dcmaTool.InvalidForecastDatesTasks.Count;
+        compliance = taskCount > 0 ? "noncompliant" : "compliant";
         sb.AppendLine("Invalid Forecast Dates: ");
         sb.Append("<span class=\"" + compliance + "\">");
         sb.Append(" (" + dcmaTool.InvalidForecastDatesScore.ToString("f2") + "%)");
         sb.AppendLine("</span>&nbsp;&nbsp;&nbsp;");
-        if (countHaveLagTasks == 0) {
+        if (taskCount == 0) {
           sb.AppendLine("0 Tasks <span class=\"compliant\">(0.0%)</span>");
         } else {
-          sb.Append("<a href=\"#ifdtasks\">" + countHaveLagTasks + " Task" + (countHaveLagTasks == 1 ? "" : "s") + "</a>");
+          sb.Append("<a href=\"#ifdtasks\">" + taskCount + " Task" + (taskCount == 1 ? "" : "s") + "</a>");
           sb.AppendLine("&nbsp;&nbsp;&nbsp;<a href=\"data:text/html;charset=utf-8,9f\">Filter in Project</a>");
         }
 
         // Invalid actual dates use their own filter code, 9a, so the navigation handler can tell
         // them apart from forecast dates (9f).
-        countHaveLagTasks = dcmaTool.InvalidActualDatesTasks.Count;
-        compliance = countHaveLagTasks > 0 ? "noncompliant" : "compliant";
+        taskCount = dcmaTool.InvalidActualDatesTasks.Count;
+        compliance = taskCount > 0 ? "noncompliant" : "compliant";
         sb.AppendLine("<br />Invalid Actual Dates: ");
         sb.Append("<span class=\"" + compliance + "\">");
         sb.Append(" (" + dcmaTool.InvalidActualDatesScore.ToString("f2") + "%)");
         sb.AppendLine("</span>&nbsp;&nbsp;&nbsp;");
-        if (countHaveLagTasks == 0) {
+        if (taskCount == 0) {
           sb.AppendLine("0 Tasks <span class=\"compliant\">(0.0%)</span>");
         } else {
-          sb.Append("<a href=\"#iadtasks\">" + countHaveLagTasks + " Task" + (countHaveLagTasks == 1 ? "" : "s") + "</a>");
+          sb.Append("<a href=\"#iadtasks\">" + taskCount + " Task" + (taskCount == 1 ? "" : "s") + "</a>");
           sb.AppendLine("&nbsp;&nbsp;&nbsp;<a href=\"data:text/html;charset=utf-8,9a\">Filter in Project</a><p>");
         }
 
@@ -692,16 +692,16 @@ namespace GALDEVIO.Tools {
         sb.AppendLine("Score: ");
         // As with invalid dates, any flagged task makes this metric noncompliant, whatever the
         // percentage shows.
-        countHaveLagTasks = dcmaTool.NoAssignedResourcesTasks.Count;
+        taskCount = dcmaTool.NoAssignedResourcesTasks.Count;
         score1 = dcmaTool.NoAssignedResourcesScore;
-        compliance = countHaveLagTasks > 0 ? "noncompliant" : "compliant";
+        compliance = taskCount > 0 ? "noncompliant" : "compliant";
         sb.Append("<span class=\"" + compliance + "\">");
         sb.Append(score1.ToString("f2"));
         sb.AppendLine("%</span>");
         sb.AppendLine("<p>");
-        if (countHaveLagTasks > 0) {
-          sb.Append("No Assigned Resources: <a href=\"#nartasks\">" + countHaveLagTasks);
-          sb.AppendLine(" Task" + (countHaveLagTasks == 1 ? "" : "s") + "</a>");
+        if (taskCount > 0) {
+          sb.Append("No Assigned Resources: <a href=\"#nartasks\">" + taskCount);
+          sb.AppendLine(" Task" + (taskCount == 1 ? "" : "s") + "</a>");
           sb.AppendLine("&nbsp;&nbsp;&nbsp;<a href=\"data:text/html;charset=utf-8,10\">Filter in Project</a>");
         } else {
           sb.AppendLine("No Assigned Resources: 0 Tasks");

@@ -338,11 +338,11 @@ namespace GALDEVIO.Tools
 
 
                 // The shown value comes from the gap between the total and the reported count.
-                double d1 = (iTotalProcessCount - iProgressCount);
-                double d2 = d1 * dConversionFactore;
-                double dx = 15 + d2;
+                double dTracedCount = (iTotalProcessCount - iProgressCount);
+                double dTracedProgress = dTracedCount * dConversionFactore;
+                double dProgressValue = 15 + dTracedProgress;
 
-                animatedProgressBar1.Value = dx;
+                animatedProgressBar1.Value = dProgressValue;
                 textBoxProgress.AppendText(e.UserState.ToString() + "\r\n");
                 textBoxProgress.ScrollToEnd();
             }
@@ -562,12 +562,12 @@ namespace GALDEVIO.Tools
 
             int pathCounter = 1;
 
-            foreach (List<string> project_uids in paths)
+            foreach (List<string> path_uids in paths)
             {
                 #region build a report for each path
 
                 //Get the Microsoft Project tasks that are in this path.
-                List<MSProject.Task> tasksInPath = cp.taskListFromPath(project_uids);
+                List<MSProject.Task> tasksInPath = cp.taskListFromPath(path_uids);
                 string strS="";
                 if (tasksInPath.Count != 1)
                     strS = "s";
@@ -637,9 +637,7 @@ namespace GALDEVIO.Tools
         /// <returns></returns>
         static string writeFile(string html, string dataFolder, string appTitle)
         {
-            string folder = dataFolder;
-
-            string fileName = folder + @"\longestpath.html";
+            string fileName = dataFolder + @"\longestpath.html";
             System.IO.StreamWriter sw;
             try
             {
@@ -723,10 +721,10 @@ namespace GALDEVIO.Tools
             //Strip out the "data:text/html;charset=utf-8," part of the returned link.
             //This will just leave us with an integer that is the number of the link.
             String sub = navString.Substring(29);
-            int i = Int32.Parse(sub);
+            int pathNum = Int32.Parse(sub);
 
             // Path numbers start at 1, and filter maps them back to the list with pathNum - 1.
-            filter(i);
+            filter(pathNum);
             // Cancelling keeps the report on screen, because the data link is only a way to carry
             // the path number.
             e.Cancel = true;

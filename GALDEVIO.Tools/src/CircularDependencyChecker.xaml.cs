@@ -140,7 +140,7 @@ namespace GALDEVIO.Tools
 
         private void backgroundWorker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            doit();
+            findCircularDependencies();
         }
 
         private void backgroundWorker_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
@@ -199,7 +199,7 @@ namespace GALDEVIO.Tools
 
         #region private methods
 
-        private void doit()
+        private void findCircularDependencies()
         {
             UpdateProgress(10, DateTime.Now.ToString(CultureInfo.CurrentCulture) + Environment.NewLine);
             UpdateProgress(10, "Building successor table . . ." + Environment.NewLine);
@@ -237,7 +237,7 @@ namespace GALDEVIO.Tools
         {
             UpdateProgress(-1, "First Processing Phase . . ." + Environment.NewLine);
             bool trimmed = true;
-            List<string> tp = new List<string>();
+            List<string> toRemove = new List<string>();
             while (trimmed)
             {
                 trimmed = false;
@@ -246,30 +246,30 @@ namespace GALDEVIO.Tools
                     if (!(predecessors.ContainsKey(uid)) || predecessors[uid].Count == 0)
                     {
                         trimmed = true;
-                        tp.Add(uid);
+                        toRemove.Add(uid);
                     }
                     UpdateProgress(-1, "");
                 }
-                foreach (string u in tp)
+                foreach (string u in toRemove)
                 {
                     successors.Remove(u);
                     erasePred(u);
                     totalNodes--;
                     UpdateProgress(-1, "");
                 }
-                tp.Clear();
+                toRemove.Clear();
                 UpdateProgress(-1, "");
             }
         }
 
         private void erasePred(string preduid)
         {
-            foreach (string p1 in predecessors.Keys)
+            foreach (string uid in predecessors.Keys)
             {
-                List<string> exists = predecessors[p1];
-                if (exists.Contains(preduid))
+                List<string> preds = predecessors[uid];
+                if (preds.Contains(preduid))
                 {
-                    exists.Remove(preduid);
+                    preds.Remove(preduid);
                 }
             }
         }
@@ -278,7 +278,7 @@ namespace GALDEVIO.Tools
         {
             UpdateProgress(-1, "Second Processing Phase . . ." + Environment.NewLine);
             bool trimmed = true;
-            List<string> tp = new List<string>();
+            List<string> toRemove = new List<string>();
             while (trimmed)
             {
                 trimmed = false;
@@ -287,30 +287,30 @@ namespace GALDEVIO.Tools
                     if (successors[uid].Count == 0)
                     {
                         trimmed = true;
-                        tp.Add(uid);
+                        toRemove.Add(uid);
                     }
                     UpdateProgress(-1, "");
                 }
-                foreach (string u in tp)
+                foreach (string u in toRemove)
                 {
                     successors.Remove(u);
                     eraseSucc(u);
                     totalNodes--;
                     UpdateProgress(-1, "");
                 }
-                tp.Clear();
+                toRemove.Clear();
                 UpdateProgress(-1, "");
             }
         }
 
         private void eraseSucc(string succuid)
         {
-            foreach (string s1 in successors.Keys)
+            foreach (string uid in successors.Keys)
             {
-                List<string> exists = successors[s1];
-                if (exists.Contains(succuid))
+                List<string> succs = successors[uid];
+                if (succs.Contains(succuid))
                 {
-                    exists.Remove(succuid);
+                    succs.Remove(succuid);
                 }
             }
         }
@@ -347,17 +347,17 @@ namespace GALDEVIO.Tools
             {
                 processed = new List<string>();
             }
-            bool got = false;
+            bool found = false;
             foreach (string uid in successors.Keys)
             {
                 if (!(processed.Contains(uid)))
                 {
                     firstSuccessor = uid;
-                    got = true;
+                    found = true;
                     break;
                 }
             }
-            if (!got)
+            if (!found)
                 return false;
             List<string> tp = new List<string> { firstSuccessor };
             successors["0"] = tp;
@@ -366,34 +366,34 @@ namespace GALDEVIO.Tools
             return true;
         }
 
-        private void surf(string uid, string cp_in, ToolUtils toolUtils)
+        private void surf(string uid, string chain, ToolUtils toolUtils)
         {
             processed.Add(uid);
-            if (cp_in.Contains("/" + uid + "/"))
+            if (chain.Contains("/" + uid + "/"))
             {
-                cp_in += uid.ToString(CultureInfo.CurrentCulture) + '/';
-                string trimmedChain = trim(cp_in, uid);
+                chain += uid.ToString(CultureInfo.CurrentCulture) + '/';
+                string trimmedChain = trim(chain, uid);
                 _thePaths.Add(trimmedChain);
                 UpdateProgress(-1, "Found: " + trimmedChain + System.Environment.NewLine);
                 return;
             }
-            cp_in += uid.ToString(CultureInfo.CurrentCulture) + '/';
-            List<string> sl = successors[uid];
-            while (sl != null && sl.Count == 1)
+            chain += uid.ToString(CultureInfo.CurrentCulture) + '/';
+            List<string> succs = successors[uid];
+            while (succs != null && succs.Count == 1)
             {
-                uid = sl[0];
+                uid = succs[0];
                 if (predecessors[uid].Count != 1)
                     break;
-                cp_in += uid + '/';
-                sl = successors[uid];
+                chain += uid + '/';
+                succs = successors[uid];
                 processed.Add(uid);
             }
-            if (sl != null)
+            if (succs != null)
             {
-                foreach (string s in sl)
+                foreach (string s in succs)
                 {
                     toolUtils.bufferedWriteLine(s);
-                    toolUtils.bufferedWriteLine(cp_in);
+                    toolUtils.bufferedWriteLine(chain);
                     totalPaths++;
                 }
             }
@@ -507,7 +507,7 @@ namespace GALDEVIO.Tools
 
         private Dictionary<string, Task> getTaskDictFromPath(string path)
         {
-            Dictionary<string, Task> dt = new Dictionary<string, Task>();
+            Dictionary<string, Task> tasks = new Dictionary<string, Task>();
             foreach (Task t in project.Tasks)
             {
                 if (t != null)
@@ -518,11 +518,11 @@ namespace GALDEVIO.Tools
                     int pos = path.IndexOf(arcstr);
                     if (pos >= 0)
                     {
-                        dt.Add(t.UniqueID.ToString(), t);
+                        tasks.Add(t.UniqueID.ToString(), t);
                     }
                 }
             }
-            return dt;
+            return tasks;
         }
 
         private static string writeFile(string html, string appDataFolder, string appTitle)

@@ -359,8 +359,7 @@ namespace GALDEVIO.Tools
             }
             if (!found)
                 return false;
-            List<string> tp = new List<string> { firstSuccessor };
-            successors["0"] = tp;
+            successors["0"] = new List<string> { firstSuccessor };
             erasePred("0");
             predecessors[firstSuccessor].Add("0");
             return true;
@@ -407,8 +406,7 @@ namespace GALDEVIO.Tools
             {
                 return list;
             }
-            string nlist = list.Substring(pos);
-            return nlist;
+            return list.Substring(pos);
         }
 
         // HTML File Output
@@ -527,8 +525,7 @@ namespace GALDEVIO.Tools
 
         private static string writeFile(string html, string appDataFolder, string appTitle)
         {
-            string folder = appDataFolder;
-            string fname = folder + "\\" + "dependencies.html";
+            string fname = appDataFolder + "\\" + "dependencies.html";
             StreamWriter file;
             // delete existing file and create a new one
             try

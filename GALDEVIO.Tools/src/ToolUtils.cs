@@ -48,10 +48,10 @@ namespace GALDEVIO.Tools
         public ToolUtils(bool excludeSummaries, string appDataFolder)
         {
             pculib.PCUtil u = new pculib.PCUtil();
-            Microsoft.Office.Interop.MSProject.Application proj = u.LaunchProject();
-            if (proj != null)
+            Microsoft.Office.Interop.MSProject.Application app = u.LaunchProject();
+            if (app != null)
             {
-                project = proj.ActiveProject;
+                project = app.ActiveProject;
             }
             this.excludeSummaries = excludeSummaries;
             this.appDataFolder = appDataFolder;

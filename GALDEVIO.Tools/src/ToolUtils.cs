@@ -189,29 +189,29 @@ namespace GALDEVIO.Tools
                                 int lag = getLinkLag(tag);
                                 // A successor tag holds an ID and may carry a link type and a lag,
                                 // e.g. "12SS+2 days" gives ID 12, type "SS" and lag 960.
-                                string pred = trimDep(tag);
+                                string succKey = trimDep(tag);
                                 
                                 // handle two different forms of this tag
-                                if (!pred.Contains("\\"))
+                                if (!succKey.Contains("\\"))
                                 {
-                                    pred = task.Project + "\\" + pred;
+                                    succKey = task.Project + "\\" + succKey;
                                 }
                                 else if (tag.Contains("\\"))
                                 {
-                                    pred = convertSuccessor(pred);
+                                    succKey = convertSuccessor(succKey);
                                 }
 
                                 // if the tag is indeed in the lookup table
-                                if (table.ContainsKey(pred) && !list.Contains(table[pred]))
+                                if (table.ContainsKey(succKey) && !list.Contains(table[succKey]))
                                 {
-                                    string succ = table[pred];
+                                    string succ = table[succKey];
                                     linkTypeTable.Add(task.UniqueID.ToString() + "/" + succ, type);
                                     linkLagTable.Add(task.UniqueID.ToString() + "/" + succ, lag);
                                     // Type and lag are kept even for summary successors that are
                                     // left out of the graph.
                                     if (!excludeSummaries || !isSummary(succ))
                                     {
-                                        list.Add(table[pred]);
+                                        list.Add(table[succKey]);
                                     }
                                 }
                             }

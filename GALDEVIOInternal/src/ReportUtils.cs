@@ -70,14 +70,7 @@ namespace GALDEVIOInternal
 			// describe only that call.
 			ResetError();
 
-			// 31 maximum characters. Also illegal are: \, /, ?, *, :, [, ]
-			string newWorksheetName = worksheetName.Replace("\\", "").Replace("/", "").Replace("?", "").Replace("*", "").Replace(":", "").Replace("[", "").Replace("]", "");
-
-			// 31 character limit
-			if (newWorksheetName.Length > 31)
-			{
-				newWorksheetName = newWorksheetName.Substring(0, 31);
-			}
+			string newWorksheetName = LegalSheetName(worksheetName);
 			
 			// Names are compared case-insensitively by SheetNameExists. Suffixes build on each
 			// other rather than replacing one another: if "Tasks" and "Tasks1" both exist, the
@@ -142,12 +135,7 @@ namespace GALDEVIOInternal
 				sheetNameRoot = "Main";
 			}
 
-			// 31 maximum characters. Also illegal are: \, /, ?, *, :, [, ]
-			sheetNameRoot = sheetNameRoot.Replace("\\", "").Replace("/", "").Replace("?", "").Replace("*", "").Replace(":", "").Replace("[", "").Replace("]", "");
-			if (sheetNameRoot.Length > 31)
-			{
-				sheetNameRoot = sheetNameRoot.Substring(0, 31);
-			}
+			sheetNameRoot = LegalSheetName(sheetNameRoot);
 
 			// Loop through the workbook and ensure that the sheet names are 
 			// unique
@@ -160,6 +148,20 @@ namespace GALDEVIOInternal
 			}
 
 			return sheetNameRoot;
+		}
+
+		/// <summary>
+		/// Drops the characters Excel does not allow in a sheet name and keeps at most 31.
+		/// </summary>
+		private static string LegalSheetName(string sheetName)
+		{
+			// 31 maximum characters. Also illegal are: \, /, ?, *, :, [, ]
+			string legalName = sheetName.Replace("\\", "").Replace("/", "").Replace("?", "").Replace("*", "").Replace(":", "").Replace("[", "").Replace("]", "");
+			if (legalName.Length > 31)
+			{
+				legalName = legalName.Substring(0, 31);
+			}
+			return legalName;
 		}
 
 		/// <summary>

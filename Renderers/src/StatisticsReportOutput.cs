@@ -494,6 +494,17 @@ namespace Renderers
 			ppkgTasks.Clear();
 			detailTasks.Clear();
 
+			// Saved-filter mappings are read once, from the tasks each filter shows in its plans.
+			if (reportOutput.Tasks.Count > 0)
+			{
+				if (LOEMappingRelationship == MappingRelationship.TaskInFilter)
+					AddTasksInFilter(reportOutput, LOEFieldName, loeTasks);
+				if (PPkgMappingRelationship == MappingRelationship.TaskInFilter)
+					AddTasksInFilter(reportOutput, PPkgFieldName, ppkgTasks);
+				if (DiscreteMappingRelationship == MappingRelationship.TaskInFilter)
+					AddTasksInFilter(reportOutput, DiscreteFieldName, discreteTasks);
+			}
+
 			foreach (IBelrovelTask task in reportOutput.Tasks)
 			{
 				if (LOEMappingRelationship != MappingRelationship.TaskInFilter)
@@ -504,29 +515,6 @@ namespace Renderers
 						loeTasks.Add(task.UniqueID);
 					}	
 				}
-				else if (task == reportOutput.Tasks[0])
-				{
-					foreach (string projSet in reportOutput.ProjectSets)
-					{
-						app.FileOpen(projSet, missing, missing, missing, missing, missing, missing,
-						 missing, missing, missing, missing, Microsoft.Office.Interop.MSProject.PjPoolOpen.pjDoNotOpenPool,
-						 missing, missing, missing, missing);
-
-						// "All Tasks" is applied first so the named filter starts from the full
-						// task list rather than narrowing whatever filter was already active.
-						app.FilterApply("All Tasks", missing, missing, missing);
-						app.FilterApply(LOEFieldName, missing, missing, missing);
-						app.SelectAll();
-
-						// Enumerates the selection, which holds the tasks the filter shows; the
-						// UniqueID gets its plan in front, "plan|UniqueID", like the IDs in
-						// MatchedIds.
-						foreach (Microsoft.Office.Interop.MSProject.Task t in app.ActiveSelection.Tasks)
-						{
-							if (t != null) loeTasks.Add(projSet + "|" + t.UniqueID);
-						}						
-					}
-				}
 
 				if (PPkgMappingRelationship != MappingRelationship.TaskInFilter)
 				{
@@ -534,24 +522,6 @@ namespace Renderers
 					if (ValueMatches(task, PPkgFieldName, flagField, PPkgFieldValue))
 					{
 						ppkgTasks.Add(task.UniqueID);
-					}
-				}
-				else if (task == reportOutput.Tasks[0])
-				{
-					foreach (string projSet in reportOutput.ProjectSets)
-					{
-						app.FileOpen(projSet, missing, missing, missing, missing, missing, missing,
-						 missing, missing, missing, missing, Microsoft.Office.Interop.MSProject.PjPoolOpen.pjDoNotOpenPool,
-						 missing, missing, missing, missing);
-
-						app.FilterApply("All Tasks", missing, missing, missing);
-						app.FilterApply(PPkgFieldName, missing, missing, missing);
-						app.SelectAll();
-
-						foreach (Microsoft.Office.Interop.MSProject.Task t in app.ActiveSelection.Tasks)
-						{
-							if (t != null) ppkgTasks.Add(projSet + "|" + t.UniqueID);
-						}
 					}
 				}
 
@@ -563,29 +533,36 @@ namespace Renderers
 						discreteTasks.Add(task.UniqueID);
 					}
 				}
-				else if (task == reportOutput.Tasks[0])
-				{
-					foreach (string projSet in reportOutput.ProjectSets)
-					{
-						app.FileOpen(projSet, missing, missing, missing, missing, missing, missing,
-						 missing, missing, missing, missing, Microsoft.Office.Interop.MSProject.PjPoolOpen.pjDoNotOpenPool,
-						 missing, missing, missing, missing);
-
-						app.FilterApply("All Tasks", missing, missing, missing);
-						app.FilterApply(DiscreteFieldName, missing, missing, missing);
-						app.SelectAll();
-
-						foreach (Microsoft.Office.Interop.MSProject.Task t in app.ActiveSelection.Tasks)
-						{
-							if (t != null) discreteTasks.Add(projSet + "|" + t.UniqueID);
-						}
-					}
-				}
 
 				// Detail tasks are all non-summary tasks, independent of the three mappings.
 				if (!task.Summary)
 				{
 					detailTasks.Add(task.UniqueID);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Opens each of the report's plans, shows the named filter there and adds the tasks it shows
+		/// to the list, as "plan|UniqueID" like the IDs in MatchedIds.
+		/// </summary>
+		private void AddTasksInFilter(ReportOutput reportOutput, string filterName, List<string> filteredTasks)
+		{
+			foreach (string projSet in reportOutput.ProjectSets)
+			{
+				app.FileOpen(projSet, missing, missing, missing, missing, missing, missing,
+				 missing, missing, missing, missing, Microsoft.Office.Interop.MSProject.PjPoolOpen.pjDoNotOpenPool,
+				 missing, missing, missing, missing);
+
+				// "All Tasks" is applied first so the named filter starts from the full
+				// task list rather than narrowing whatever filter was already active.
+				app.FilterApply("All Tasks", missing, missing, missing);
+				app.FilterApply(filterName, missing, missing, missing);
+				app.SelectAll();
+
+				foreach (Microsoft.Office.Interop.MSProject.Task t in app.ActiveSelection.Tasks)
+				{
+					if (t != null) filteredTasks.Add(projSet + "|" + t.UniqueID);
 				}
 			}
 		}
